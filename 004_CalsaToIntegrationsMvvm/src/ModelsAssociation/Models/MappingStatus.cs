@@ -1,0 +1,11 @@
+namespace CalsaTo.Integrations.Mvvm.ModelsAssociation.Models;
+
+/// <summary>
+/// Explicit values keep stored or serialized numbers stable if members are reordered.
+/// </summary>
+public enum MappingStatus
+{
+    Unmatched = 0,
+    Suggested = 1,
+    Confirmed = 2,
+}

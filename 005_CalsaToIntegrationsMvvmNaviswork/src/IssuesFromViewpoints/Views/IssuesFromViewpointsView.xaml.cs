@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace CalsaTo.Integrations.Mvvm.Navisworks.IssuesFromViewpoints.Views
+{
+    /// <summary>
+    /// Interaction logic for IssuesFromViewpointsView.xaml
+    /// </summary>
+    public partial class IssuesFromViewpointsView : UserControl
+    {
+        /// <summary>
+        /// Loads the XAML markup; until it runs, the ScrollViewer field remains null.
+        /// </summary>
+        public IssuesFromViewpointsView() => InitializeComponent();
+    }
+}

@@ -1,0 +1,59 @@
+using Autodesk.Navisworks.Api;
+using Autodesk.Navisworks.Api.ApplicationParts;
+using CalsaTo.Integrations.Events;
+using CalsaTo.Integrations.Events.Contracts;
+using CalsaTo.Integrations.Mvvm.Navisworks.Commands;
+using CalsaTo.Integrations.Mvvm.Navisworks.ModelsAssociation.Dialogs.Views;
+using CalsaTo.Integrations.Mvvm.Navisworks.ModelsAssociation.Services;
+using CalsaTo.Integrations.Mvvm.Navisworks.Providers;
+using CalsaTo.Integrations.Mvvm.Navisworks.Services;
+using CalsaTo.Integrations.Mvvm.Navisworks.SideBarMenu.Dialogs.Views;
+using CalsaTo.Integrations.Mvvm.Services.Contracts;
+using CalsaTo.Integrations.Navisworks.UI;
+using CalsaTo.Integrations.Registration;
+using DryIoc;
+using Prism.DryIoc;
+using System.Threading;
+
+namespace CalsaTo.Integrations.Mvvm.Navisworks
+{
+    /// <summary>
+    /// Prism bootstrapper for the Navisworks host; adds the host application service on top of the
+    /// base registrations.
+    /// </summary>
+    public class NavisworksBootstrapper : Bootstrapper
+    {
+        public NavisworksBootstrapper(SynchronizationContext uiSynchronizationContext)
+            : base(uiSynchronizationContext)
+        { }
+
+        /// <summary>
+        /// The base registrations run first, so the registration below is added after them and
+        /// supersedes any earlier one the container would otherwise resolve.
+        /// </summary>
+        protected override void RegisterRequiredTypes(global::Prism.Ioc.IContainerRegistry containerRegistry)
+        {
+            base.RegisterRequiredTypes(containerRegistry);
+
+            // The version string is built once, at registration time, and captured by the factory
+            // below, so every resolve sees the same value.
+            var buildNavisworksApplicationVersionString = BuildNavisworksApplicationVersionString(Application.Version);
+
+            //  Register singleton instance of NavisworksHostApplicationService.
+            //  We can pass application version during NavisworksHostApplicationService instantiation.
+            containerRegistry.GetContainer().RegisterMany<NavisworksHostApplicationService>(Made.Of(
+                () => new NavisworksHostApplicationService(buildNavisworksApplicationVersionString)), Reuse.Singleton);
+        }
+
+        /// <summary>
+        /// Produces text such as "Product, Runtime:20.0, Api: 17.0, Build:123" from the running
+        /// host's version fields.
+        /// </summary>
+        private string BuildNavisworksApplicationVersionString(ApplicationVersion applicationVersion)
+        {
+            var versionString = $"{applicationVersion.RuntimeProductName}, Runtime:{applicationVersion.RuntimeMajor}.{applicationVersion.RuntimeMinor}, Api: {applicationVersion.ApiMajor}.{applicationVersion.ApiMinor}, Build:{applicationVersion.Build}";
+
+            return versionString;
+        }
+    }
+}
