@@ -18,7 +18,7 @@ namespace CalsaTo.Integrations.Common
         private const string CALSATO_USER_SETTINGS_SECTION = "CalsaToUserSettingsSection";
         private const string SCP_LOBBY_SETTINGS_SECTION = "ScpLobbySettingsSection";
         private const string PLUGIN_DATA_SOURCE_PREFIX = "PluginDataSource_";
-        private readonly Configuration _configuration;
+        private readonly System.Configuration.Configuration _configuration;
         private readonly AppSettingsSection _userSettings;
         private readonly AppSettingsSection _scpLobbySettings;
         public string UserSettingsSectionPath => $"{CALSATO_USER_SETTINGS_GROUP}/{CALSATO_USER_SETTINGS_SECTION}";

@@ -1,0 +1,9 @@
+namespace CalsaTo.Integrations.Common
+{
+    public enum AccessLevel
+    {
+        VIEWER,
+        EDITOR,
+        ADMIN
+    }
+}

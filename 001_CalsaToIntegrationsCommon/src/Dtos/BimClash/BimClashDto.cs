@@ -1,0 +1,6 @@
+namespace CalsaTo.Integrations.Common.Dtos.BimClash
+{
+    public class BimClashDto
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace CalsaTo.Integrations.Common.Dtos.Clashes
+{
+    public class ClashMetadata
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace CalsaTo.Integrations.Common.Enums
+{
+    public enum IssueActorType
+    {
+        CalvarixUser,
+        ExternalUser,
+        System
+    }
+}

@@ -1,0 +1,9 @@
+namespace CalsaTo.Integrations.Common.Enums
+{
+    public enum IssueSetStatus
+    {
+        Open,
+        Closed,
+        Archived
+    }
+}

@@ -1,0 +1,8 @@
+namespace CalsaTo.Integrations.Common.Enums
+{
+    public enum UrlSourceType
+    {
+        Http,
+        File
+    }
+}

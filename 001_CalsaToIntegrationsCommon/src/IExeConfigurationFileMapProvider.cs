@@ -1,0 +1,9 @@
+using System.Configuration;
+
+namespace CalsaTo.Integrations.Common
+{
+    public interface IExeConfigurationFileMapProvider
+    {
+        ExeConfigurationFileMap GetExeConfigurationFileMap();
+    }
+}

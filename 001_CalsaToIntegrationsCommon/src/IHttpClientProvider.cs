@@ -1,0 +1,9 @@
+using System.Net.Http;
+
+namespace CalsaTo.Integrations.Common
+{
+    public interface IHttpClientProvider
+    {
+        HttpClient GetClient();
+    }
+}

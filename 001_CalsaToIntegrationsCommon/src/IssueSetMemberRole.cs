@@ -1,0 +1,8 @@
+namespace CalsaTo.Integrations.Common
+{
+    public enum IssueSetMemberRole
+    {
+        Member,
+        Owner
+    }
+}

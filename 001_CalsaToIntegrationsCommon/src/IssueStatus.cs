@@ -1,0 +1,10 @@
+namespace CalsaTo.Integrations.Common
+{
+    public enum IssueStatus
+    {
+        Open,
+        InProgress,
+        Solved,
+        Closed
+    }
+}
