@@ -10,7 +10,7 @@ namespace CalsaTo.Integrations.Dialogs;
 /// </summary>
 public interface IDesignIssueDialogService
 {
-	WindowToken ShowManagedDialog(string dialogName, IDialogParameters parameters, Action<IDialogResult> callback);
+	WindowToken ShowManagedDialog(string dialogName, IDialogParameters parameters, Action<IDialogResult> callback = null);
 
 	WindowToken ShowManagedWindow(string dialogName, IDialogParameters parameters, Action<IDialogResult> callback);
 

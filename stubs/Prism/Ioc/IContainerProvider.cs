@@ -1,0 +1,37 @@
+// Stand-in for the Prism library, written from the calls the project makes (not the real library).
+using System;
+
+namespace Prism.Ioc;
+
+public interface IContainerProvider
+{
+    object Resolve(Type type);
+
+    /// <summary>Resolves the registration made under name, such as a view registered for navigation.</summary>
+    object Resolve(Type type, string name);
+}
+
+public interface IContainerRegistry
+{
+    IContainerRegistry RegisterInstance(Type type, object instance);
+
+    IContainerRegistry RegisterSingleton(Type from, Type to);
+
+    IContainerRegistry Register(Type from, Type to);
+
+    IContainerRegistry Register(Type from, Type to, string name);
+
+    bool IsRegistered(Type type);
+}
+
+public interface IContainerExtension : IContainerProvider, IContainerRegistry
+{
+}
+
+public static class ContainerExtensions
+{
+    public static T Resolve<T>(this IContainerProvider provider) => (T)provider.Resolve(typeof(T));
+
+    public static IContainerRegistry RegisterSingleton<TFrom, TTo>(this IContainerRegistry registry) where TTo : TFrom =>
+        registry.RegisterSingleton(typeof(TFrom), typeof(TTo));
+}
