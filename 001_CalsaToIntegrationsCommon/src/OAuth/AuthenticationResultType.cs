@@ -1,0 +1,9 @@
+namespace CalsaTo.Integrations.Common.OAuth
+{
+    public enum AuthenticationResultType
+    {
+        NotAuthenticated,
+        Success,
+        Refused
+    }
+}

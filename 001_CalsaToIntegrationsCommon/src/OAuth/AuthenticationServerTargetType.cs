@@ -1,0 +1,8 @@
+namespace CalsaTo.Integrations.Common.OAuth
+{
+    public enum AuthenticationServerTargetType
+    {
+        AutodeskAuthServer,
+        OktaAuthServer
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace CalsaTo.Integrations.Common.OAuth
+{
+    public class OAuthException : Exception
+    {
+        public OAuthException(string message) : base(message)
+        {
+        }
+    }
+}

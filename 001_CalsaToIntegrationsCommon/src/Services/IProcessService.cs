@@ -1,0 +1,7 @@
+namespace CalsaTo.Integrations.Common.Services
+{
+    public interface IProcessService
+    {
+        void LaunchUrl(string url);
+    }
+}
