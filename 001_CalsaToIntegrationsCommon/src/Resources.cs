@@ -59,12 +59,12 @@ namespace CalsaTo.Integrations.Common
     public class UpdateIssueDto
     {
         public string? Title { get; set; }
-        public string? description { get; set; }
-        public string? dueDate { get; set; }
-        public IssueType type { get; set; }
-        public IssueStatus status { get; set; }
-        public long? assigneeId { get; set; }
-        public Guid? issueSetId { get; set; }
+        public string? Description { get; set; }
+        public string? DueDate { get; set; }
+        public IssueType Type { get; set; }
+        public IssueStatus Status { get; set; }
+        public long? AssigneeId { get; set; }
+        public List<Guid>? IssueSetIds { get; set; }
 
         public IssuePriority? Priority { get; set; }
     }

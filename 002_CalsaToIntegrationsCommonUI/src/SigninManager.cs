@@ -11,6 +11,7 @@ using CalsaTo.Integrations.Common.Logging;
 using CalsaTo.Integrations.Common.OAuth;
 using CalsaTo.Integrations.Common.Services;
 using CalsaTo.Integrations.Common.UI.Commands;
+using CalsaTo.Integrations.Common.UI.Interfaces;
 using CalsaTo.Integrations.Common.UI.Properties;
 using CalsaTo.Integrations.Dialogs;
 using CalsaTo.Integrations.Mvvm.Dialogs.ViewModels;

@@ -3,6 +3,7 @@ using Autodesk.Navisworks.Api.ApplicationParts;
 using CalsaTo.Integrations.Events;
 using CalsaTo.Integrations.Events.Contracts;
 using CalsaTo.Integrations.Mvvm.Navisworks.Commands;
+using CalsaTo.Integrations.Mvvm.Navisworks.IssuesFromViewpoints.Views;
 using CalsaTo.Integrations.Mvvm.Navisworks.ModelsAssociation.Dialogs.Views;
 using CalsaTo.Integrations.Mvvm.Navisworks.ModelsAssociation.Services;
 using CalsaTo.Integrations.Mvvm.Navisworks.Providers;
@@ -34,6 +35,11 @@ namespace CalsaTo.Integrations.Mvvm.Navisworks
         protected override void RegisterRequiredTypes(global::Prism.Ioc.IContainerRegistry containerRegistry)
         {
             base.RegisterRequiredTypes(containerRegistry);
+
+            // The dialogs only this host opens, under the names its ribbon and dialogs use.
+            containerRegistry.Register(typeof(object), typeof(ModelsAssociationView), nameof(ModelsAssociationView));
+            containerRegistry.Register(typeof(object), typeof(MappingsConfirmationView), nameof(MappingsConfirmationView));
+            containerRegistry.Register(typeof(object), typeof(IssuesFromViewpointsView), nameof(IssuesFromViewpointsView));
 
             // The version string is built once, at registration time, and captured by the factory
             // below, so every resolve sees the same value.

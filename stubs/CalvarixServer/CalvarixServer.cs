@@ -39,14 +39,15 @@
 //  GET  /api/v1/users/me                 -> UserInfo {userId, organizationId, organizationName, userFirstName,
 //                                           userLastName, title, email}
 //  GET  /api/v1/projects                 -> [{id, name, shortName, enabledForBim, accessLevel,
-//                                            permissions:{canCreateIssue, canCreateIssueSet}}] of the user
+//                                            permissions:{canCreateIssue, canCreateIssueSet},
+//                                            legacyFeatures:{<feature>: enabled}}] of the user
 //  GET  /api/v1/projects/{p}/users       -> [UserInfo + accessLevel, isAssignable] in the project's member order
 //  GET  /api/v1/projects/{p}/issue-sets  -> [IssueSetDto {Id, Name, Status, IssueIds, Comments:[{comment}], Owners,
 //                                           Viewers, Contributors:[{userId, organizationId}], Permission:{canEdit,
 //                                           canAddIssues, canRemoveIssues, canClose, canArchive}, startDate, endDate}]
 //  POST /api/v1/projects/{p}/issue-sets  AddIssueSetDto {Name, IssueIds:[{issueId}], Members:[{Role:Owner|Member,
 //                                        UserId}], startDate, endDate} -> 201 IssueSetDto (creator is an owner)
-//  POST /api/v1/projects/{p}/issues/query[?shape=legacy]  PagedIssuesQuery {page (0-based), pageSize (20),
+//  POST /api/v1/projects/{p}/issues/query[?shape=legacy]  PagedIssuesQuery {page (1-based), pageSize (20),
 //       statuses, priorities, types, issueSetIds, assigneeUserIds (null entry = unassigned), ownedByMe,
 //       overdueByDate, searchQuery (title, description, number), targetPageIssueId (answers the page holding it)}
 //       -> {metadata:{number,size,totalElements,totalPages}, content:[IssueDto]}, newest issue number first;
@@ -68,10 +69,14 @@
 //  GET  /api/v1/projects/{p}/issues/{id}/subjects -> [ModelRevisionSpecifier {modelStackId, modelRevisionId}]
 //  PUT  /api/v1/projects/{p}/issues/{id}/subjects [ModelRevisionSpecifier] -> the stored list (stacks and
 //       revisions must exist in the project; needs canEdit)
+//  POST /api/v1/projects/{p}/viewpoints  any JSON object (a viewpoint) -> 201 {viewpointId}, kept as sent
+//  GET  /api/v1/projects/{p}/viewpoints/{viewpointId} -> the viewpoint as it was sent
+//  POST /api/v1/projects/{p}/issues/{id}/viewpoints AddViewpointDto {viewpoint:{viewpointId, type}} -> 201 ViewpointDto
+//       {id, type, viewpointId}; needs canEdit. IssueDto.firstModelViewpointId is the first one added.
 //  GET  /api/v1/projects/{p}/issues/{id}/comments -> [CommentDto {Id, Text, CreatedOn, CreatedBy}], oldest first
 //  POST /api/v1/projects/{p}/issues/{id}/comments AddCommentDto {comment} -> 201 CommentDto; 400 when blank
 //  GET  /api/v1/projects/{p}/model-stacks -> [{id, name, documentMetadata:{documentNumber, title, discipline,
-//       revision}, currentRevision, revisions:[ModelRevision]}], only the revisions the user may see (project-wide,
+//       revision}, currentRevision (id of the latest visible revision), revisions:[ModelRevision]}], only the revisions the user may see (project-wide,
 //       uploaded by or shared with the user). ModelRevision: {id, modelStackId, fileName, size, versionNumber,
 //       uploadedOn, uploadedBy:UserInfo, projectWide, accessControlList:[{userInfo, accessLevel}]} (uploader ADMIN,
 //       shared users EDITOR)
@@ -81,8 +86,37 @@
 //  POST /api/v1/projects/{p}/model-stacks/{stackId}/revisions/{revisionId}/shares {userIds:[..]} -> ModelRevision;
 //       the uploader or a project ADMIN shares with project members (others 400)
 //
-// OpenCDE (issue 8): the foundation (/foundation/versions, /foundation/1.0/auth, /foundation/1.0/current-user) and
-// documents (/documents/1.0/...) routes go in the route table below, at the place marked "OpenCDE".
+// OpenCDE (OpenCdeRoutes.cs). The OpenCDE client always calls https://<host> on 443: after Start, AddTlsPort(443) serves
+// every route over TLS too (Mono's HttpListener takes the certificate from ~/.config/.mono/httplistener/443.cer and
+// 443.pvk). {base} = scheme://authority of the request; Bearer except where noted; the documents API at {base}/documents/1.0.
+//  GET  /foundation/versions (no auth) -> {versions:[{api_id:"documents", version_id:"1.0", detailed_version,
+//       api_base_url:"{base}/documents/1.0"}]}
+//  POST /documents/1.0/upload-documents {callback:{url, expires_in}, server_context, files:[{session_file_id, document_id
+//       (null: a new document), file_name}]} -> {upload_ui_url, expires_in, max_size_in_bytes}
+//  GET  /documents/1.0/upload-ui/{s} (no auth; the "CDE UI") -> 302 to callback.url&upload_documents_url=
+//       {base}/documents/1.0/upload-sessions/{s} (the project: server_context when the user may write there, else the
+//       user's first such project), or &user_cancelled_upload=true when OpenCdeUserCancels is set
+//  POST /documents/1.0/upload-sessions/{s} {files:[{session_file_id, size_in_bytes}]} -> {server_context, upload_context,
+//       documents_to_upload:[{session_file_id, upload_file_parts:[{url, http_method:"PUT", additional_headers:{values:
+//       [Content-Type multipart/form-data, Content-Length]}, include_authorization:true, multipart_form_data:{prefix,
+//       suffix (base64)}, content_range_start, content_range_end (inclusive)}], upload_completion:{url},
+//       upload_cancellation:{url}}]} in the order asked; parts of OpenCdePartSize bytes
+//  PUT  .../upload-sessions/{s}/files/{f}/parts/{i}  body prefix + bytes start..end + suffix -> {part, size_in_bytes}
+//  POST .../upload-sessions/{s}/files/{f}/completion -> DocumentVersion (a new document, or a new version of document_id)
+//  POST .../upload-sessions/{s}/files/{f}/cancellation -> 204; the parts are dropped
+//  POST /documents/1.0/select-documents {callback:{url, expires_in}, server_context, supported_file_extensions}
+//       -> {select_documents_url, expires_in}
+//  GET  /documents/1.0/select-ui/{s} (no auth; the "CDE UI") -> 302 to callback.url&selected_documents_url=
+//       {base}/documents/1.0/selections/{s}: the latest version of every document of a supported extension in the
+//       project (server_context if the user is a member, else their first); &user_cancelled_selection=true when there
+//       is none or OpenCdeUserCancels is set
+//  GET  /documents/1.0/selections/{s} -> {server_context, documents:[DocumentVersion]}
+//  GET  /documents/1.0/documents/{d} -> its latest DocumentVersion;  .../documents/{d}/versions -> {server_context,
+//       documents:[DocumentVersion]};  .../versions/{n} -> DocumentVersion;  .../versions/{n}/metadata -> {metadata:
+//       [{name, value:[..], data_type}]};  .../versions/{n}/download -> 200 the file's bytes (application/octet-stream)
+//  DocumentVersion: {links:{document_version, document_version_metadata, document_version_download, document_versions,
+//       document_details: {url}}, version_number, version_index, creation_date, title, file_description:{name,
+//       size_in_bytes}, document_id}. Stored documents: OpenCdeDocuments.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -101,7 +135,7 @@ using Newtonsoft.Json.Linq;
 
 namespace CalvarixStub
 {
-    public sealed class CalvarixServer : IDisposable
+    public sealed partial class CalvarixServer : IDisposable
     {
         private static readonly string[] Statuses = { "Open", "InProgress", "Solved", "Closed" };
         private static readonly string[] Types =
@@ -181,7 +215,8 @@ namespace CalvarixStub
         {
             var listener = _listener;
             _listener = null;
-            try { listener?.Close(); } catch (ObjectDisposedException) { }
+            // Mono's Close also throws (AggregateException, IOException) when it closes a TLS connection the client aborted.
+            try { listener?.Close(); } catch (Exception ex) when (ex is ObjectDisposedException || ex is AggregateException || ex is IOException) { }
         }
 
         public void Dispose() => Stop();
@@ -214,6 +249,11 @@ namespace CalvarixStub
             new Route("PUT", "api/v1/projects/{}/issues/{}", true, UpdateIssue),
             new Route("GET", "api/v1/projects/{}/issues/{}/subjects", true, c => Ok(SubjectsJson(Issue(c)))),
             new Route("PUT", "api/v1/projects/{}/issues/{}/subjects", true, UpdateSubjects),
+            new Route("POST", "api/v1/projects/{}/issues/{}/viewpoints", true, AddViewpoint),
+            new Route("POST", "api/v1/projects/{}/viewpoints", true, c => Created(new JObject
+                { ["viewpointId"] = StoreViewpoint(Project(c, true), c.Json()) })),
+            new Route("GET", "api/v1/projects/{}/viewpoints/{}", true, c => Ok(_state.viewpoints.TryGetValue(
+                Project(c, false).id + "/" + c.Args[1], out var v) ? v : throw NotFound("unknown viewpoint " + c.Args[1]))),
             new Route("GET", "api/v1/projects/{}/issues/{}/comments", true, c => Ok(new JArray(Issue(c).comments
                 .OrderBy(m => m.createdOn).Select(CommentJson)))),
             new Route("POST", "api/v1/projects/{}/issues/{}/comments", true, AddComment),
@@ -221,7 +261,22 @@ namespace CalvarixStub
                 .Where(s => s.projectId == Project(c, false).id).Select(s => StackJson(s, c.User))))),
             new Route("POST", "api/v1/projects/{}/model-stacks/{}/revisions", true, UploadRevision),
             new Route("POST", "api/v1/projects/{}/model-stacks/{}/revisions/{}/shares", true, ShareRevision),
-            // OpenCDE (issue 8): foundation and documents API routes go here.
+            // OpenCDE (OpenCdeRoutes.cs)
+            new Route("GET", "foundation/versions", false, FoundationVersions),
+            new Route("POST", "documents/1.0/upload-documents", true, StartUpload),
+            new Route("GET", "documents/1.0/upload-ui/{}", false, UploadUi),
+            new Route("POST", "documents/1.0/upload-sessions/{}", true, UploadInstructions),
+            new Route("PUT", "documents/1.0/upload-sessions/{}/files/{}/parts/{}", true, UploadPart),
+            new Route("POST", "documents/1.0/upload-sessions/{}/files/{}/completion", true, CompleteUpload),
+            new Route("POST", "documents/1.0/upload-sessions/{}/files/{}/cancellation", true, CancelUpload),
+            new Route("POST", "documents/1.0/select-documents", true, StartSelection),
+            new Route("GET", "documents/1.0/select-ui/{}", false, SelectionUi),
+            new Route("GET", "documents/1.0/selections/{}", true, SelectedDocuments),
+            new Route("GET", "documents/1.0/documents/{}", true, Details),
+            new Route("GET", "documents/1.0/documents/{}/versions", true, Versions),
+            new Route("GET", "documents/1.0/documents/{}/versions/{}", true, Version),
+            new Route("GET", "documents/1.0/documents/{}/versions/{}/metadata", true, Metadata),
+            new Route("GET", "documents/1.0/documents/{}/versions/{}/download", true, Download),
         };
 
         // ---------------------------------------------------------------- HTTP plumbing
@@ -271,8 +326,8 @@ namespace CalvarixStub
                 var response = context.Response;
                 response.StatusCode = answer.Status;
                 foreach (var header in answer.Headers) response.AddHeader(header.Key, header.Value);
-                var bytes = Encoding.UTF8.GetBytes(answer.Body?.ToString(Formatting.None) ?? "");
-                response.ContentType = "application/json; charset=utf-8";
+                var bytes = answer.Raw ?? Encoding.UTF8.GetBytes(answer.Body?.ToString(Formatting.None) ?? "");
+                response.ContentType = answer.Raw != null ? "application/octet-stream" : "application/json; charset=utf-8";
                 response.ContentLength64 = bytes.Length;
                 response.OutputStream.Write(bytes, 0, bytes.Length);
                 response.Close();
@@ -491,7 +546,8 @@ namespace CalvarixStub
             {
                 ["id"] = p.id, ["name"] = p.name, ["shortName"] = p.shortName, ["enabledForBim"] = p.enabledForBim,
                 ["accessLevel"] = LevelOf(p, u),
-                ["permissions"] = new JObject { ["canCreateIssue"] = canWrite, ["canCreateIssueSet"] = canWrite }
+                ["permissions"] = new JObject { ["canCreateIssue"] = canWrite, ["canCreateIssueSet"] = canWrite },
+                ["legacyFeatures"] = JObject.FromObject(p.legacyFeatures)
             };
         }
 
@@ -627,7 +683,7 @@ namespace CalvarixStub
             ["Permissions"] = Permissions(i, c),
             ["createdBy"] = Actor(i.createdBy), ["createdOn"] = i.createdOn,
             ["lastModifiedBy"] = Actor(i.lastModifiedBy), ["lastModifiedOn"] = i.lastModifiedOn,
-            ["clashMetadata"] = i.clashMetadata
+            ["clashMetadata"] = i.clashMetadata, ["firstModelViewpointId"] = i.viewpointIds.FirstOrDefault()
         };
 
         private Answer QueryIssues(Call c)
@@ -658,19 +714,19 @@ namespace CalvarixStub
 
             var size = (int?)Get(q, "pageSize") ?? 0;
             if (size <= 0) size = 20;
-            var page = Math.Max(0, (int?)Get(q, "page") ?? 0);
+            var page = Math.Max(1, (int?)Get(q, "page") ?? 1);
             var target = Str(Get(q, "targetPageIssueId"));
             if (!string.IsNullOrEmpty(target))
             {
                 var index = found.FindIndex(i => i.id == ParseGuid(target, "targetPageIssueId"));
-                if (index >= 0) page = index / size;
+                if (index >= 0) page = index / size + 1;
             }
             var metadata = new JObject
             {
                 ["number"] = page, ["size"] = size, ["totalElements"] = found.Count,
                 ["totalPages"] = (found.Count + size - 1) / size
             };
-            var content = new JArray(found.Skip(page * size).Take(size).Select(i => IssueJson(i, c)));
+            var content = new JArray(found.Skip((page - 1) * size).Take(size).Select(i => IssueJson(i, c)));
             return Ok(string.Equals(c.Query["shape"], "legacy", StringComparison.OrdinalIgnoreCase)
                 ? new JObject { ["page"] = metadata, ["embedded"] = new JObject { ["issueResourceList"] = content } }
                 : new JObject { ["metadata"] = metadata, ["content"] = content });
@@ -811,6 +867,27 @@ namespace CalvarixStub
             return Ok(SubjectsJson(issue));
         }
 
+        private string StoreViewpoint(Project project, JToken viewpoint)
+        {
+            if (!(viewpoint is JObject)) throw BadRequest("a viewpoint is a JSON object");
+            var id = Guid.NewGuid().ToString();
+            _state.viewpoints[project.id + "/" + id] = viewpoint;
+            return id;
+        }
+
+        private Answer AddViewpoint(Call c)
+        {
+            var issue = Issue(c);
+            if (!(bool)Permissions(issue, c)["canEdit"]) throw Forbidden("no right to add viewpoints to this issue");
+            var viewpoint = Get(c.Object(), "viewpoint") as JObject ?? throw BadRequest("viewpoint is required");
+            var viewpointId = Str(Get(viewpoint, "viewpointId"));
+            if (viewpointId == null || !_state.viewpoints.ContainsKey(issue.projectId + "/" + viewpointId))
+                throw BadRequest("unknown viewpointId " + viewpointId);
+            issue.viewpointIds.Add(viewpointId);
+            return Created(new JObject
+                { ["id"] = Guid.NewGuid(), ["type"] = Str(Get(viewpoint, "type")) ?? "MODEL", ["viewpointId"] = viewpointId });
+        }
+
         private JObject CommentJson(Comment m) => new JObject
             { ["Id"] = m.id, ["Text"] = m.text, ["CreatedOn"] = m.createdOn, ["CreatedBy"] = Actor(m.createdBy) };
 
@@ -849,7 +926,7 @@ namespace CalvarixStub
                     ["documentNumber"] = s.documentNumber, ["title"] = s.name, ["discipline"] = s.discipline,
                     ["revision"] = current?.versionNumber.ToString(CultureInfo.InvariantCulture)
                 },
-                ["currentRevision"] = current == null ? null : RevisionJson(current, s),
+                ["currentRevision"] = current?.id,
                 ["revisions"] = new JArray(visible.Select(r => RevisionJson(r, s)))
             };
         }
@@ -1049,6 +1126,7 @@ namespace CalvarixStub
             public Answer(int status, JToken body) => (Status, Body) = (status, body);
             public int Status { get; }
             public JToken Body { get; }
+            public byte[] Raw { get; set; }
             public Dictionary<string, string> Headers { get; } = new Dictionary<string, string>();
         }
 

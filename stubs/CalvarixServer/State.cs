@@ -52,6 +52,7 @@ namespace CalvarixStub
         public string shortName;
         public bool enabledForBim;
         public List<Member> members = new List<Member>();
+        public Dictionary<string, bool> legacyFeatures = new Dictionary<string, bool>();
 
         public Member MemberOf(long userId) => members.FirstOrDefault(m => m.userId == userId);
     }
@@ -114,6 +115,7 @@ namespace CalvarixStub
         public JToken clashMetadata;
         public List<Subject> subjects = new List<Subject>();
         public List<Comment> comments = new List<Comment>();
+        public List<string> viewpointIds = new List<string>();
     }
 
     internal sealed class IssueSet
@@ -142,6 +144,7 @@ namespace CalvarixStub
         public List<ModelStack> modelStacks = new List<ModelStack>();
         public List<IssueSet> issueSets = new List<IssueSet>();
         public List<Issue> issues = new List<Issue>();
+        public Dictionary<string, JToken> viewpoints = new Dictionary<string, JToken>();
 
         public static State Load(string seedFilePath)
         {

@@ -25,6 +25,7 @@ namespace CalsaTo.Integrations.Common.UI.Controls
             dateTimePicker.Size = new Size(197, 20);
             dateTimePicker.TabIndex = 0;
             dateTimePicker.ValueChanged += DateTimePicker_ValueChanged;
+            dateTimePicker.CloseUp += DateTimePicker_ValueChanged;
             // 
             // buttonClear
             // 

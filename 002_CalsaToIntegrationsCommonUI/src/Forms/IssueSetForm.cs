@@ -193,14 +193,15 @@ namespace CalsaTo.Integrations.Common.UI.Forms
                     // fails.
                     analytics?.CreateNewIssueSetCreateMessage(Areas.CreateIssueSetForm);
 
-                    // The third callback closes the form only after the request has finished; on
-                    // failure the error handler runs and the form stays open.
+                    // The form closes only after the request has succeeded; on failure the error
+                    // handler runs and the form stays open. The third callback runs either way.
                     await bimApiService.ExceptionService.ExecuteAsyncVoid(async () =>
                     {
                         await bimApiService.AddIssueSet(appSettings.SelectedProjectId, issueSet);
+                        Close();
                     },
                     ex => ExceptionHelper.HandleAccessTokenFormError(ex, applicationLoggingService, Resources.CannotCreateIssueSet, this),
-                    () => Close());
+                    () => Enabled = true);
                 }
                 else
                 {

@@ -248,8 +248,8 @@ namespace CalsaTo.Integrations.Common.UI.Forms
             // callback is still running.
             cancelButton.Enabled = false;
             // This runs on every close, whether from Cancel, Escape, Enter or the window's close
-            // box. Callers therefore get the cancel callback even when the form closes after the
-            // work has finished.
+            // box. The popup's own close disposes the form without closing it, so that does not
+            // count as a cancel.
             _onCancelClickAction?.Invoke();
         }
 

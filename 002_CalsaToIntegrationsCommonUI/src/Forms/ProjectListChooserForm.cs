@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using ListItem = CalsaTo.Integrations.Common.UI.Controls.ListItem;
+using ListItem = CalsaTo.Integrations.Common.UI.Forms.ListItem;
 
 namespace CalsaTo.Integrations.Common.UI.Forms
 {

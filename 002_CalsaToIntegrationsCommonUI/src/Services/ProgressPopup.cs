@@ -125,7 +125,7 @@ namespace CalsaTo.Integrations.Common.UI.Services
             }
 
             (_parent as Form)?.Activate();
-            _progressForm.Close();
+            _progressForm.Dispose();
             // Clearing the field lets a later BeginProgressPopup create a fresh form and makes a
             // second close do nothing.
             _progressForm = null;

@@ -1,6 +1,7 @@
 using CalsaTo.Integrations.Common;
 using CalsaTo.Integrations.Common.ErrorHandling;
 using CalsaTo.Integrations.Common.HeapAnalytics;
+using Events = CalsaTo.Integrations.Common.HeapAnalytics.Events;
 using CalsaTo.Integrations.Common.IO;
 using CalsaTo.Integrations.Common.Logging;
 using CalsaTo.Integrations.Common.UI.Interfaces;

@@ -5,7 +5,6 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using CalsaTo.Integrations.Common;
-using CalsaTo.Integrations.Common.Dtos.Mappers;
 using CalsaTo.Integrations.Common.Dtos.Queries;
 using CalsaTo.Integrations.Common.ErrorHandling;
 using CalsaTo.Integrations.Common.HeapAnalytics;

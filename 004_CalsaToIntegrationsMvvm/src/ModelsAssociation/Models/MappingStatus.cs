@@ -8,4 +8,10 @@ public enum MappingStatus
     Unmatched = 0,
     Suggested = 1,
     Confirmed = 2,
+    NotSet = Unmatched,
+    NotMapped = Unmatched,
+    SuggestedModel = Suggested,
+    Model = Confirmed,
+    Mapped = Confirmed,
+    ReMapping = Confirmed,
 }

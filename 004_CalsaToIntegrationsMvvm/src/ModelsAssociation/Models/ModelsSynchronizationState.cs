@@ -8,5 +8,7 @@ public enum ModelsSynchronizationState
     Normal,
     Disabled,
     Update,
-    Warning
+    Warning,
+    Initializing = Disabled,
+    NoStateInformation = Disabled
 }

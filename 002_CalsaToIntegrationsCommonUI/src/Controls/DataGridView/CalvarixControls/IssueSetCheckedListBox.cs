@@ -111,7 +111,7 @@ public class IssueSetCheckedListBox : CalvarixCheckedListBox<IssueSetDto>, IAnal
         // First throws if no column is bound to OpenedIssueSets, so the grid must always include
         // that column.
         var value = row.Cells.Cast<System.Windows.Forms.DataGridViewCell>()
-            .First(c => c.OwningColumn.DataPropertyName == nameof(IssueDto.OpenedIssueSets)).Value;
+            .First(c => c.OwningColumn.DataPropertyName == "OpenedIssueSets").Value;
 
         if (value == DBNull.Value)
         {

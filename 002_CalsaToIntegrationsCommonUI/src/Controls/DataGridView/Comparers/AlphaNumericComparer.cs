@@ -68,22 +68,22 @@ namespace CalsaTo.Integrations.Common.UI.Controls.DataGridView.Comparers
             var len1 = s1.Length;
             var len2 = s2.Length;
             var marker1 = 0;
-            var num1 = 0;
+            var num1 = 0L;
             var marker2 = 0;
-            var num2 = 0;
+            var num2 = 0L;
 
             while (marker1 < len1 || marker2 < len2)
             {
                 // The first string ran out while the other still has characters, so the shorter
-                // prefix sorts first; this holds in both directions.
+                // prefix sorts first, or last when descending.
                 if (marker1 >= len1)
                 {
-                    return -1;
+                    return SortDirection == ListSortDirection.Ascending ? -1 : 1;
                 }
 
                 if (marker2 >= len2)
                 {
-                    return 1;
+                    return SortDirection == ListSortDirection.Ascending ? 1 : -1;
                 }
 
                 var ch1 = s1[marker1];
@@ -120,18 +120,18 @@ namespace CalsaTo.Integrations.Common.UI.Controls.DataGridView.Comparers
 
                 var result = 0;
                 // Both runs are digits, so they compare by value: "9" against "10" gives -1, not
-                // the ordinal result. Runs longer than Int32 allows make Convert.ToInt32 throw.
+                // the ordinal result. Runs longer than Int64 allows make Convert.ToInt64 throw.
                 if (char.IsDigit(space1[0]) && char.IsDigit(space2[0]))
                 {
                     if (SortDirection == ListSortDirection.Ascending)
                     {
-                        num1 = System.Convert.ToInt32(space1.ToString());
-                        num2 = System.Convert.ToInt32(space2.ToString());
+                        num1 = System.Convert.ToInt64(space1.ToString());
+                        num2 = System.Convert.ToInt64(space2.ToString());
                     }
                     else
                     {
-                        num2 = System.Convert.ToInt32(space1.ToString());
-                        num1 = System.Convert.ToInt32(space2.ToString());
+                        num2 = System.Convert.ToInt64(space1.ToString());
+                        num1 = System.Convert.ToInt64(space2.ToString());
                     }
 
                     if (num1 < num2)

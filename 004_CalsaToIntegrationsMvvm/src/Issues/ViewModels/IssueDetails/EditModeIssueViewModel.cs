@@ -15,6 +15,8 @@ using Prism.Mvvm;
 
 namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails
 {
+    using Events = CalsaTo.Integrations.Common.HeapAnalytics.Events;
+
     /// <summary>
     /// Edit-mode state for one issue. Field values are copied from the issue view model passed in,
     /// which stays the baseline for change detection and analytics.

@@ -98,8 +98,8 @@ namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails
             // issue.
             IsCommentEditingEnabled = IssueViewModel.CanAddComment;
             var comments = await _bimApiService.GetComments(_appSettings.SelectedProjectId, IssueViewModel.IssueId, cancellationToken);
-            // A null or empty result returns early and keeps the comments already shown.
-            if(comments == null || comments.Count == 0)
+            // A null result returns early and keeps the comments already shown.
+            if(comments == null)
                 return;
             // Newest comments come first.
             var commentsViewModel = comments

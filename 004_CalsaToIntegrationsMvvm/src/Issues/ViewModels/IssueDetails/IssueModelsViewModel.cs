@@ -50,7 +50,7 @@ namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails
             {
                 if (DisplayMode != IssueDisplayMode.Edit || EditModeIssueViewModel == null) return;
                 EditModeIssueViewModel.SelectedModels.Clear();
-                EditModeIssueViewModel.SelectedModels.AddRange(SelectedModels);
+                EditModeIssueViewModel.SelectedModels.AddRange(Models.Where(m => m.IsSelected));
             };
         }
         #endregion

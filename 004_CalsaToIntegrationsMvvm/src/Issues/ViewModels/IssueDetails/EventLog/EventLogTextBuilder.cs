@@ -74,11 +74,12 @@ namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails.EventLog
             }
 
             // This check runs after the added one, so when both added and removed ids exist, the
-            // removed title and names replace the added ones.
+            // removed title and names follow the added names in the details.
             if (removedGuids.Count > 0)
             {
-                eventTypeName = Resources.IssueRemovedFromSets ?? "";
-                detailsText = CreateLinesOfIssueSetNames(removedGuids, issueSetDictionary);
+                detailsText += addedGuids.Count > 0 ? Environment.NewLine + Resources.IssueRemovedFromSets : "";
+                eventTypeName = addedGuids.Count > 0 ? eventTypeName : Resources.IssueRemovedFromSets ?? "";
+                detailsText += CreateLinesOfIssueSetNames(removedGuids, issueSetDictionary);
             }
 
             var viewModel = new DetailedEventLogItemViewModel

@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+
+namespace CalsaTo.Integrations.Common.Dtos
+{
+    public class ModelRevision
+    {
+        public string Id { get; set; }
+        public string ModelStackId { get; set; }
+        public string FileName { get; set; }
+        public long Size { get; set; }
+        public int VersionNumber { get; set; }
+        public DateTime? UploadedOn { get; set; }
+        public UserInfo UploadedBy { get; set; }
+        public bool ProjectWide { get; set; }
+        public List<AccessControlEntry> AccessControlList { get; set; }
+    }
+}

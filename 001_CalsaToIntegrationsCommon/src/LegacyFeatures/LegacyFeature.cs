@@ -1,0 +1,7 @@
+namespace CalsaTo.Integrations.Common.LegacyFeatures
+{
+    public enum LegacyFeature
+    {
+        IfcUpload
+    }
+}

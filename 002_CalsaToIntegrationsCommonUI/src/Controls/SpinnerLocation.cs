@@ -1,0 +1,8 @@
+namespace CalsaTo.Integrations.Common.UI.Controls
+{
+    public enum SpinnerLocation
+    {
+        Centre,
+        TopRight
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Windows.Forms;
+
+namespace CalsaTo.Integrations.Common.UI.Extensions
+{
+    public static class ControlExtensions
+    {
+        /// <summary>
+        /// Runs the action on the thread that owns the control: directly when already there,
+        /// otherwise through Invoke, which waits for it.
+        /// </summary>
+        public static void Do<T>(this T control, Action<T> action) where T : Control
+        {
+            if (control.InvokeRequired)
+            {
+                control.Invoke(action, control);
+            }
+            else
+            {
+                action(control);
+            }
+        }
+    }
+}

@@ -1,0 +1,148 @@
+using System;
+using System.Threading.Tasks;
+using CalsaTo.Integrations.Dialogs.ViewModels;
+using CalsaTo.Integrations.Mvvm.Dialogs.ProgressDialog;
+using Prism.Commands;
+using Prism.Services.Dialogs;
+
+namespace CalsaTo.Integrations.Mvvm.Dialogs.ViewModels;
+
+/// <summary>
+/// The "ProgressDialogView" dialog. Opening it starts the operation passed as the opened action;
+/// the operation's progress provider updates the dialog and closes it when it completes or aborts.
+/// Until then the dialog cannot be closed, only cancelled while cancellation is available.
+/// </summary>
+public class ProgressDialogViewModel : DialogViewModel
+{
+    private const string ProgressDataProviderParameterKey = nameof(ProgressDataProviderParameterKey);
+    private const string TitleParameterKey = nameof(TitleParameterKey);
+    private const string CloseWarningTextParameterKey = nameof(CloseWarningTextParameterKey);
+    private const string SubTitleTextParameterKey = nameof(SubTitleTextParameterKey);
+    private const string SpecificRemainingTextParameterKey = "SpecificRemainingText";
+    private const string GeneralRemainingTextParameterKey = nameof(GeneralRemainingTextParameterKey);
+    private const string DialogOpenedActionParameterKey = nameof(DialogOpenedActionParameterKey);
+    private const string CancelRequestedActionParameterKey = nameof(CancelRequestedActionParameterKey);
+    private const string ActivationProviderParameterKey = nameof(ActivationProviderParameterKey);
+
+    private IUiProgressDataProvider _progressDataProvider;
+    private Action _cancelRequestedAction;
+    private bool _isFinished;
+    private string _subTitleText;
+    private string _closeWarningText;
+    private string _specificRemainingText;
+    private string _generalRemainingText;
+    private float _progressRatio;
+    private bool _isCancellationAvailable = true;
+
+    public ProgressDialogViewModel() : base(string.Empty)
+    {
+        CancelCommand = new DelegateCommand(() => _cancelRequestedAction?.Invoke(), () => IsCancellationAvailable)
+            .ObservesProperty(() => IsCancellationAvailable);
+    }
+
+    public DelegateCommand CancelCommand { get; }
+
+    public string SubTitleText
+    {
+        get => _subTitleText;
+        private set => SetProperty(ref _subTitleText, value);
+    }
+
+    public string CloseWarningText
+    {
+        get => _closeWarningText;
+        private set => SetProperty(ref _closeWarningText, value);
+    }
+
+    public string SpecificRemainingText
+    {
+        get => _specificRemainingText;
+        private set => SetProperty(ref _specificRemainingText, value);
+    }
+
+    public string GeneralRemainingText
+    {
+        get => _generalRemainingText;
+        private set => SetProperty(ref _generalRemainingText, value);
+    }
+
+    public float ProgressRatio
+    {
+        get => _progressRatio;
+        private set => SetProperty(ref _progressRatio, value);
+    }
+
+    public bool IsCancellationAvailable
+    {
+        get => _isCancellationAvailable;
+        private set => SetProperty(ref _isCancellationAvailable, value);
+    }
+
+    public override bool CanCloseDialog() => _isFinished;
+
+    public override async void OnDialogOpened(IDialogParameters parameters)
+    {
+        Title = parameters.GetValue<string>(TitleParameterKey);
+        CloseWarningText = parameters.GetValue<string>(CloseWarningTextParameterKey);
+        SubTitleText = parameters.GetValue<string>(SubTitleTextParameterKey);
+        SpecificRemainingText = parameters.GetValue<string>(SpecificRemainingTextParameterKey);
+        GeneralRemainingText = parameters.GetValue<string>(GeneralRemainingTextParameterKey);
+        _cancelRequestedAction = parameters.GetValue<Action>(CancelRequestedActionParameterKey);
+
+        var activationProvider = parameters.GetValue<InteractionProvider>(ActivationProviderParameterKey);
+        if (activationProvider != null)
+        {
+            activationProvider.InteractionRequested += Activate;
+        }
+
+        _progressDataProvider = parameters.GetValue<IUiProgressDataProvider>(ProgressDataProviderParameterKey);
+        if (_progressDataProvider != null)
+        {
+            _progressDataProvider.ProgressChanged += OnProgressChanged;
+            _progressDataProvider.CancellationAvailabilityChanged += OnCancellationAvailabilityChanged;
+            _progressDataProvider.ProgressCompleted += OnProgressCompleted;
+            _progressDataProvider.ProgressAborted += OnProgressAborted;
+        }
+
+        var dialogOpenedAction = parameters.GetValue<Func<Task>>(DialogOpenedActionParameterKey);
+        if (dialogOpenedAction != null)
+        {
+            await dialogOpenedAction();
+        }
+    }
+
+    public override void OnDialogClosed()
+    {
+        if (_progressDataProvider != null)
+        {
+            _progressDataProvider.ProgressChanged -= OnProgressChanged;
+            _progressDataProvider.CancellationAvailabilityChanged -= OnCancellationAvailabilityChanged;
+            _progressDataProvider.ProgressCompleted -= OnProgressCompleted;
+            _progressDataProvider.ProgressAborted -= OnProgressAborted;
+        }
+    }
+
+    private void OnProgressChanged(object sender, ProgressChangedEventArgs e)
+    {
+        ProgressRatio = e.ProgressRatio;
+        SpecificRemainingText = e.SpecificRemainingText;
+        GeneralRemainingText = e.GeneralRemainingText;
+    }
+
+    private void OnCancellationAvailabilityChanged(object sender, CancellationAvailabilityChangedEventArgs e)
+    {
+        IsCancellationAvailable = e.IsCancellationAvailable;
+    }
+
+    private void OnProgressCompleted(object sender, EventArgs e)
+    {
+        _isFinished = true;
+        Close(new DialogResult(ButtonResult.OK));
+    }
+
+    private void OnProgressAborted(object sender, EventArgs e)
+    {
+        _isFinished = true;
+        Close(new DialogResult(ButtonResult.Ignore));
+    }
+}

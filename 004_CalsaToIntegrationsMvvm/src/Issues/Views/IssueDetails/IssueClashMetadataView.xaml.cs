@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace CalsaTo.Integrations.Mvvm.Issues.Views.IssueDetails;
+
+/// <summary>
+/// Interaction logic for IssueClashMetadataView.xaml. It is added to the "IssueDetailsContent"
+/// region and binds to the issue details view model it inherits from that region's host.
+/// </summary>
+public partial class IssueClashMetadataView : UserControl
+{
+    public IssueClashMetadataView() => InitializeComponent();
+}

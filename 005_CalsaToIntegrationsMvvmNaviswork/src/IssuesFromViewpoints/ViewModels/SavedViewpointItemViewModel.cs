@@ -1,0 +1,33 @@
+using CalsaTo.Integrations.Common.Dtos.SavedViewpoints;
+using CalsaTo.Integrations.Common.Dtos.SavedViewpoints.Enums;
+using Prism.Mvvm;
+
+namespace CalsaTo.Integrations.Mvvm.Navisworks.IssuesFromViewpoints.ViewModels
+{
+    /// <summary>
+    /// One saved viewpoint of the host as the dialog lists it; folders and groups are listed but
+    /// cannot be picked.
+    /// </summary>
+    public class SavedViewpointItemViewModel : BindableBase
+    {
+        private bool _isSelected;
+
+        public SavedViewpointItemViewModel(SavedViewpoint savedViewpoint)
+        {
+            SavedViewpoint = savedViewpoint;
+        }
+
+        public SavedViewpoint SavedViewpoint { get; }
+
+        public string Name => new string(' ', SavedViewpoint.Depth * 4) + SavedViewpoint.Name;
+
+        public bool CanBeSelected => SavedViewpoint.Type != SavedViewpointType.Folder
+                                     && SavedViewpoint.Type != SavedViewpointType.Group;
+
+        public bool IsSelected
+        {
+            get => _isSelected;
+            set => SetProperty(ref _isSelected, value);
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace CalsaTo.Integrations.OpenCde
+{
+    public delegate void ProgressChangedEventHandler(object sender, ProgressChangedEventArgs e);
+}

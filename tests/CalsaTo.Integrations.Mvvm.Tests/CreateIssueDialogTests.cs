@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using CalsaTo.Integrations.Common;
+using CalsaTo.Integrations.Common.Dtos;
+using CalsaTo.Integrations.Common.Dtos.Viewpoint;
+using CalsaTo.Integrations.Common.Enums;
+using CalsaTo.Integrations.Common.ErrorHandling;
+using CalsaTo.Integrations.Common.HeapAnalytics;
+using CalsaTo.Integrations.Common.Logging;
+using CalsaTo.Integrations.Common.Services;
+using CalsaTo.Integrations.Mvvm.Issues.Collections;
+using CalsaTo.Integrations.Mvvm.Issues.Services;
+using CalsaTo.Integrations.Mvvm.ModelsAssociation.Models;
+using CalsaTo.Integrations.Mvvm.ModelsAssociation.Services;
+using CalsaTo.Integrations.Mvvm.Services;
+using CalsaTo.Integrations.Mvvm.ViewModels;
+using Xunit;
+
+namespace CalsaTo.Integrations.Mvvm.Tests
+{
+    /// <summary>
+    /// Job 4: what the create-issue dialogs share (choices, pickers and models read from the
+    /// server), an issue created from it with a viewpoint, and that viewpoint read back.
+    /// </summary>
+    [Collection("Server")]
+    public class CreateIssueDialogTests : IDisposable
+    {
+        private readonly string _previousDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+
+        public CreateIssueDialogTests()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N")));
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _previousDataHome);
+        }
+
+        /// <summary>
+        /// A dialog of the kind the hosts derive from the shared base.
+        /// </summary>
+        private sealed class CreateIssueDialog : CreateIssueBaseDialogViewModel
+        {
+            public CreateIssueDialog(ServerSession session, IModelsAssociationService modelsAssociationService)
+                : base("New issue", session.Logger, session.BimApi, session.AppSettings, session.ProjectData, session.Host,
+                    modelsAssociationService, session.ErrorHandling, session.Analytics)
+            {
+            }
+
+            public Task Initialize() => InitializeValues(CancellationToken.None);
+
+            public List<Common.Models.ModelStack> ChosenModels =>
+                AllModels.Where(m => AllModelViewModels.Single(v => v.Id == m.Id).IsSelected).ToList();
+        }
+
+        [Fact]
+        public async Task TheDialogOffersTheProjectsChoicesAndItsIssueIsCreatedWithItsViewpoint()
+        {
+            using (var session = new ServerSession(hostApplication: HostApplication.Navisworks))
+            {
+                var host = new ModelsAssociationTests.HostModels(session.BimApi);
+                var storage = new ModelsMappingStorage(session.Host);
+                var architecture = host.GetModels(false)[0].Guid;
+                await storage.Save(session.BimApi.ResourceServerUri, new MappingState(ServerSession.ProjectId,
+                    new List<MappingEntry> { new MappingEntry("ms-rsc-arch", architecture, MappingStatus.Mapped) }));
+                var dialog = new CreateIssueDialog(session, new ModelsAssociationService(storage, host, session.BimApi));
+
+                await dialog.Initialize();
+
+                Assert.Equal(IssueType.Punchlist, dialog.IssueType);
+                Assert.Equal(new[] { "Coordination round 1" }, dialog.IssueSetSelectorViewModel.Items.Select(s => s.Name));
+                Assert.Equal(new[] { "Assign to me", "No assignee", "Lena Vogt", "Anna Berger", "Marco Rossi" },
+                    dialog.IssueAssigneeSelectorViewModel.Items.Select(u => u.Item.DisplayName));
+                Assert.Null(dialog.IssueAssigneeSelectorViewModel.AssigneeId);
+                // The model associated with an open model comes first, selected.
+                Assert.Equal(new[] { "RSC-ARC-M3-001:True", "RSC-STR-M3-001:False" }, dialog.Models.Select(m => $"{m.DocumentNumberOrName}:{m.IsSelected}"));
+                Assert.False(dialog.IsAllModelsSelected);
+                dialog.FilterText = "STR";
+                Assert.Equal(new[] { "RSC-STR-M3-001" }, dialog.Models.Select(m => m.DocumentNumberOrName));
+                dialog.IsAllModelsSelected = true;
+                dialog.FilterText = null;
+                Assert.True(dialog.IsAllModelsSelected);
+
+                dialog.IssueAssigneeSelectorViewModel.SelectedItem = dialog.IssueAssigneeSelectorViewModel.Items[0];
+                dialog.IssueSetSelectorViewModel.SelectedItems.Add(dialog.IssueSetSelectorViewModel.Items[0]);
+                dialog.IssuePriority = IssuePriority.High;
+                var screenshot = new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 };
+                var result = await new IssueService(session.BimApi, session.Logger).CreateDesignIssue(ServerSession.ProjectId,
+                    new CreateIssueDto
+                    {
+                        Title = "Handrail too low",
+                        Type = dialog.IssueType,
+                        Priority = dialog.IssuePriority,
+                        AssigneeUserId = dialog.IssueAssigneeSelectorViewModel.AssigneeId,
+                        IssueSetIds = dialog.IssueSetSelectorViewModel.SelectedItems.Select(s => s.Guid).ToList()
+                    },
+                    new[] { new BimViewpoint { ViewDetails = new ViewDetails { Screenshot = new ViewpointScreenshot { Screenshot = screenshot, Name = "Stair B" } } } },
+                    dialog.ChosenModels, CancellationToken.None);
+                Assert.True(result.Success, (result as CreateDesignIssueFailureResult)?.Exception?.ToString());
+
+                var created = (await new IssuesDataSource(session.BimApi, session.Logger, session.Permissions, session.ProjectData,
+                        new IssuesListFilterService(), session.Analytics, new ViewpointPreviewService(null), session.AppSettings, null,
+                        session.ErrorHandling)
+                    .GetItemsAsync(1, 20, CancellationToken.None)).First();
+                Assert.Equal(("Handrail too low", IssueType.Punchlist, IssuePriority.High, (long?)ServerSession.Anna),
+                    (created.Title, created.IssueType, created.IssuePriority, created.AssigneeId));
+                Assert.Equal(new[] { ServerSession.CoordinationRound1 }, created.IssueSets.Select(s => s.Guid));
+                Assert.Equal(new[] { "ms-rsc-arch", "ms-rsc-str" },
+                    (await session.BimApi.GetSubjects(ServerSession.ProjectId, created.IssueId, CancellationToken.None)).Select(s => s.modelStackId));
+
+                var loaded = new List<(string, BimViewpoint, SnapshotStatus)>();
+                await new ViewpointService(session.BimApi, session.Logger).DownloadViewpoints(new[] { created.FirstViewpointId, null },
+                    ServerSession.ProjectId, (id, viewpoint, status) => loaded.Add((id, viewpoint, status)), CancellationToken.None);
+                Assert.Equal(SnapshotStatus.Loaded, loaded[0].Item3);
+                Assert.Equal(screenshot, loaded[0].Item2.ViewDetails.Screenshot.Screenshot);
+                Assert.Equal("Stair B", loaded[0].Item2.ViewDetails.Screenshot.Name);
+                Assert.Equal(SnapshotStatus.NotAvailable, loaded[1].Item3);
+            }
+        }
+    }
+}

@@ -1,0 +1,208 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using CalsaTo.Integrations.Common;
+using CalsaTo.Integrations.Common.Dtos;
+using CalsaTo.Integrations.Common.Enums;
+using CalsaTo.Integrations.Mvvm.Issues;
+using CalsaTo.Integrations.Mvvm.Issues.Collections;
+using CalsaTo.Integrations.Mvvm.Issues.Services;
+using CalsaTo.Integrations.Mvvm.Issues.ViewModels;
+using CalsaTo.Integrations.Mvvm.Issues.ViewModels.Data;
+using CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails;
+using CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails.EventLog;
+using CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails.ItemsSelector;
+using CalsaTo.Integrations.Mvvm.Services;
+using Xunit;
+
+namespace CalsaTo.Integrations.Mvvm.Tests
+{
+    /// <summary>
+    /// Job 2: an issue shown in its models and comments panels, edited and saved, its comments,
+    /// and the texts of its event log.
+    /// </summary>
+    [Collection("Server")]
+    public class IssueDetailsTests
+    {
+        private sealed class Details
+        {
+            public Details(ServerSession session)
+            {
+                Controller = new IssueDetailsDisplayModeController(session.BimApi, session.AppSettings, session.Logger, session.Analytics,
+                    session.Permissions, session.ProjectData, null, session.ErrorHandling);
+                Models = new IssueModelsViewModel(session.BimApi, session.Analytics, session.Logger, session.AppSettings);
+                Comments = new IssueCommentsViewModel(session.BimApi, session.Analytics, session.Logger, session.AppSettings, session.ProjectData);
+                Controller.AddPanel(Models);
+                Controller.AddPanel(Comments);
+                var dataSource = new IssuesDataSource(session.BimApi, session.Logger, session.Permissions, session.ProjectData,
+                    new IssuesListFilterService(), session.Analytics, new ViewpointPreviewService(null), session.AppSettings, null,
+                    session.ErrorHandling);
+                Issues = dataSource.GetItemsAsync(1, 20, CancellationToken.None).GetAwaiter().GetResult();
+            }
+
+            public IssueDetailsDisplayModeController Controller { get; }
+            public IssueModelsViewModel Models { get; }
+            public IssueCommentsViewModel Comments { get; }
+            public IList<IssueViewModel> Issues { get; }
+
+            public IssueViewModel Issue(string number) => Issues.Single(i => i.IssueNumber == number);
+        }
+
+        [Fact]
+        public async Task EditedFieldsSetsAndModelsAreSavedAndShownAgain()
+        {
+            using (var session = new ServerSession())
+            {
+                var details = new Details(session);
+                var issue = details.Issue("1");
+                await details.Controller.ShowIssue(issue, false, CancellationToken.None);
+                Assert.Equal(new[] { "RSC-ARC-M3-001", "RSC-STR-M3-001" }, details.Models.SelectedModels.Select(m => m.DocumentNumber));
+
+                await details.Controller.SwitchToDisplayMode(IssueDisplayMode.Edit, false);
+                var edit = details.Controller.EditModeIssueViewModel;
+                edit.Title = "Duct rerouted above beam";
+                edit.IssueStatus = IssueStatus.InProgress;
+                edit.IssueType = IssueType.Design;
+                edit.IssuePriority = IssuePriority.Critical;
+                edit.DueDate = new DateTime(2024, 6, 1, 0, 0, 0, DateTimeKind.Utc);
+                edit.AssigneeId = ServerSession.Marco;
+                edit.IssueSets.Clear();
+                // The search hides the architecture model; it stays selected all the same.
+                details.Models.SearchCommand.Execute("str");
+                details.Models.ToggleModelSelectionCommand.Execute(details.Models.SelectedModels.Single());
+                Assert.True(edit.HasChanges);
+
+                Assert.True(edit.UpdateIssue().Wait(TimeSpan.FromSeconds(30)));
+
+                Assert.Equal(IssueDisplayMode.View, details.Controller.DisplayMode);
+                var saved = await session.BimApi.GetIssue(ServerSession.ProjectId, issue.IssueId, true, CancellationToken.None);
+                Assert.Equal("Duct rerouted above beam", saved.title);
+                Assert.Equal(IssueStatus.InProgress, saved.status);
+                Assert.Equal(IssueType.Design, saved.type);
+                Assert.Equal(IssuePriority.Critical, saved.priority);
+                Assert.Equal(new DateTime(2024, 6, 1), saved.dueDate?.ToUniversalTime().Date);
+                Assert.Equal(ServerSession.Marco, saved.assignee?.userId);
+                Assert.Empty(saved.OpenSets ?? new List<IssueSetSummaryDto>());
+                Assert.Equal("Duct rerouted above beam", issue.Title);
+                Assert.Equal(ServerSession.Marco, issue.AssigneeId);
+                Assert.Equal(new[] { "ms-rsc-arch" }, issue.SubjectModelsIds);
+                Assert.Equal(new[] { "RSC-ARC-M3-001" }, details.Models.SelectedModels.Select(m => m.DocumentNumber));
+            }
+        }
+
+        [Fact]
+        public async Task ABlankTitleIsRefusedAndNothingIsSaved()
+        {
+            using (var session = new ServerSession())
+            {
+                var details = new Details(session);
+                var issue = details.Issue("1");
+                await details.Controller.ShowIssue(issue, false, CancellationToken.None);
+                await details.Controller.SwitchToDisplayMode(IssueDisplayMode.Edit, false);
+                var edit = details.Controller.EditModeIssueViewModel;
+
+                edit.Title = "   ";
+                await edit.UpdateIssue();
+
+                Assert.True(edit.HasErrors);
+                Assert.Equal(new[] { "Enter a title." }, edit.GetErrors(nameof(edit.Title)).Cast<string>());
+                Assert.Equal(IssueDisplayMode.Edit, details.Controller.DisplayMode);
+                var stored = await session.BimApi.GetIssue(ServerSession.ProjectId, issue.IssueId, true, CancellationToken.None);
+                Assert.Equal("Duct clashes with beam at grid C4", stored.title);
+            }
+        }
+
+        [Fact]
+        public async Task ASetTheIssueIsInIsNotOfferedAgain()
+        {
+            using (var session = new ServerSession())
+            {
+                var issue = new Details(session).Issue("1");
+                Assert.Equal(new[] { "Coordination round 1" }, issue.IssueSets.Select(s => s.Name));
+                var sets = new IssueSetSelectorViewModel(session.BimApi, session.Logger, session.AppSettings)
+                {
+                    SelectedItems = new ObservableCollection<IssueSetViewModel>(issue.IssueSets)
+                };
+
+                await sets.Refresh(CancellationToken.None);
+
+                Assert.Empty(sets.Items);
+            }
+        }
+
+        [Fact]
+        public async Task CommentsAreListedNewestFirstAndAPostedOneIsAdded()
+        {
+            using (var session = new ServerSession())
+            {
+                var details = new Details(session);
+                await details.Controller.ShowIssue(details.Issue("1"), false, CancellationToken.None);
+                Assert.Equal(new[] { "Beam cannot move; please reroute the duct." }, details.Comments.Comments.Select(c => c.Comment));
+
+                details.Comments.CommentText = " ";
+                Assert.False(details.Comments.PostCommentCommand.CanExecute());
+
+                details.Comments.CommentText = "Rerouted above the beam.";
+                Assert.True(details.Comments.PostCommentCommand.CanExecute());
+                details.Comments.PostCommentCommand.Execute();
+                for (var i = 0; i < 100 && details.Comments.Comments.Count < 2; i++)
+                {
+                    await Task.Delay(100);
+                }
+
+                Assert.Equal(new[] { "Rerouted above the beam.", "Beam cannot move; please reroute the duct." },
+                    details.Comments.Comments.Select(c => c.Comment));
+                Assert.StartsWith("Anna Berger, ", details.Comments.Comments[0].Title);
+
+                // Issue 2 has no comments: those of issue 1 are not left on show.
+                await details.Controller.ShowIssue(details.Issue("2"), true, CancellationToken.None);
+                Assert.Empty(details.Comments.Comments);
+            }
+        }
+
+        [Fact]
+        public void EventLogTextsTellWhoDidWhatAndWhatChanged()
+        {
+            using (var session = new ServerSession())
+            {
+                var builder = new EventLogTextBuilder(session.ProjectData);
+                ActivityResource Activity(ActivityType type, object before, object after) => new ActivityResource
+                {
+                    Type = type,
+                    CreatedBy = new IssueActorDto { calvarixUserId = ServerSession.Marco },
+                    CreatedOn = new DateTime(2024, 4, 4, 12, 0, 0, DateTimeKind.Utc),
+                    UserAgent = new UserAgent { name = "Revit", version = "2024" },
+                    Payload = new ActivityPayload { Before = before, After = after }
+                };
+
+                var created = builder.CreateBaseDetailedEventLogItemViewModel(Activity(ActivityType.IssueCreated, null, null));
+                Assert.Equal("Created the issue", created.EventTypeName);
+                Assert.Equal("Created in Revit 2024", created.Details);
+                Assert.StartsWith("Marco Rossi (Rossi Ingegneria), April ", created.EventPerformedInfo);
+
+                var status = builder.CreateBaseDetailedEventLogItemViewModel(Activity(ActivityType.IssueStatusChanged, "Open", "InProgress"));
+                Assert.Equal("Changed the status", status.EventTypeName);
+                Assert.Equal("From Open to In progress", status.Details);
+
+                var title = builder.CreateChangedEventLogItemViewModel(Activity(ActivityType.IssueTitleChanged, "Old", "New"));
+                Assert.True(title.IsPreviousValueAvailable);
+                Assert.Equal(("Old", "New"), (title.PreviousValue, title.CurrentValue));
+
+                var unknownSet = Guid.NewGuid();
+                var sets = builder.CreateIssueSetChangedDetailedEventLogItemViewModel(Activity(ActivityType.IssueSetChanged,
+                    new List<object> { unknownSet.ToString() }, new List<object> { ServerSession.CoordinationRound1.ToString() }));
+                Assert.Equal("Added to issue sets", sets.EventTypeName);
+                var nl = Environment.NewLine;
+                Assert.Equal($"{nl}Coordination round 1{nl}Removed from issue sets{nl}Unknown set", sets.Details);
+
+                var models = builder.CreateBaseDetailedEventLogItemViewModel(Activity(ActivityType.IssueRelatedModelRemoved, null,
+                    new List<object> { new Dictionary<string, object> { ["modelStackId"] = "ms-rsc-str" } }));
+                Assert.Equal("Removed related models", models.EventTypeName);
+                Assert.Equal($"{nl}RSC-STR-M3-001", models.Details);
+            }
+        }
+    }
+}
