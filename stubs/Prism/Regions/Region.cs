@@ -36,6 +36,7 @@ public class Region : IRegion
 {
     private readonly Dictionary<object, string> _viewNames = new();
     private IRegionManager _regionManager;
+    private object _activeView;
 
     public Region() => Behaviors = new RegionBehaviorCollection(this);
 
@@ -45,7 +46,15 @@ public class Region : IRegion
 
     public ObservableCollection<object> Views { get; } = new();
 
-    public object ActiveView { get; private set; }
+    public object ActiveView
+    {
+        get => _activeView;
+        private set
+        {
+            _activeView = value;
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ActiveView)));
+        }
+    }
 
     public IRegionManager RegionManager
     {
