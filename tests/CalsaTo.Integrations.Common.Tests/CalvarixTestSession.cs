@@ -31,11 +31,11 @@ namespace CalsaTo.Integrations.Common.Tests
         public const string Tom = "tom.walsh@walsh-build.example";
         public const long Riverside = 1001;
 
-        public CalvarixTestSession()
+        public CalvarixTestSession(HostApplication hostApplication = HostApplication.Revit)
         {
             Server = new CalvarixServer();
             Server.Start();
-            Host = new TestHost();
+            Host = new TestHost(hostApplication);
             AppSettings = new AppSettings(new FileMap(Host, Server.BaseUrl), Host);
             Logger = LoggingConfiguration.CreateLoggingService(AppSettings, Host);
             Api = new BimApiService(new ExceptionService(Logger), Logger);
@@ -46,6 +46,7 @@ namespace CalsaTo.Integrations.Common.Tests
         public IAppSettings AppSettings { get; }
         public IApplicationLoggingService Logger { get; }
         public BimApiService Api { get; }
+        public OAuthClientParameters Parameters { get; private set; }
 
         public string InstanceUrl =>
             AppSettings.PluginDataSources.Single(s => s.Name == AppSettings.SelectedPluginDataSourceName).InstanceUrl;
@@ -53,11 +54,12 @@ namespace CalsaTo.Integrations.Common.Tests
         /// <summary>
         /// The steps of SignInManager.InitiateLogin from the authenticator on; the browser is the
         /// given one, or a quick in-process one that hands the code over as the login proxy does.
+        /// activate: whether the signed-in user is then read, as the sign-in manager does.
         /// </summary>
         public async Task<CalvarixOAuth2Authenticator> SignIn(string email, IProcessService browser = null,
-            string clientId = "YOUR_CLIENT_ID")
+            string clientId = "YOUR_CLIENT_ID", bool activate = true)
         {
-            var parameters = new OAuthClientParameters
+            Parameters = new OAuthClientParameters
             {
                 AuthenticationServerTargetType = AuthenticationServerTargetType.OktaAuthServer,
                 ClientId = clientId,
@@ -65,7 +67,7 @@ namespace CalsaTo.Integrations.Common.Tests
                 UsePkce = true,
                 ResourceServerUri = InstanceUrl
             };
-            var oAuthClient = new OAuthClient(browser ?? new InProcessBrowser(), AppSettings, Logger, parameters, Host);
+            var oAuthClient = new OAuthClient(browser ?? new InProcessBrowser(), AppSettings, Logger, Parameters, Host);
             var authenticator = Api.CreateAuthenticator(oAuthClient, Logger);
             using (var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(30)))
             {
@@ -73,7 +75,10 @@ namespace CalsaTo.Integrations.Common.Tests
                 if (authenticator.AuthenticationResult == AuthenticationResultType.Success)
                 {
                     Api.SetupRestClientWithAuthenticator(authenticator, Host, AppSettings, Logger);
-                    await Api.ActivateAuthenticatedUser(timeout.Token);
+                    if (activate)
+                    {
+                        await Api.ActivateAuthenticatedUser(timeout.Token);
+                    }
                 }
             }
 
@@ -88,7 +93,7 @@ namespace CalsaTo.Integrations.Common.Tests
 
         private sealed class TestHost : AbstractHostApplicationService
         {
-            public TestHost() : base(HostApplication.Revit, "2024")
+            public TestHost(HostApplication hostApplication) : base(hostApplication, "2024")
             {
             }
 
@@ -131,6 +136,8 @@ namespace CalsaTo.Integrations.Common.Tests
                 {
                     var request = (HttpWebRequest)WebRequest.Create(url);
                     request.AllowAutoRedirect = false;
+                    // A kept-alive connection could reach an earlier test's server on the same port.
+                    request.KeepAlive = false;
                     using (var response = (HttpWebResponse)request.GetResponse())
                     {
                         var code = HttpUtility.ParseQueryString(new Uri(response.Headers["Location"]).Query)["code"];

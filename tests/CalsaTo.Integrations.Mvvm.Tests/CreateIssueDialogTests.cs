@@ -25,7 +25,6 @@ namespace CalsaTo.Integrations.Mvvm.Tests
     /// Job 4: what the create-issue dialogs share (choices, pickers and models read from the
     /// server), an issue created from it with a viewpoint, and that viewpoint read back.
     /// </summary>
-    [Collection("Server")]
     public class CreateIssueDialogTests : IDisposable
     {
         private readonly string _previousDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");

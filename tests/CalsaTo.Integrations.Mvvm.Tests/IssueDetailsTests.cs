@@ -24,7 +24,6 @@ namespace CalsaTo.Integrations.Mvvm.Tests
     /// Job 2: an issue shown in its models and comments panels, edited and saved, its comments,
     /// and the texts of its event log.
     /// </summary>
-    [Collection("Server")]
     public class IssueDetailsTests
     {
         private sealed class Details

@@ -18,7 +18,6 @@ namespace CalsaTo.Integrations.Mvvm.Tests
     /// Job 1: the issues list pages in from the server, filters narrow it, a failed page is
     /// reported. (Seed project 1001 holds issues 1 to 4.)
     /// </summary>
-    [Collection("Server")]
     public class IssuesListTests
     {
         private static (IssuesInfiniteLoadingCollection Issues, IssuesListFilterService Filter) CreateList(ServerSession session, int pageSize)

@@ -17,7 +17,6 @@ namespace CalsaTo.Integrations.Mvvm.Tests
     /// Job 3: host models beside the server's model stacks, their associations stored and read,
     /// and the move of an old stored mapping to the data source's URL.
     /// </summary>
-    [Collection("Server")]
     public class ModelsAssociationTests : IDisposable
     {
         private static readonly Guid ArchitectureModel = Guid.Parse("6b0e9a8c-1d2f-4e3a-9b5c-7d8e9f0a1b2c");

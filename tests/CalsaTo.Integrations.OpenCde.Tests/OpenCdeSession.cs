@@ -4,30 +4,26 @@ using System.IO;
 using System.Net;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
-using System.Threading;
-using System.Threading.Tasks;
-using System.Web;
 using CalsaTo.Integrations.Common;
 using CalsaTo.Integrations.Common.Enums;
 using CalsaTo.Integrations.Common.IO;
 using CalsaTo.Integrations.Common.Logging;
 using CalsaTo.Integrations.Common.OAuth;
 using CalsaTo.Integrations.Common.Services;
+using CalsaTo.Integrations.Common.Tests;
 using CalsaTo.Integrations.OpenCde.Workflows;
 using CalvarixStub;
 using Prism.DryIoc;
-using Serilog;
 using Xunit;
 
-// The server takes the fixed ports 443 and 8087 and the sign-in one named pipe: one test at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
+// One test at a time (the linked CalvarixTestSession.cs sets it): the server also takes the fixed ports 443 and 8087.
 
 namespace CalsaTo.Integrations.OpenCde.Tests
 {
     /// <summary>
-    /// The server replacement on a free loopback port and on 443 over TLS (the OpenCDE client's fixed address), Anna
-    /// Berger signed in through the product's OAuth client and API service, and the DocumentsApiHelper built from the
-    /// container as the workflows build it. The browser steps go through stubs/browser/xdg-open.
+    /// A CalvarixTestSession whose server also serves 443 over TLS (the OpenCDE client's fixed address), Anna Berger
+    /// signed in, and the DocumentsApiHelper built from the container as the workflows build it. The browser steps go
+    /// through stubs/browser/xdg-open.
     /// </summary>
     internal sealed class OpenCdeSession : IDisposable
     {
@@ -35,6 +31,7 @@ namespace CalsaTo.Integrations.OpenCde.Tests
         private static readonly string Certificates =
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "httplistener");
         private readonly StringWriter _serverLog = new StringWriter();
+        private readonly CalvarixTestSession _calvarix = new CalvarixTestSession(HostApplication.Navisworks);
 
         static OpenCdeSession()
         {
@@ -48,13 +45,22 @@ namespace CalsaTo.Integrations.OpenCde.Tests
         /// <summary>tokenLifetime: the lifetime of the tokens of the sign-in (later ones live an hour).</summary>
         public OpenCdeSession(TimeSpan? tokenLifetime = null)
         {
-            Server = new CalvarixServer { OpenCdePartSize = 16 * 1024, Log = _serverLog };
-            Server.Start();
+            Server.OpenCdePartSize = 16 * 1024;
+            Server.Log = _serverLog;
             Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "opencde-" + Guid.NewGuid().ToString("N"))).FullName;
             try
             {
                 Server.AddTlsPort();
-                Helper = SignIn(tokenLifetime);
+                Server.AccessTokenLifetime = tokenLifetime ?? TimeSpan.FromHours(1);
+                var authenticator = _calvarix.SignIn(CalvarixTestSession.Anna, clientId: "calsato-integrations", activate: false)
+                    .GetAwaiter().GetResult();
+                Assert.Equal(AuthenticationResultType.Success, authenticator.AuthenticationResult);
+                Server.AccessTokenLifetime = TimeSpan.FromHours(1);
+
+                var container = new DryIocContainerExtension();
+                container.RegisterInstance(typeof(IBimApiService), _calvarix.Api);
+                container.RegisterInstance(typeof(IApplicationLoggingService), _calvarix.Logger);
+                Helper = new DocumentsApiHelper(container);
             }
             catch
             {
@@ -63,33 +69,8 @@ namespace CalsaTo.Integrations.OpenCde.Tests
             }
         }
 
-        private DocumentsApiHelper SignIn(TimeSpan? tokenLifetime)
-        {
-            var logger = new ApplicationLoggingService(HostApplication.Navisworks, new LoggerConfiguration().CreateLogger());
-            var api = new BimApiService(new ExceptionService(logger), logger);
-            Parameters = new OAuthClientParameters
-            {
-                AuthenticationServerTargetType = AuthenticationServerTargetType.OktaAuthServer,
-                ClientId = "calsato-integrations",
-                UsePkce = true,
-                ResourceServerUri = Server.BaseUrl,
-                EMail = "anna.berger@berger-arch.example"
-            };
-            Server.AccessTokenLifetime = tokenLifetime ?? TimeSpan.FromHours(1);
-            var authenticator = api.CreateAuthenticator(new OAuthClient(new RedirectFollowingBrowser(), null, logger, Parameters, null), logger);
-            authenticator.SignInAsync(new CancellationTokenSource(TimeSpan.FromSeconds(30)).Token).GetAwaiter().GetResult();
-            Assert.Equal(AuthenticationResultType.Success, authenticator.AuthenticationResult);
-            Server.AccessTokenLifetime = TimeSpan.FromHours(1);
-            api.SetupRestClientWithAuthenticator(authenticator, null, null, logger);
-
-            var container = new DryIocContainerExtension();
-            container.RegisterInstance(typeof(IBimApiService), api);
-            container.RegisterInstance(typeof(IApplicationLoggingService), logger);
-            return new DocumentsApiHelper(container);
-        }
-
-        public CalvarixServer Server { get; }
-        public OAuthClientParameters Parameters { get; private set; }
+        public CalvarixServer Server => _calvarix.Server;
+        public OAuthClientParameters Parameters => _calvarix.Parameters;
         public DocumentsApiHelper Helper { get; }
         public string Folder { get; }
         public string ServerLog => _serverLog.ToString();
@@ -106,7 +87,7 @@ namespace CalsaTo.Integrations.OpenCde.Tests
 
         public void Dispose()
         {
-            Server.Stop();
+            _calvarix.Dispose();
             Directory.Delete(Folder, true);
         }
 
@@ -128,26 +109,6 @@ namespace CalsaTo.Integrations.OpenCde.Tests
                     { UseShellExecute = false };
                 start.EnvironmentVariables["CURL_CA_BUNDLE"] = Path.Combine(Certificates, "443.pem");
                 Process.Start(start);
-            }
-        }
-
-        /// <summary>
-        /// Plays the browser and the login proxy in the sign-in: follows the authorization request to its redirect
-        /// and hands the code over the pipe, as the proxy does.
-        /// </summary>
-        private sealed class RedirectFollowingBrowser : IProcessService
-        {
-            public void LaunchUrl(string url)
-            {
-                Task.Run(() =>
-                {
-                    var request = (HttpWebRequest)WebRequest.Create(url);
-                    request.AllowAutoRedirect = false;
-                    using (var response = (HttpWebResponse)request.GetResponse())
-                    {
-                        OAuthClient.Server.SendAccessCode(HttpUtility.ParseQueryString(new Uri(response.Headers["Location"]).Query)["code"]);
-                    }
-                });
             }
         }
     }
