@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CalsaTo.Integrations.Common.Dtos.SavedViewpoints;
 using CalsaTo.Integrations.Common.Dtos.Viewpoint;
 using CalsaTo.Integrations.Common.Geometry;
 
@@ -17,5 +18,16 @@ namespace CalsaTo.Integrations.Common
         /// Moves the camera so that all the spheres are in view.
         /// </summary>
         void PointCameraOnSpheres(List<Sphere> spheres);
+
+        BimViewpoint GetViewpoint(bool includeSectionPlanes, bool includeMarkups, bool includeFilterVisibility);
+
+        /// <summary>
+        /// Remembers the current view so that RestoreSavedViewpoint can bring it back.
+        /// </summary>
+        void SaveCurrentViewpoint();
+
+        void RestoreSavedViewpoint();
+
+        void RestoreViewpointFromSavedViewpoint(SavedViewpoint savedViewpoint);
     }
 }

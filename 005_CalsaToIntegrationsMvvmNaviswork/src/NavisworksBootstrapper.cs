@@ -1,19 +1,14 @@
 using Autodesk.Navisworks.Api;
 using Autodesk.Navisworks.Api.ApplicationParts;
-using CalsaTo.Integrations.Events;
-using CalsaTo.Integrations.Events.Contracts;
-using CalsaTo.Integrations.Mvvm.Navisworks.Commands;
 using CalsaTo.Integrations.Mvvm.Navisworks.IssuesFromViewpoints.Views;
 using CalsaTo.Integrations.Mvvm.Navisworks.ModelsAssociation.Dialogs.Views;
 using CalsaTo.Integrations.Mvvm.Navisworks.ModelsAssociation.Services;
 using CalsaTo.Integrations.Mvvm.Navisworks.Providers;
-using CalsaTo.Integrations.Mvvm.Navisworks.Services;
-using CalsaTo.Integrations.Mvvm.Navisworks.SideBarMenu.Dialogs.Views;
-using CalsaTo.Integrations.Mvvm.Services.Contracts;
 using CalsaTo.Integrations.Navisworks.UI;
 using CalsaTo.Integrations.Registration;
 using DryIoc;
 using Prism.DryIoc;
+using Prism.Ioc;
 using System.Threading;
 
 namespace CalsaTo.Integrations.Mvvm.Navisworks
@@ -49,6 +44,24 @@ namespace CalsaTo.Integrations.Mvvm.Navisworks
             //  We can pass application version during NavisworksHostApplicationService instantiation.
             containerRegistry.GetContainer().RegisterMany<NavisworksHostApplicationService>(Made.Of(
                 () => new NavisworksHostApplicationService(buildNavisworksApplicationVersionString)), Reuse.Singleton);
+
+            // The host's own services; the viewer, the publish pane and the ribbon controller are
+            // single instances, because they keep state between calls.
+            var container = containerRegistry.GetContainer();
+            container.RegisterMany(Made.Of(() => new NavisworksViewer(
+                (Common.Logging.IApplicationLoggingService)container.Resolve(typeof(Common.Logging.IApplicationLoggingService), null),
+                (Common.HeapAnalytics.Analytics)container.Resolve(typeof(Common.HeapAnalytics.Analytics), null))), Reuse.Singleton);
+            containerRegistry.RegisterSingleton<Common.UI.Interfaces.AbstractApplicationUiService, Integrations.Navisworks.UI.Services.NavisworksApplicationUiService>();
+            containerRegistry.RegisterSingleton<Mvvm.ModelsAssociation.Services.IModelsProvider, NavisworksModelsProvider>();
+            containerRegistry.RegisterSingleton<IDockablePaneHostProvider, DockablePaneHostProvider>();
+            containerRegistry.RegisterSingleton<Common.Interfaces.ISavedViewpoint, SavedViewpoints>();
+            containerRegistry.RegisterSingleton<Common.UI.Interfaces.ISavedViewpointService, SavedViewpointService>();
+            containerRegistry.RegisterSingleton<Common.Services.IWorkloadService, Common.Services.WorkloadService>();
+            containerRegistry.RegisterSingleton<Integrations.Navisworks.UI.ClashReporter.IClashReporter, Integrations.Navisworks.UI.ClashReporter.ClashReporter>();
+            containerRegistry.RegisterSingleton<Integrations.Navisworks.UI.Services.IPublishClashService, Integrations.Navisworks.UI.Services.PublishClashService>();
+            containerRegistry.RegisterSingleton<Integrations.Navisworks.UI.Controls.PublishClashes.PublishClashesControl, Integrations.Navisworks.UI.Controls.PublishClashes.PublishClashesControl>();
+            containerRegistry.RegisterSingleton<Common.UI.UIConnectionStateController, Common.UI.UIConnectionStateController>();
+            containerRegistry.RegisterSingleton<Common.UI.UpdateRequiredMessageService, Common.UI.UpdateRequiredMessageService>();
         }
 
         /// <summary>

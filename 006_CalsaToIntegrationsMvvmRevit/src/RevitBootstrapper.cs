@@ -2,17 +2,15 @@ using System.Threading;
 using Autodesk.Revit.UI;
 using CalsaTo.Integrations.Common;
 using CalsaTo.Integrations.Common.ErrorHandling;
-using CalsaTo.Integrations.Common.PublishToCalvarix;
-using CalsaTo.Integrations.Common.Templating;
+using CalsaTo.Integrations.Common.Interfaces;
+using CalsaTo.Integrations.Common.UI;
+using CalsaTo.Integrations.Common.UI.Interfaces;
+using CalsaTo.Integrations.Mvvm.Revit.Providers;
 using CalsaTo.Integrations.Registration;
-using CalsaTo.Integrations.Revit.UI.ExternalCommands;
+using CalsaTo.Integrations.Revit.UI;
 using CalsaTo.Integrations.Revit.UI.ExternalEventHandlers;
 using CalsaTo.Integrations.Revit.UI.ModelStack;
-using CalsaTo.Integrations.Revit.UI.ModelStack.Entries;
-using CalsaTo.Integrations.Revit.UI.ModelStack.Fragments;
 using CalsaTo.Integrations.Revit.UI.Services;
-using CalsaTo.Integrations.Revit.UI.ViewModels;
-using CalsaTo.Integrations.Revit.UI.Views;
 using Prism.Events;
 using Prism.Ioc;
 
@@ -33,5 +31,15 @@ public class RevitBootstrapper(SynchronizationContext uiSynchronizationContext) 
         // Singleton so every consumer resolved from the container shares one host application
         // service.
         containerRegistry.RegisterSingleton<IHostApplicationService, RevitHostApplicationService>();
+
+        // One Revit UI service for the plug-in and the shared UI code; the plug-in gives it the application.
+        var applicationUiService = new RevitApplicationUiService();
+        containerRegistry.RegisterInstance(typeof(RevitApplicationUiService), applicationUiService);
+        containerRegistry.RegisterInstance(typeof(AbstractApplicationUiService), applicationUiService);
+        containerRegistry.RegisterSingleton<IViewer, RevitViewer>();
+        containerRegistry.RegisterSingleton<ISavedViewpoint, SavedViewpoints>();
+        containerRegistry.RegisterSingleton<ISavedViewpointService, SavedViewpointService>();
+        containerRegistry.RegisterSingleton<UIConnectionStateController, UIConnectionStateController>();
+        containerRegistry.RegisterSingleton<ICalsaToDockablePaneHostProvider, CalsaToDockablePaneHostProvider>();
     }
 }

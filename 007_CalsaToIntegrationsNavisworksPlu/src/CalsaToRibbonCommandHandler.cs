@@ -19,14 +19,11 @@ using CalsaTo.Integrations.Common.HeapAnalytics;
 using CalsaTo.Integrations.Common.HeapAnalytics.Events;
 using CalsaTo.Integrations.Common.HeapAnalytics.Events.Misc;
 using CalsaTo.Integrations.Common.Logging;
-using CalsaTo.Integrations.Common.ServicesContracts;
 using CalsaTo.Integrations.Common.UI.Commands;
-using CalsaTo.Integrations.Common.UI.Events;
 using CalsaTo.Integrations.Common.UI.Extensions;
 using CalsaTo.Integrations.Common.UI.Factories;
 using CalsaTo.Integrations.Common.UI.Properties;
 using CalsaTo.Integrations.Common.UI.Services;
-using CalsaTo.Integrations.Common.UI.Utils;
 using CalsaTo.Integrations.Mvvm.Events;
 using CalsaTo.Integrations.Mvvm.ModelsAssociation;
 using CalsaTo.Integrations.Mvvm.ModelsAssociation.Models;
@@ -36,7 +33,6 @@ using CalsaTo.Integrations.Navisworks.Plugin.OpenCde;
 using CalsaTo.Integrations.Navisworks.UI;
 using CalsaTo.Integrations.Navisworks.UI.Controls.PublishClashes;
 using CalsaTo.Integrations.Mvvm.Navisworks;
-using CalsaTo.Integrations.Navisworks.UI.Utils;
 using CalsaTo.Integrations.OpenCde.Workflows;
 using CalsaTo.Integrations.WinFormsIntegration.Forms;
 using Autodesk.Windows;
@@ -47,7 +43,6 @@ using CalsaTo.Integrations.Common.UI.Interfaces;
 using CalsaTo.Integrations.Dialogs;
 using CalsaTo.Integrations.Mvvm.Dialogs.ViewModels;
 using Path = System.IO.Path;
-using CalsaTo.Integrations.Navisworks.UI.Utils.Clash;
 using System.Windows.Controls;
 using Autodesk.Navisworks.Api.Clash;
 using CalsaTo.Integrations.Navisworks.UI.Controls;
@@ -149,7 +144,6 @@ namespace CalsaTo.Integrations.Navisworks.Plugin
                 currentDocument.FileNameChanged += Application_MainDocumentChanged;
                 _bimApiService.UnsupportedClientDetected += OnUnsupportedClientDetected;
                 _messageBoxService.OnTryToConnectUser += OnTryToConnectUser;
-                _uiConnectionStateController.ConnectionStateChanged += _projectChangeHandler.OnConnectionStateChanged;
                 _modelsSynchronizationService.SynchronizationStateChanged +=
                     SynchronizationService_SynchronizationChanged;
 
@@ -819,7 +813,7 @@ namespace CalsaTo.Integrations.Navisworks.Plugin
 
         private DockPanePlugin GetCalsaToPlugin()
         {
-            var pluginName = nameof(WpfCalsaToDockPanePlugin);
+            var pluginName = nameof(DockPanePlugins.WpfCalsaToDockPanePlugin);
             return GetPlugin(pluginName);
         }
 
@@ -831,7 +825,7 @@ namespace CalsaTo.Integrations.Navisworks.Plugin
         {
             if (_hostApplicationService.IsClashDetectiveApiAvailable())
             {
-                var pluginName = nameof(PublishClashDockPanePlugin);
+                var pluginName = "PublishClashDockPanePlugin";
                 return GetPlugin(pluginName);
             }
 

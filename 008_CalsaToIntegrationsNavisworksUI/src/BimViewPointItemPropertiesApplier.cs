@@ -130,7 +130,7 @@ namespace CalsaTo.Integrations.Navisworks.UI
                 var visibilityList = bimViewpoint.VisibilityGuidBatch?.Guids;
 
                 using (var visibleModelItems = GetModelItemsByIfcGuid(visibilityList))
-                using (var allSpacesElements = _documentUtils.GetSpaces())
+                using (var allSpacesElements = _documentUtils.GetSpaces(false))
                 using (var visibilitySpaceItems = new ModelItemCollection())
                 using (var visibilityNonSpaceItems = new ModelItemCollection())
                 {
@@ -325,7 +325,7 @@ namespace CalsaTo.Integrations.Navisworks.UI
             // not the whole model.
             if (transparencyData.Count == 0)
             {
-                using (var itemsWithTransparancy = _documentUtils.GetElementsWithInstanceGuid())
+                using (var itemsWithTransparancy = _documentUtils.GetElementsWithInstanceGuid(false))
                 {
                     document.Models.OverridePermanentTransparency(itemsWithTransparancy, defaultValue);
                 }
@@ -364,7 +364,7 @@ namespace CalsaTo.Integrations.Navisworks.UI
                 // so the finally block disposes of it.
                 allModelItemsExceptSpaceElements = new ModelItemCollection(allSpacesElements);
                 allModelItemsExceptSpaceElements.Invert(document);
-                allModelItemsExceptSpaceElements = _documentUtils.GetElementsWithInstanceGuid(allModelItemsExceptSpaceElements);
+                allModelItemsExceptSpaceElements = _documentUtils.GetElementsWithInstanceGuid(allModelItemsExceptSpaceElements, false);
 
                 if (isVisibleByDefault && isSpacesVisibleByDefault)
                 {
@@ -490,7 +490,7 @@ namespace CalsaTo.Integrations.Navisworks.UI
                 return new ModelItemCollection();
             }
 
-            return _documentUtils.GetModelItemsByIfcGuidUsingSearchApi(modelItemIfcGuids);
+            return _documentUtils.GetModelItemsByIfcGuidUsingSearchApi(modelItemIfcGuids, false);
         }
     }
 }

@@ -119,7 +119,7 @@ namespace CalsaTo.Integrations.Navisworks.UI
         {
             _applicationLoggingService = applicationLoggingService;
             _analytics = analytics;
-            var hiddenNodes = _documentUtils.GetHiddenNodes(includeRoot: false);
+            var hiddenNodes = _documentUtils.GetHiddenNodes(false);
             _applicationLoggingService.LogInformation(string.Format("Hidden nodes count = {0}", hiddenNodes?.Count));
 
             var selectedNodes = Application.ActiveDocument.CurrentSelection.SelectedItems;

@@ -93,7 +93,7 @@ namespace CalsaTo.Integrations.Revit.Plugin {
         /// </summary>
         private Action<Exception> HandleErrorCleanup => (ex) => {
             Logger.LogError(ex);
-            UiConnectionStateController.EnableRibbonButtons(false);
+            UiConnectionStateController.DisableRibbonButtons(false);
         };
 
         /// <summary>
@@ -119,7 +119,6 @@ namespace CalsaTo.Integrations.Revit.Plugin {
             // this call.
             InitAndRunBootstrapper();
 
-            UiConnectionStateController.ConnectionStateChanged += ProjectChangeHandler.OnConnectionStateChanged;
             // All errors routed through ExceptionService end up in HandleErrorCleanup.
             ExceptionService.GlobalHandleError = HandleError;
 
@@ -165,7 +164,7 @@ namespace CalsaTo.Integrations.Revit.Plugin {
         ///     Shut down and clean up the add-in.
         /// </summary>
         public Result OnShutdown(UIControlledApplication application) {
-            // This mirrors the subscription made in the constructor, so the handler does not
+            // This mirrors the subscription made in the handler's constructor, so the handler does not
             // outlive the add-in.
             UiConnectionStateController.ConnectionStateChanged -= ProjectChangeHandler.OnConnectionStateChanged;
 

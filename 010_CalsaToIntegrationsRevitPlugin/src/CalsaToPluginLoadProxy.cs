@@ -3,7 +3,6 @@ using Autodesk.Revit.UI;
 using CalsaTo.Integrations.Common;
 using CalsaTo.Integrations.Revit.UI.Extensions;
 using CalsaTo.Integrations.Revit.UI.Properties;
-using CalsaTo.Integrations.Revit.UI.ExternalApplications;
 
 namespace CalsaTo.Integrations.Revit.Plugin
 {

@@ -2,10 +2,23 @@ namespace CalsaTo.Integrations.Common.Geometry
 {
     public class Vector3D
     {
+        public Vector3D()
+        {
+        }
+
+        public Vector3D(double x, double y, double z)
+        {
+            X = x;
+            Y = y;
+            Z = z;
+        }
+
         public double X { get; set; }
 
         public double Y { get; set; }
 
         public double Z { get; set; }
+
+        public static Vector3D operator *(Vector3D vector, double factor) => new Vector3D(vector.X * factor, vector.Y * factor, vector.Z * factor);
     }
 }

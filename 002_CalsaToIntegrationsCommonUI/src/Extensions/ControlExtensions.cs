@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 
 namespace CalsaTo.Integrations.Common.UI.Extensions
@@ -19,6 +20,14 @@ namespace CalsaTo.Integrations.Common.UI.Extensions
             {
                 action(control);
             }
+        }
+
+        /// <summary>
+        /// Starts the asynchronous action on the thread that owns the control and returns its task.
+        /// </summary>
+        public static Task Do<T>(this T control, Func<T, Task> action) where T : Control
+        {
+            return control.InvokeRequired ? (Task)control.Invoke(action, control) : action(control);
         }
     }
 }

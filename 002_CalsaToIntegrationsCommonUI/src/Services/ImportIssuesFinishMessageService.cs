@@ -1,4 +1,6 @@
 using CalsaTo.Integrations.Common.UI.Constants;
+using CalsaTo.Integrations.Common.UI.Models;
+using CalsaTo.Integrations.Common.UI.Properties;
 
 namespace CalsaTo.Integrations.Common.UI.Services
 {
@@ -19,6 +21,31 @@ namespace CalsaTo.Integrations.Common.UI.Services
                 default:
                     return "issues";
             }
+        }
+    
+        /// <summary>
+        /// The closing message of an import: success or cancelled, each with or without errors;
+        /// the text names the counts of the summary.
+        /// </summary>
+        public static MessageAndTitle BuildMessageAndTitle(ImportIssuesResultSummary summary, ImportExportType importExportType)
+        {
+            string template;
+            string title;
+            if (summary.Cancelled)
+            {
+                template = summary.Failed > 0 ? Resources.IMPORTCLASHES_WORKERCOMPLETED_CANCEL_WITH_ERROR_MESSAGE : Resources.IMPORTCLASHES_WORKERCOMPLETED_CANCEL_MESSAGE;
+                title = summary.Failed > 0 ? Resources.IMPORTCLASHES_WORKERCOMPLETED_CANCEL_WITH_ERROR_MESSAGE_TITLE : Resources.IMPORTCLASHES_WORKERCOMPLETED_CANCEL_MESSAGE_TITLE;
+            }
+            else
+            {
+                template = summary.Failed > 0 ? Resources.IMPORTCLASHES_WORKERCOMPLETED_SUCCESS_WITH_ERROR_MESSAGE : Resources.IMPORTCLASHES_WORKERCOMPLETED_SUCCESS_MESSAGE;
+                title = summary.Failed > 0 ? Resources.IMPORTCLASHES_WORKERCOMPLETED_SUCCESS_WITH_ERROR_MESSAGE_TITLE : Resources.IMPORTCLASHES_WORKERCOMPLETED_SUCCESS_MESSAGE_TITLE;
+            }
+
+            // Placeholders: {0} published, {1} chosen, {2} failed, {3} not processed, {4} the noun.
+            var message = string.Format(template ?? "{0} of {1} {4} published, {2} failed, {3} not processed.",
+                summary.Succeeded, summary.Total, summary.Failed, summary.NotProcessed, GetImportTypeName(importExportType));
+            return new MessageAndTitle(message, title);
         }
     }
 }

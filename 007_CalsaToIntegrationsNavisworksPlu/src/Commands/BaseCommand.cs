@@ -62,7 +62,7 @@ namespace CalsaTo.Integrations.Navisworks.Plugin.Commands {
             // Logged before the buttons are disabled and analytics is raised, so the error is
             // recorded even if those later steps throw.
             applicationLoggingService.LogError(ex);
-            uiConnectionStateController.EnableRibbonButtons(enabled: false);
+            uiConnectionStateController.EnableRibbonButtons(false);
             analytics.RaiseErrorMessage(errorType: ErrorType.UserInterface.GetDescription(),
                 error: ex.Message,
                 fullMessage: ex.ToString(),

@@ -31,8 +31,8 @@ namespace CalsaTo.Integrations.Navisworks.UI.Classes
                 CameraViewPoint = new PointOrDirection {X = Position[0] * UnitsToMetersScaleFactor, Y = Position[1] * UnitsToMetersScaleFactor, Z = Position[2] * UnitsToMetersScaleFactor},
                 CameraDirection = new PointOrDirection {X = ViewDirection[0], Y = ViewDirection[1], Z = ViewDirection[2]},
                 CameraUpVector = new PointOrDirection {X = UpDirection[0], Y = UpDirection[1], Z = UpDirection[2]},
-                FieldOfView = Geometry.DegreesConverter.ConvertFromRadiansToDegrees(CameraHelpers.CalculateHorizontalFieldOfView(HeightField, AspectRatio)),
-                FieldOfViewVertical = Geometry.DegreesConverter.ConvertFromRadiansToDegrees(HeightField),
+                FieldOfView = Common.Geometry.DegreesConverter.ConvertFromRadiansToDegrees(CameraHelpers.CalculateHorizontalFieldOfView(HeightField, AspectRatio)),
+                FieldOfViewVertical = Common.Geometry.DegreesConverter.ConvertFromRadiansToDegrees(HeightField),
                 AspectRatio = AspectRatio
             };
         }

@@ -199,7 +199,7 @@ namespace CalsaTo.Integrations.Navisworks.UI.Controls
                 _clashesDataGridService = new ClashesDataGridService(clashesView, dataSet, _headerMenuService,
                                                                      permissionService, analytics,
                                                                      commonProjectDataService, clashReporter,
-                                                                     _applicationLoggingService, essentialFeatures: true, sessionFeatures: true);
+                                                                     _applicationLoggingService, hasFilterRow: true, isVirtualMode: true);
             }
         }
 
@@ -415,7 +415,7 @@ namespace CalsaTo.Integrations.Navisworks.UI.Controls
                 var columnData = (ColumnMetadata)viewColumn.Tag;
 
                 // Hidden columns and columns the user has switched off contribute no width.
-                if (columnData.ColumnType == ColumnType.HIDDEN || !columnData.IsVisible)
+                if (columnData.ColumnType == ColumnType.Hidden || !columnData.IsVisible)
                 {
                     continue;
                 }

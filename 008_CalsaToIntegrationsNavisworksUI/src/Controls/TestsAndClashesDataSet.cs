@@ -10,6 +10,27 @@ namespace CalsaTo.Integrations.Navisworks.UI.Controls
 
     public class TestsAndClashesDataSet : DataSet
     {
+        /// <summary>
+        /// A row of the Tests table with typed access to its cells.
+        /// </summary>
+        public class TestsAndClashesRow : DataRow
+        {
+            internal TestsAndClashesRow(DataRowBuilder builder) : base(builder)
+            {
+            }
+
+            public string TestId { get => (string)this[nameof(TestId)]; set => this[nameof(TestId)] = value; }
+            public bool Selected { get => (bool)this[nameof(Selected)]; set => this[nameof(Selected)] = value; }
+            public string TestName { get => (string)this[nameof(TestName)]; set => this[nameof(TestName)] = value; }
+            public string Status { get => (string)this[nameof(Status)]; set => this[nameof(Status)] = value; }
+            public int Clashes { get => (int)this[nameof(Clashes)]; set => this[nameof(Clashes)] = value; }
+            public int New { get => (int)this[nameof(New)]; set => this[nameof(New)] = value; }
+            public int Active { get => (int)this[nameof(Active)]; set => this[nameof(Active)] = value; }
+            public int Reviewed { get => (int)this[nameof(Reviewed)]; set => this[nameof(Reviewed)] = value; }
+            public int Approved { get => (int)this[nameof(Approved)]; set => this[nameof(Approved)] = value; }
+            public int Resolved { get => (int)this[nameof(Resolved)]; set => this[nameof(Resolved)] = value; }
+        }
+
         public TestsAndClashesDataSet()
         {
             // Both tables are created here, but the relation between them is only created in

@@ -280,7 +280,7 @@ namespace CalsaTo.Integrations.Navisworks.UI.Controls
 
                 // Rows with no allowed list or no original status, such as clashes not yet raised
                 // as issues, accept any status.
-                if (allowedCalvarixIssueStatuses == null || currentIssueStatus == null)
+                if (allowedCalvarixIssueStatuses is DBNull || currentIssueStatus is DBNull)
                 {
                     return true;
                 }
@@ -531,10 +531,10 @@ namespace CalsaTo.Integrations.Navisworks.UI.Controls
                 // A cell being edited is moved to the first visible column of row 0 before the
                 // rows are cleared.
                 if (_dataGridView.CurrentCell.ColumnIndex !=
-                    _dataGridView.Columns.GetFirstColumn(DataGridViewElementStates.Visible).DisplayIndex)
+                    _dataGridView.Columns.GetFirstColumn(DataGridViewElementStates.Visible).Index)
                 {
                     _dataGridView.CurrentCell = _dataGridView.Rows[0].Cells[
-                        _dataGridView.Columns.GetFirstColumn(DataGridViewElementStates.Visible).DisplayIndex];
+                        _dataGridView.Columns.GetFirstColumn(DataGridViewElementStates.Visible).Index];
                 }
             }
 

@@ -245,7 +245,7 @@ namespace CalsaTo.Integrations.Navisworks.UI.Services
         {
             var grid = (DataGridView)sender;
 
-            if (((ColumnMetadata)grid.Columns[e.ColumnIndex].Tag).ColumnType != ColumnType.Combobox)
+            if (((ColumnMetadata)grid.Columns[e.ColumnIndex].Tag).ColumnType != ColumnType.SingleList)
                 return;
 
             foreach (var currentSelectedCell in _currentSelectedCells.Where(c => c.ColumnIndex == grid.CurrentCell.ColumnIndex))

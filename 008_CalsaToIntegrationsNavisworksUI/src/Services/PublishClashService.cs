@@ -2,6 +2,7 @@ using Autodesk.Navisworks.Api;
 using Autodesk.Navisworks.Api.Clash;
 using CalsaTo.Integrations.Common;
 using CalsaTo.Integrations.Common.Dtos;
+using CalsaTo.Integrations.Common.Dtos.Viewpoint;
 using CalsaTo.Integrations.Common.Exceptions;
 using CalsaTo.Integrations.Common.Interfaces;
 using CalsaTo.Integrations.Common.Logging;
@@ -13,7 +14,6 @@ using ImportResultFailure = CalsaTo.Integrations.Common.Models.ImportResultFailu
 using ImportResult = CalsaTo.Integrations.Common.Models.ImportResult<CalsaTo.Integrations.Navisworks.UI.Clashes.ClashSync>;
 using ImportResultSuccess = CalsaTo.Integrations.Common.Models.ImportResultSuccess<CalsaTo.Integrations.Navisworks.UI.Clashes.ClashSync>;
 using IList = System.Collections.Generic.IList<CalsaTo.Integrations.Common.Models.ImportResult<CalsaTo.Integrations.Navisworks.UI.Clashes.ClashSync>>;
-using ClashType = CalsaTo.Integrations.Common.ClashType;
 using System.Linq;
 using System.Threading;
 using System.IO;
@@ -106,9 +106,8 @@ namespace CalsaTo.Integrations.Navisworks.UI.Services
             }
             catch (BIMClientException e)
             {
-                // BIMClientException is propagated instead of being recorded per clash; "throw e"
-                // resets the stack trace to this frame.
-                throw e;
+                // BIMClientException is propagated instead of being recorded per clash.
+                throw;
             }
             catch (Exception e)
             {

@@ -69,14 +69,14 @@ namespace CalsaTo.Integrations.Navisworks.UI.Services
                 row["CanEditCalvarixIssueSubjectModels"] = result.CanEditCalvarixIssueSubjectModels;
                 row["CalvarixAssignedTo"] = result.CalvarixAssignedTo;
                 row["CalvarixAssignedToOriginal"] = result.CalvarixAssignedToOriginal;
-                row["CalvarixDueDate"] = result.CalvarixDueDate;
+                row["CalvarixDueDate"] = (object)result.CalvarixDueDate ?? DBNull.Value;
                 row["CalvarixIssueSet"] = result.CalvarixIssueSet;
-                row["CalvarixId"] = result.CalvarixIssueId;
+                row["CalvarixId"] = (object)result.CalvarixIssueId ?? DBNull.Value;
                 row["CalvarixTitle"] = result.CalvarixTitle;
                 row["Description"] = result.Description;
                 row["Level"] = result.Level;
                 row["GridIntersection"] = result.GridIntersection;
-                row["Found"] = result.DateFound;
+                row["Found"] = (object)result.DateFound ?? DBNull.Value;
                 row["Distance"] = result.Distance;
                 row["ClashPoint"] = result.ClashPoint;
                 row["CalvarixPriority"] = result.CalvarixPriority;

@@ -12,6 +12,8 @@ using CalsaTo.Integrations.Revit.UI.DTOs;
 
 namespace CalsaTo.Integrations.Revit.UI.Forms
 {
+    using ModelStack = CalsaTo.Integrations.Common.Models.ModelStack;
+
     public partial class ModelStackForm : Form
     {
         private readonly IBimApiService _client;

@@ -11,6 +11,7 @@ namespace CalsaTo.Integrations.Revit.UI.ModelStack
         private CancellationTokenSource cancellationTokenSource;
 
         private ProgressFeedbackDialog progressFeedback;
+        private bool stopRequested;
 
         public ProgressFeedbackAnimatorImpl(ProgressFeedbackDialogFactory progressFeedbackDialogFactory, string message, string title)
         {
@@ -25,7 +26,7 @@ namespace CalsaTo.Integrations.Revit.UI.ModelStack
             // thread until it is closed.
             progressFeedback = progressFeedbackDialogFactory.Create(message, title);
             progressFeedback.CancellationTokenSource = cancellationTokenSource;
-            progressFeedback.ShowDialog();
+            if (!stopRequested) progressFeedback.ShowDialog();
         }
 
         public string Message
@@ -33,9 +34,9 @@ namespace CalsaTo.Integrations.Revit.UI.ModelStack
             set
             {
                 message = value;
-                // The dialog exists only after ShowAnimatingMessage has run on its thread. The
-                // setter does not check whether it exists yet.
-                progressFeedback.SetMessage(message);
+                // The dialog exists only after ShowAnimatingMessage has run on its thread; until
+                // then the message is kept for its creation.
+                progressFeedback?.SetMessage(message);
             }
         }
 
@@ -55,8 +56,9 @@ namespace CalsaTo.Integrations.Revit.UI.ModelStack
 
         public void RequestStop()
         {
-            // RequestStop reaches the dialog only if ShowAnimatingMessage has already created it.
-            progressFeedback.CloseDialog();
+            // A dialog not created yet is never shown.
+            stopRequested = true;
+            progressFeedback?.CloseDialog();
         }
     }
 }

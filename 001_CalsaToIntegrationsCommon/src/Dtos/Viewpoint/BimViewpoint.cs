@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace CalsaTo.Integrations.Common.Dtos.Viewpoint
 {
     /// <summary>
@@ -6,5 +8,15 @@ namespace CalsaTo.Integrations.Common.Dtos.Viewpoint
     public class BimViewpoint
     {
         public ViewDetails ViewDetails { get; set; }
+
+        public GuidBatch VisibilityGuidBatch { get; set; }
+
+        public GuidBatch SelectionGuidBatch { get; set; }
+
+        public GuidBatch TransparencyGuidBatch { get; set; }
+
+        public GuidBatch WireframeGuidBatch { get; set; }
+
+        public List<ColorGroup> ColorGroups { get; set; }
     }
 }

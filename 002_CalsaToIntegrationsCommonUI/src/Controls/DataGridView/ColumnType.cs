@@ -12,6 +12,7 @@ namespace CalsaTo.Integrations.Common.UI.Controls.DataGridView
         MultiSelectModelStackList = 4,
         MultiSelectIssueSetList = 5,
         Icon = 6,
-        Checkbox = 7
+        Checkbox = 7,
+        Button = 8
     }
 }

@@ -260,7 +260,7 @@ namespace CalsaTo.Integrations.Navisworks.UI.Controls.PublishClashes
 			this.publishButton = new System.Windows.Forms.Button();
 			this.cancelButton = new System.Windows.Forms.Button();
 			this.pnlHeadingTitle = new System.Windows.Forms.Panel();
-			this.clashDataGridViewControl1 = new CalsaTo.Integrations.Navisworks.UI.Controls.PublishClashes.ClashDataGridViewControl();
+			this.clashDataGridViewControl1 = new CalsaTo.Integrations.Navisworks.UI.Controls.ClashDataGridViewControl();
 			this.selectClashesPanel.SuspendLayout();
 			this.headerSelectClashesPanel.SuspendLayout();
 			this.lblPanel2.SuspendLayout();

@@ -235,7 +235,7 @@ namespace CalsaTo.Integrations.Navisworks.UI.Controls.PublishClashes
                 return Spinner;
             }
 
-            Spinner = new LoadingSpinner(SpinnerHostControl, SpinnerLocation.Center);
+            Spinner = new LoadingSpinner(SpinnerHostControl, SpinnerLocation.Centre);
 
             return Spinner;
         }
@@ -707,7 +707,7 @@ namespace CalsaTo.Integrations.Navisworks.UI.Controls.PublishClashes
             }
             var hasFilledModels = false;
 
-            using (new LoadingSpinner(this, SpinnerLocation.Center))
+            using (new LoadingSpinner(this, SpinnerLocation.Centre))
             {
                 await _bimApiService.ExceptionService.ExecuteAsyncVoid<Exception>(async () =>
                 {
@@ -929,7 +929,7 @@ namespace CalsaTo.Integrations.Navisworks.UI.Controls.PublishClashes
                     dataRow["CalvarixType"] = publishedIssues.GetIssueDetails(publishedIssue.id, c => c.type.ToString());
                     dataRow["CalvarixAssignedTo"] = publishedIssues.GetIssueDetails(publishedIssue.id, c => c?.assignee == null ? null : GetUserNameDtoById(c.assignee.userId));
                     dataRow["CalvarixAssignedToOriginal"] = publishedIssues.GetIssueDetails(publishedIssue.id, c => c?.assignee?.userId);
-                    dataRow["CalvarixDueDate"] = publishedIssues.GetIssueDetails(publishedIssue.id, c => c.dueDate);
+                    dataRow["CalvarixDueDate"] = (object)publishedIssues.GetIssueDetails(publishedIssue.id, c => c.dueDate) ?? DBNull.Value;
                     if (publishedIssue.OpenSets != null)
                     {
                         var openIssueSetIds = publishedIssue.OpenSets.Select(i => i.Id).ToHashSet();

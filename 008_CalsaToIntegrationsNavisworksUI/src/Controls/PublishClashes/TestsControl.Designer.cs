@@ -32,7 +32,7 @@ namespace CalsaTo.Integrations.Navisworks.UI.Controls.PublishClashes
             this.selectTestsPanel = new System.Windows.Forms.Panel();
             this.headerSelectTestsPanel = new System.Windows.Forms.Panel();
             this.selectTestsHeaderLabel = new System.Windows.Forms.Label();
-            this.testDataGridViewControl1 = new CalsaTo.Integrations.Navisworks.UI.Controls.PublishClashes.TestDataGridViewControl();
+            this.testDataGridViewControl1 = new CalsaTo.Integrations.Navisworks.UI.Controls.TestDataGridViewControl();
             this.lblTitle = new System.Windows.Forms.Label();
             this.bottomNavigationPanel = new System.Windows.Forms.Panel();
             this.nextButton = new System.Windows.Forms.Button();

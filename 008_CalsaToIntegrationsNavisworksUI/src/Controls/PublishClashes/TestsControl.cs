@@ -5,7 +5,6 @@ using CalsaTo.Integrations.Common.Permissions;
 using CalsaTo.Integrations.Common.Services;
 using CalsaTo.Integrations.Common.UI.Constants;
 using CalsaTo.Integrations.Navisworks.UI.ClashReporter;
-using CalsaTo.Integrations.Navisworks.UI.Resources.Language;
 using System;
 using System.Drawing;
 using System.Windows.Forms;

@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 
 namespace CalsaTo.Integrations.Common.UI.Controls.DataGridView.Comparers
@@ -14,6 +15,15 @@ namespace CalsaTo.Integrations.Common.UI.Controls.DataGridView.Comparers
             if (v is string && long.TryParse(v as string, out var number))
                 return number;
             return long.MaxValue;
+        }
+
+        /// <summary>
+        /// The value as text; an empty cell sorts as an empty string.
+        /// </summary>
+        public static string StringToSort(DataRow row)
+        {
+            var v = row[ColumnToSortBy];
+            return v is DBNull || v == null ? string.Empty : v.ToString();
         }
     }
 }

@@ -21,6 +21,8 @@ using Prism.Services.Dialogs;
 
 namespace CalsaTo.Integrations.Mvvm.Navisworks.ModelsAssociation.Dialogs.ViewModels
 {
+    using Events = CalsaTo.Integrations.Common.HeapAnalytics.Events;
+
     public class ModelsAssociationViewModel : DialogViewModel
     {
         private readonly IApplicationLoggingService _loggingService;

@@ -1,0 +1,10 @@
+namespace CalsaTo.Integrations.Common.Dtos.Clashes.Enums
+{
+    public enum ClashTestStatus
+    {
+        Ready,
+        Running,
+        Compacting,
+        Compacted
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace CalsaTo.Integrations.Common.Dtos.Clashes
+{
+    public class TestResultId
+    {
+        public Guid Id { get; set; }
+
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace CalsaTo.Integrations.Mvvm.Navisworks.ModelsAssociation.Models
+{
+    /// <summary>
+    /// The sortable columns of the mappings list.
+    /// </summary>
+    public enum SortingColumn
+    {
+        NavisworksModel,
+        MappingStatus
+    }
+}

@@ -1,0 +1,5 @@
+namespace CalsaTo.Integrations.Revit.UI.RevitWrappers;
+
+public interface SchemaWrapper
+{
+}

@@ -1,0 +1,16 @@
+// Stand-in for the Autodesk Navisworks API (Autodesk.Navisworks.Api.dll), written from the plug-in's calls:
+// plain in-memory data that a test or host example fills in; no CAD behaviour.
+
+using System;
+
+namespace Autodesk.Navisworks.Api.Interop
+{
+    public class LcOpState : IDisposable
+    {
+        public static LcOpState GetActiveInstance() => new LcOpState();
+
+        public void Dispose()
+        {
+        }
+    }
+}

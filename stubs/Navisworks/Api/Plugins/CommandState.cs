@@ -1,0 +1,18 @@
+// Stand-in for the Autodesk Navisworks API (Autodesk.Navisworks.Api.dll), written from the plug-in's calls:
+// plain in-memory data that a test or host example fills in; no CAD behaviour.
+
+namespace Autodesk.Navisworks.Api.Plugins
+{
+    public class CommandState
+    {
+        public CommandState()
+        {
+        }
+
+        public CommandState(bool isEnabled) => IsEnabled = isEnabled;
+
+        public bool IsEnabled { get; set; }
+        public bool IsVisible { get; set; } = true;
+        public bool IsChecked { get; set; }
+    }
+}

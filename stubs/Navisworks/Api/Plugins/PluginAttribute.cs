@@ -1,0 +1,20 @@
+// Stand-in for the Autodesk Navisworks API (Autodesk.Navisworks.Api.dll), written from the plug-in's calls:
+// plain in-memory data that a test or host example fills in; no CAD behaviour.
+
+using System;
+
+namespace Autodesk.Navisworks.Api.Plugins
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public class PluginAttribute : Attribute
+    {
+        public PluginAttribute(string name, string developerId)
+        {
+            Name = name;
+            DeveloperId = developerId;
+        }
+
+        public string Name { get; }
+        public string DeveloperId { get; }
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for the Autodesk Navisworks API (Autodesk.Navisworks.Api.dll), written from the plug-in's calls:
+// plain in-memory data that a test or host example fills in; no CAD behaviour.
+
+using System;
+
+namespace Autodesk.Navisworks.Api.Plugins
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public class StringsAttribute : Attribute
+    {
+        public StringsAttribute(string fileName) => FileName = fileName;
+
+        public string FileName { get; }
+    }
+}
