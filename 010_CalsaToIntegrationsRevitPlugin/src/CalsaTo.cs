@@ -93,7 +93,7 @@ namespace CalsaTo.Integrations.Revit.Plugin {
         /// </summary>
         private Action<Exception> HandleErrorCleanup => (ex) => {
             Logger.LogError(ex);
-            UiConnectionStateController.DisableRibbonButtons(false);
+            UiConnectionStateController.EnableRibbonButtons(false);
         };
 
         /// <summary>
