@@ -10,13 +10,17 @@ using CalsaTo.Integrations.Common.Enums;
 using CalsaTo.Integrations.Common.ErrorHandling;
 using CalsaTo.Integrations.Common.HeapAnalytics;
 using CalsaTo.Integrations.Common.Logging;
+using CalsaTo.Integrations.Common.Dtos.SavedViewpoints;
+using CalsaTo.Integrations.Common.Geometry;
 using CalsaTo.Integrations.Common.Services;
+using CalsaTo.Integrations.Mvvm.Dialogs.ViewModels;
 using CalsaTo.Integrations.Mvvm.Issues.Collections;
 using CalsaTo.Integrations.Mvvm.Issues.Services;
 using CalsaTo.Integrations.Mvvm.ModelsAssociation.Models;
 using CalsaTo.Integrations.Mvvm.ModelsAssociation.Services;
 using CalsaTo.Integrations.Mvvm.Services;
 using CalsaTo.Integrations.Mvvm.ViewModels;
+using Prism.Services.Dialogs;
 using Xunit;
 
 namespace CalsaTo.Integrations.Mvvm.Tests
@@ -54,6 +58,56 @@ namespace CalsaTo.Integrations.Mvvm.Tests
 
             public List<Common.Models.ModelStack> ChosenModels =>
                 AllModels.Where(m => AllModelViewModels.Single(v => v.Id == m.Id).IsSelected).ToList();
+        }
+
+        /// <summary>
+        /// The host's 3D view, showing one viewpoint.
+        /// </summary>
+        private sealed class Viewer(BimViewpoint currentView) : IViewer
+        {
+            public BimViewpoint GetViewpoint(bool includeSectionPlanes, bool includeMarkups, bool includeFilterVisibility) => currentView;
+            public bool IsModelLoaded() => true;
+            public void ApplyViewpoint(BimViewpoint viewpoint) => throw new NotSupportedException();
+            public void PointCameraOnSpheres(List<Sphere> spheres) => throw new NotSupportedException();
+            public void SaveCurrentViewpoint() => throw new NotSupportedException();
+            public void RestoreSavedViewpoint() => throw new NotSupportedException();
+            public void RestoreViewpointFromSavedViewpoint(SavedViewpoint savedViewpoint) => throw new NotSupportedException();
+        }
+
+        [Fact]
+        public async Task TheNewIssueDialogCreatesOneIssueWithTheCurrentView()
+        {
+            using (var session = new ServerSession())
+            {
+                var issueService = new IssueService(session.BimApi, session.Logger);
+                var createdIds = new List<Guid>();
+                issueService.IssuesAdded += createdIds.Add;
+                var currentView = new BimViewpoint { ViewDetails = new ViewDetails { Screenshot = new ViewpointScreenshot { Screenshot = new byte[] { 1, 2, 3 }, Name = "Stair B" } } };
+                var dialog = new CreateIssueViewModel(session.Logger, session.BimApi, session.AppSettings, session.ProjectData, session.Host,
+                    null, session.ErrorHandling, session.Analytics, new Viewer(currentView), issueService);
+                var loaded = new TaskCompletionSource<bool>();
+                dialog.PropertyChanged += (_, e) =>
+                {
+                    if (e.PropertyName == nameof(dialog.IsLoading) && !dialog.IsLoading) loaded.TrySetResult(true);
+                };
+                var closed = new TaskCompletionSource<IDialogResult>();
+                dialog.RequestClose += result => closed.TrySetResult(result);
+
+                dialog.OnDialogOpened(new DialogParameters());
+                Assert.Same(loaded.Task, await Task.WhenAny(loaded.Task, Task.Delay(10000)));
+                dialog.IssueTitle = "Handrail too low";
+                dialog.Models.Single(m => m.DocumentNumberOrName == "RSC-STR-M3-001").IsSelected = true;
+                dialog.CreateCommand.Execute();
+                Assert.Same(closed.Task, await Task.WhenAny(closed.Task, Task.Delay(10000)));
+
+                Assert.Equal(ButtonResult.OK, closed.Task.Result.Result);
+                var issue = await session.BimApi.GetIssue(ServerSession.ProjectId, createdIds.Single(), true, CancellationToken.None);
+                Assert.Equal(("Handrail too low", IssueType.Punchlist, IssueStatus.Open), (issue.title, issue.type, issue.status));
+                Assert.Equal(new[] { "ms-rsc-str" },
+                    (await session.BimApi.GetSubjects(ServerSession.ProjectId, issue.id, CancellationToken.None)).Select(s => s.modelStackId));
+                var viewpoint = await session.BimApi.GetViewpoint(ServerSession.ProjectId, issue.firstModelViewpointId, CancellationToken.None);
+                Assert.Equal("Stair B", viewpoint.ViewDetails.Screenshot.Name);
+            }
         }
 
         [Fact]

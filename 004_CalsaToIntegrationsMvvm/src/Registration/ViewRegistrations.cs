@@ -52,6 +52,8 @@ public static class ViewRegistrations
         Register<DisplayViewPointView>(containerRegistry, "DisplayViewPointView");
         Register<MessageBoxView>(containerRegistry, "MessageBoxView");
         Register<ProgressDialogView>(containerRegistry, "ProgressDialogView");
+        Register<SignInView>(containerRegistry, "SignInView");
+        Register<CreateIssueView>(containerRegistry, "CreateIssueView");
     }
 
     private static void Register<TView>(IContainerRegistry containerRegistry, string name)

@@ -1,7 +1,7 @@
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace CalsaTo.Integrations.Common.UI
+namespace CalsaTo.Integrations.Common
 {
     /// <summary>
     /// Signs the user in to a Calvarix instance by one of the login routes, and checks that an
