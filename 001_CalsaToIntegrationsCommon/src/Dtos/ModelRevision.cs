@@ -10,9 +10,7 @@ namespace CalsaTo.Integrations.Common.Dtos
         public string FileName { get; set; }
         public long Size { get; set; }
         public int VersionNumber { get; set; }
-        public DateTime? UploadedOn { get; set; }
         public UserInfo UploadedBy { get; set; }
-        public bool ProjectWide { get; set; }
         public List<AccessControlEntry> AccessControlList { get; set; }
     }
 }
