@@ -87,8 +87,8 @@
 //       the uploader or a project ADMIN shares with project members (others 400)
 //
 // OpenCDE (OpenCdeRoutes.cs). The OpenCDE client always calls https://<host> on 443: after Start, AddTlsPort(443) serves
-// every route over TLS too (Mono's HttpListener takes the certificate from ~/.config/.mono/httplistener/443.cer and
-// 443.pvk). {base} = scheme://authority of the request; Bearer except where noted; the documents API at {base}/documents/1.0.
+// every route over TLS too, with the self-signed certificate localhost.pfx (localhost.pem for clients to trust).
+// {base} = scheme://authority of the request; Bearer except where noted; the documents API at {base}/documents/1.0.
 //  GET  /foundation/versions (no auth) -> {versions:[{api_id:"documents", version_id:"1.0", detailed_version,
 //       api_base_url:"{base}/documents/1.0"}]}
 //  POST /documents/1.0/upload-documents {callback:{url, expires_in}, server_context, files:[{session_file_id, document_id
@@ -157,11 +157,12 @@ namespace CalvarixStub
         public CalvarixServer(int port = 0, string seedFilePath = null)
         {
             _requestedPort = port;
-            _state = State.Load(seedFilePath ?? Path.Combine(
-                Path.GetDirectoryName(typeof(CalvarixServer).Assembly.Location) ?? ".", "seed.json"));
+            _state = State.Load(seedFilePath ?? Path.Combine(AssemblyFolder, "seed.json"));
             AccessTokenLifetime = TimeSpan.FromSeconds(_state.accessTokenLifetimeSeconds);
             _routes = BuildRoutes();
         }
+
+        private static string AssemblyFolder => Path.GetDirectoryName(typeof(CalvarixServer).Assembly.Location) ?? ".";
 
         public int Port { get; private set; }
         public string BaseUrl => "http://127.0.0.1:" + Port;
@@ -215,6 +216,7 @@ namespace CalvarixStub
         {
             var listener = _listener;
             _listener = null;
+            _tlsListener?.Stop();
             // Mono's Close also throws (AggregateException, IOException) when it closes a TLS connection the client aborted.
             try { listener?.Close(); } catch (Exception ex) when (ex is ObjectDisposedException || ex is AggregateException || ex is IOException) { }
         }

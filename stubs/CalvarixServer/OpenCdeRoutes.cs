@@ -4,7 +4,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Authentication;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 
 namespace CalvarixStub
@@ -32,6 +38,8 @@ namespace CalvarixStub
         private readonly List<OpenCdeDocument> _documents = new List<OpenCdeDocument>();
         private readonly Dictionary<string, CdeUpload> _uploads = new Dictionary<string, CdeUpload>();
         private readonly Dictionary<string, CdeSelection> _selections = new Dictionary<string, CdeSelection>();
+        private TcpListener _tlsListener;
+        private int _tlsBackPort = -1;
 
         /// <summary>Size of the parts the upload instructions cut a file into.</summary>
         public int OpenCdePartSize { get; set; } = 5 << 20;
@@ -51,13 +59,69 @@ namespace CalvarixStub
         }
 
         /// <summary>
-        /// Serves every route over TLS too, on https://127.0.0.1:port (call after Start; Stop ends it). The OpenCDE
-        /// client always calls https://host on 443. Mono's HttpListener takes the certificate from
-        /// ~/.config/.mono/httplistener/port.cer and port.pvk.
+        /// The self-signed certificate of the TLS port (CN localhost, IP 127.0.0.1), localhost.pfx beside this assembly;
+        /// localhost.pem beside it holds the certificate alone, for curl's CURL_CA_BUNDLE.
         /// </summary>
-        public void AddTlsPort(int port = 443) => _listener.Prefixes.Add($"https://127.0.0.1:{port}/");
+        public static X509Certificate2 TlsCertificate => new X509Certificate2(Path.Combine(AssemblyFolder, "localhost.pfx"), "");
 
-        private static string Base(Call c) => c.Request.Url.GetLeftPart(UriPartial.Authority);
+        public static string TlsCertificatePemFile => Path.Combine(AssemblyFolder, "localhost.pem");
+
+        /// <summary>
+        /// Serves every route over TLS too, on https://127.0.0.1:port (call after Start; Stop ends it). The OpenCDE
+        /// client always calls https://host on 443. An SslStream with TlsCertificate takes each connection and hands
+        /// its bytes on to a plain port of this server's listener, whose requests answer with https URLs.
+        /// </summary>
+        public void AddTlsPort(int port = 443)
+        {
+            var certificate = TlsCertificate;
+            var tls = new TcpListener(IPAddress.Loopback, port);
+            tls.Start();
+            _tlsBackPort = FindFreePort();
+            _listener.Prefixes.Add($"http://127.0.0.1:{_tlsBackPort}/");
+            _tlsListener = tls;
+            Task.Run(async () =>
+            {
+                while (true)
+                {
+                    TcpClient client;
+                    try
+                    {
+                        client = await tls.AcceptTcpClientAsync().ConfigureAwait(false);
+                    }
+                    catch (Exception ex) when (ex is SocketException || ex is ObjectDisposedException)
+                    {
+                        return;
+                    }
+                    _ = Task.Run(() => ForwardTls(client, certificate));
+                }
+            });
+        }
+
+        private async Task ForwardTls(TcpClient client, X509Certificate2 certificate)
+        {
+            using (client)
+            using (var back = new TcpClient())
+            {
+                try
+                {
+                    var secure = new SslStream(client.GetStream());
+                    await secure.AuthenticateAsServerAsync(certificate, false,
+                        SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false).ConfigureAwait(false);
+                    await back.ConnectAsync(IPAddress.Loopback, _tlsBackPort).ConfigureAwait(false);
+                    var plain = back.GetStream();
+                    await Task.WhenAny(secure.CopyToAsync(plain), plain.CopyToAsync(secure)).ConfigureAwait(false);
+                }
+                catch (Exception ex) when (ex is IOException || ex is AuthenticationException || ex is SocketException
+                                           || ex is ObjectDisposedException)
+                {
+                    // The client went away or refused the certificate.
+                }
+            }
+        }
+
+        private string Base(Call c) => c.Request.LocalEndPoint.Port == _tlsBackPort
+            ? "https://" + c.Request.Headers["Host"]
+            : c.Request.Url.GetLeftPart(UriPartial.Authority);
 
         private Answer FoundationVersions(Call c) => Ok(new JObject
         {

@@ -1,6 +1,8 @@
 // Part of the Calvarix stand-in (see CalvarixServer.cs): the command line.
 // mono CalvarixServer.exe [--port 5055] [--seed path/to/seed.json] [--token-lifetime seconds]; stops on Ctrl+C.
+// It also serves every route over TLS on 443, the OpenCDE client's port (binding it needs the right to).
 using System;
+using System.Net.Sockets;
 using System.Threading;
 
 namespace CalvarixStub
@@ -28,6 +30,15 @@ namespace CalvarixStub
             if (tokenLifetime > 0) server.AccessTokenLifetime = TimeSpan.FromSeconds(tokenLifetime);
             server.Start();
             Console.WriteLine($"Calvarix stand-in listening on {server.BaseUrl} (Ctrl+C stops it)");
+            try
+            {
+                server.AddTlsPort();
+                Console.WriteLine($"OpenCDE routes also on https://127.0.0.1:443 (certificate: {CalvarixServer.TlsCertificatePemFile})");
+            }
+            catch (SocketException ex)
+            {
+                Console.Error.WriteLine("No TLS on 443 (the OpenCDE client's port): " + ex.Message);
+            }
 
             var stop = new ManualResetEventSlim();
             Console.CancelKeyPress += (_, e) =>

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Security;
-using System.Security.Cryptography.X509Certificates;
 using CalsaTo.Integrations.Common;
 using CalsaTo.Integrations.Common.Enums;
 using CalsaTo.Integrations.Common.IO;
@@ -28,15 +27,13 @@ namespace CalsaTo.Integrations.OpenCde.Tests
     internal sealed class OpenCdeSession : IDisposable
     {
         public const string Riverside = "1001";
-        private static readonly string Certificates =
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "httplistener");
         private readonly StringWriter _serverLog = new StringWriter();
         private readonly CalvarixTestSession _calvarix = new CalvarixTestSession(HostApplication.Navisworks);
 
         static OpenCdeSession()
         {
-            // The server's self-signed certificate (written by .ci/test) is trusted for these tests.
-            var trusted = new X509Certificate2(Path.Combine(Certificates, "443.cer")).GetCertHashString();
+            // The server's self-signed certificate is trusted for these tests.
+            var trusted = CalvarixServer.TlsCertificate.GetCertHashString();
             ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) =>
                 errors == SslPolicyErrors.None || certificate?.GetCertHashString() == trusted;
             NetworkUtils.BrowserProcessService = new StandInBrowser();
@@ -107,7 +104,7 @@ namespace CalsaTo.Integrations.OpenCde.Tests
 
                 var start = new ProcessStartInfo(Path.Combine(folder.FullName, "stubs", "browser", "xdg-open"), $"\"{url}\"")
                     { UseShellExecute = false };
-                start.EnvironmentVariables["CURL_CA_BUNDLE"] = Path.Combine(Certificates, "443.pem");
+                start.EnvironmentVariables["CURL_CA_BUNDLE"] = CalvarixServer.TlsCertificatePemFile;
                 Process.Start(start);
             }
         }
