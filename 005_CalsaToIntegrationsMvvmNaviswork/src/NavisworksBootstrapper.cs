@@ -6,6 +6,8 @@ using CalsaTo.Integrations.Mvvm.Navisworks.ModelsAssociation.Services;
 using CalsaTo.Integrations.Mvvm.Navisworks.Providers;
 using CalsaTo.Integrations.Navisworks.UI;
 using CalsaTo.Integrations.Registration;
+using CalsaTo.Integrations.WinFormsIntegration.ViewModels;
+using CalsaTo.Integrations.WinFormsIntegration.Views;
 using DryIoc;
 using Prism.DryIoc;
 using Prism.Ioc;
@@ -35,6 +37,8 @@ namespace CalsaTo.Integrations.Mvvm.Navisworks
             containerRegistry.Register(typeof(object), typeof(ModelsAssociationView), nameof(ModelsAssociationView));
             containerRegistry.Register(typeof(object), typeof(MappingsConfirmationView), nameof(MappingsConfirmationView));
             containerRegistry.Register(typeof(object), typeof(IssuesFromViewpointsView), nameof(IssuesFromViewpointsView));
+            // The view the WinForms panes navigate to; its view model puts the pane's control into it.
+            containerRegistry.RegisterForNavigation<WinFormHost, WinFormHostViewModel>();
 
             // The version string is built once, at registration time, and captured by the factory
             // below, so every resolve sees the same value.

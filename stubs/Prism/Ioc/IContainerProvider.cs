@@ -1,5 +1,6 @@
 // Stand-in for the Prism library, written from the calls the project makes (not the real library).
 using System;
+using Prism.Mvvm;
 
 namespace Prism.Ioc;
 
@@ -34,4 +35,11 @@ public static class ContainerExtensions
 
     public static IContainerRegistry RegisterSingleton<TFrom, TTo>(this IContainerRegistry registry) where TTo : TFrom =>
         registry.RegisterSingleton(typeof(TFrom), typeof(TTo));
+
+    /// <summary>Registers the view under its type name for navigation; navigation gives it a TViewModel.</summary>
+    public static IContainerRegistry RegisterForNavigation<TView, TViewModel>(this IContainerRegistry registry)
+    {
+        ViewModelLocationProvider.Register<TView, TViewModel>();
+        return registry.Register(typeof(object), typeof(TView), typeof(TView).Name);
+    }
 }

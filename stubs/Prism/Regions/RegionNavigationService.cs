@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Windows;
 using Prism.Common;
 using Prism.Ioc;
+using Prism.Mvvm;
 
 namespace Prism.Regions;
 
@@ -24,8 +25,8 @@ public interface IRegionNavigationJournal
 
 /// <summary>
 /// Navigating tells the active view it is left (and removes it if its lifetime says so), reuses
-/// a view of that name that accepts the navigation or adds a newly resolved one, activates it and
-/// tells it it is navigated to.
+/// a view of that name that accepts the navigation or adds a newly resolved one (given the view
+/// model registered for it), activates it and tells it it is navigated to.
 /// </summary>
 public class RegionNavigationService : IRegionNavigationService, IRegionNavigationJournal
 {
@@ -75,6 +76,10 @@ public class RegionNavigationService : IRegionNavigationService, IRegionNavigati
         if (view == null)
         {
             view = _container.Resolve(typeof(object), source);
+            if (view is FrameworkElement { DataContext: null } element && ViewModelLocationProvider.GetViewModelType(view.GetType()) is { } viewModelType)
+            {
+                element.DataContext = _container.Resolve(viewModelType);
+            }
             Region.Add(view, source);
         }
         Region.Activate(view);
