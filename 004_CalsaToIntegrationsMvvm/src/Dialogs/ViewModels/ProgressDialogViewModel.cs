@@ -8,11 +8,12 @@ using Prism.Services.Dialogs;
 namespace CalsaTo.Integrations.Mvvm.Dialogs.ViewModels;
 
 /// <summary>
-/// The "ProgressDialogView" dialog. Opening it starts the operation passed as the opened action;
-/// the operation's progress provider updates the dialog and closes it when it completes or aborts.
+/// The "ProgressDialogView" dialog. The operation passed as the opened action starts once the
+/// dialog service listens for close requests (when the window has loaded); the operation's progress
+/// provider updates the dialog and closes it when it completes or aborts, even at once.
 /// Until then the dialog cannot be closed, only cancelled while cancellation is available.
 /// </summary>
-public class ProgressDialogViewModel : DialogViewModel
+public class ProgressDialogViewModel : DialogViewModel, IDialogAware
 {
     private const string ProgressDataProviderParameterKey = nameof(ProgressDataProviderParameterKey);
     private const string TitleParameterKey = nameof(TitleParameterKey);
@@ -33,6 +34,7 @@ public class ProgressDialogViewModel : DialogViewModel
     private string _generalRemainingText;
     private float _progressRatio;
     private bool _isCancellationAvailable = true;
+    private readonly TaskCompletionSource<bool> _closeRequestsHeard = new(TaskCreationOptions.RunContinuationsAsynchronously);
 
     public ProgressDialogViewModel() : base(string.Empty)
     {
@@ -41,6 +43,16 @@ public class ProgressDialogViewModel : DialogViewModel
     }
 
     public DelegateCommand CancelCommand { get; }
+
+    public new event Action<IDialogResult> RequestClose
+    {
+        add
+        {
+            base.RequestClose += value;
+            _closeRequestsHeard.TrySetResult(true);
+        }
+        remove => base.RequestClose -= value;
+    }
 
     public string SubTitleText
     {
@@ -107,6 +119,7 @@ public class ProgressDialogViewModel : DialogViewModel
         var dialogOpenedAction = parameters.GetValue<Func<Task>>(DialogOpenedActionParameterKey);
         if (dialogOpenedAction != null)
         {
+            await _closeRequestsHeard.Task;
             await dialogOpenedAction();
         }
     }
