@@ -486,6 +486,7 @@ namespace CalsaTo.Integrations.Navisworks.Plugin
             _modelsSynchronizationService = ContainerProvider.Resolve<IModelsSynchronizationService>();
             _dialogService = ContainerProvider.Resolve<IDesignIssueDialogService>();
             _appSettings = ContainerProvider.Resolve<IAppSettings>();
+            DevelopmentFeaturesEnabledState.Initialize(_appSettings);
             // The project change handler is built directly and not resolved, because it needs a
             // reference to this handler.
             _projectChangeHandler = new NavisworksProjectChangeHandler(ContainerProvider, this);

@@ -72,6 +72,7 @@ namespace CalsaTo.Integrations.Revit.Plugin {
         private void InitializeDependencies()
         {
             AppSettings = ContainerProvider.Resolve<IAppSettings>();
+            DevelopmentFeaturesEnabledState.Initialize(AppSettings);
             Logger = ContainerProvider.Resolve<IApplicationLoggingService>();
             BimApiService = ContainerProvider.Resolve<IBimApiService>();
             MessageBoxService = ContainerProvider.Resolve<MessageBoxService>();
