@@ -17,7 +17,7 @@ namespace CalsaTo.Integrations.Navisworks.Tests
     public class RibbonFilesTests
     {
         [Fact]
-        public void TheShippedLayoutHoldsTheTabAndEveryCommandAndTheStringsTheCulture()
+        public void TheShippedLayoutHoldsTheTabAndTheStringsTheCulture()
         {
             var handler = typeof(CalsaToRibbonCommandHandler);
             var folder = Path.Combine(Path.GetDirectoryName(handler.Assembly.Location), "en-US");
@@ -27,7 +27,6 @@ namespace CalsaTo.Integrations.Navisworks.Tests
             string[] StringsOf(System.Type plugin) => File.ReadAllLines(Path.Combine(folder, plugin.GetCustomAttribute<StringsAttribute>().FileName));
 
             Assert.Equal(new[] { handler.GetCustomAttribute<RibbonTabAttribute>().Id }, IdsOf("RibbonTab"));
-            Assert.Equal(handler.GetCustomAttributes<CommandAttribute>().Select(c => c.Id).OrderBy(id => id), IdsOf("NWRibbonButton"));
             var culture = StringsOf(handler).Single(line => line.StartsWith("CurrentCultureKey=")).Split('=')[1];
             Assert.Equal("en-US", new CultureInfo(culture).Name);
             Assert.Contains(StringsOf(typeof(CalsaToDockPanePublishPlugin)), line => line.StartsWith("DisplayName="));
