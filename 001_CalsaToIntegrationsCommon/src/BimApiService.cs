@@ -253,6 +253,12 @@ namespace CalsaTo.Integrations.Common
             return SendAsync<CommentDto>(Method.Post, $"{ProjectsPath}/{projectId}/issues/{issueId}/comments", comment, cancellationToken);
         }
 
+        public Task<IList<ActivityResource>> GetActivities(long projectId, Guid issueId, CancellationToken cancellationToken)
+        {
+            return SendAsync<IList<ActivityResource>>(Method.Get, $"{ProjectsPath}/{projectId}/issues/{issueId}/activities", null,
+                cancellationToken);
+        }
+
         public async Task<IEnumerable<ModelStackDto>> ListModelStacks(long projectId, CancellationToken cancellationToken)
         {
             return await SendAsync<List<ModelStackDto>>(Method.Get, $"{ProjectsPath}/{projectId}/model-stacks", null, cancellationToken)

@@ -89,6 +89,11 @@ namespace CalsaTo.Integrations.Common
         Task<IList<CommentDto>> GetComments(long projectId, Guid issueId, CancellationToken cancellationToken);
         Task<CommentDto> AddComment(long projectId, Guid issueId, AddCommentDto comment, CancellationToken cancellationToken);
 
+        /// <summary>
+        /// The issue's history (its event log), oldest first.
+        /// </summary>
+        Task<IList<ActivityResource>> GetActivities(long projectId, Guid issueId, CancellationToken cancellationToken);
+
         Task<IEnumerable<ModelStackDto>> ListModelStacks(long projectId, CancellationToken cancellationToken);
 
         /// <summary>

@@ -48,8 +48,9 @@
 //  POST /api/v1/projects/{p}/issue-sets  AddIssueSetDto {Name, IssueIds:[{issueId}], Members:[{Role:Owner|Member,
 //                                        UserId}], startDate, endDate} -> 201 IssueSetDto (creator is an owner)
 //  POST /api/v1/projects/{p}/issues/query[?shape=legacy]  PagedIssuesQuery {page (1-based), pageSize (20),
-//       statuses, priorities, types, issueSetIds, assigneeUserIds (null entry = unassigned), ownedByMe,
-//       overdueByDate, searchQuery (title, description, number), targetPageIssueId (answers the page holding it)}
+//       statuses, priorities (NoPriority: none set), types, issueSetIds (null entry = in no set),
+//       assigneeUserIds (null entry = unassigned), ownedByMe, overdueByDate, searchQuery (title, description, number),
+//       targetPageIssueId (answers the page holding it)}
 //       -> {metadata:{number,size,totalElements,totalPages}, content:[IssueDto]}, newest issue number first;
 //          shape=legacy -> {page:{...}, embedded:{issueResourceList:[IssueDto]}}
 //  GET  /api/v1/projects/{p}/issues/filter-options -> FilterOptionsDto {assignedUserIds:[ids, null if unassigned]}
@@ -63,8 +64,9 @@
 //                                        calvarixOrganizationId, externalUserId}, createdOn, lastModifiedOn, clashMetadata}
 //  GET  /api/v1/projects/{p}/issues/{id} -> IssueDto
 //  PUT  /api/v1/projects/{p}/issues/{id} UpdateIssueDto {Title, description, dueDate, type, status, assigneeId,
-//       issueSetId | issueSetIds, Priority} -> IssueDto. A null or absent field keeps its value; assigneeId 0,
-//       dueDate "" and issueSetId Guid.Empty (or issueSetIds []) clear; type and status are applied when present.
+//       issueSetId | issueSetIds, Priority} -> IssueDto. The fields sent replace the issue's: Title is required, a null
+//       or absent description, dueDate, Priority or assigneeId clears it; type and status are applied when present;
+//       the sets are replaced when issueSetIds (or issueSetId; Guid.Empty, [] clear) is sent, else kept.
 //       Rights: Permissions.canEdit for title/description/type/priority/dueDate/sets, canEditStatus, canEditAssignee.
 //  GET  /api/v1/projects/{p}/issues/{id}/subjects -> [ModelRevisionSpecifier {modelStackId, modelRevisionId}]
 //  PUT  /api/v1/projects/{p}/issues/{id}/subjects [ModelRevisionSpecifier] -> the stored list (stacks and
@@ -75,6 +77,11 @@
 //       {id, type, viewpointId}; needs canEdit. IssueDto.firstModelViewpointId is the first one added.
 //  GET  /api/v1/projects/{p}/issues/{id}/comments -> [CommentDto {Id, Text, CreatedOn, CreatedBy}], oldest first
 //  POST /api/v1/projects/{p}/issues/{id}/comments AddCommentDto {comment} -> 201 CommentDto; 400 when blank
+//  GET  /api/v1/projects/{p}/issues/{id}/activities -> [ActivityResource {Id, IssueId, ProjectId, Type, CreatedBy,
+//       CreatedOn, UserAgent:{name, version} (from the User-Agent header), Payload:{Before, After}}], oldest first: one
+//       for each create (IssueCreated), field change (Issue<Title|Description|Type|Status|Priority|Assignee|DueDate>
+//       Changed; assignees as {userId, organizationId}), set change (IssueSetChanged, the set ids) and model change
+//       (IssueRelatedModelAdded/Removed, After: the subjects added/removed) made here; the seed's issues have none.
 //  GET  /api/v1/projects/{p}/model-stacks -> [{id, name, documentMetadata:{documentNumber, title, discipline,
 //       revision}, currentRevision (id of the latest visible revision), revisions:[ModelRevision]}], only the revisions the user may see (project-wide,
 //       uploaded by or shared with the user). ModelRevision: {id, modelStackId, fileName, size, versionNumber,
@@ -247,7 +254,7 @@ namespace CalvarixStub
             new Route("POST", "api/v1/projects/{}/issues", true, CreateIssue),
             new Route("GET", "api/v1/projects/{}/issues/{}", true, c => Ok(IssueJson(Issue(c), c))),
             new Route("PUT", "api/v1/projects/{}/issues/{}", true, UpdateIssue),
-            new Route("GET", "api/v1/projects/{}/issues/{}/subjects", true, c => Ok(SubjectsJson(Issue(c)))),
+            new Route("GET", "api/v1/projects/{}/issues/{}/subjects", true, c => Ok(SubjectsJson(Issue(c).subjects))),
             new Route("PUT", "api/v1/projects/{}/issues/{}/subjects", true, UpdateSubjects),
             new Route("POST", "api/v1/projects/{}/issues/{}/viewpoints", true, AddViewpoint),
             new Route("POST", "api/v1/projects/{}/viewpoints", true, c => Created(new JObject
@@ -257,6 +264,7 @@ namespace CalvarixStub
             new Route("GET", "api/v1/projects/{}/issues/{}/comments", true, c => Ok(new JArray(Issue(c).comments
                 .OrderBy(m => m.createdOn).Select(CommentJson)))),
             new Route("POST", "api/v1/projects/{}/issues/{}/comments", true, AddComment),
+            new Route("GET", "api/v1/projects/{}/issues/{}/activities", true, c => Ok(new JArray(Issue(c).activities))),
             new Route("GET", "api/v1/projects/{}/model-stacks", true, c => Ok(new JArray(_state.modelStacks
                 .Where(s => s.projectId == Project(c, false).id).Select(s => StackJson(s, c.User))))),
             new Route("POST", "api/v1/projects/{}/model-stacks/{}/revisions", true, UploadRevision),
@@ -647,6 +655,9 @@ namespace CalvarixStub
                 var list = role == "Owner" ? set.owners : set.contributors;
                 if (!set.owners.Contains(userId) && !set.contributors.Contains(userId)) list.Add(userId);
             }
+            foreach (var issue in _state.issues.Where(i => set.issueIds.Contains(i.id)))
+                Record(issue, c, "IssueSetChanged", new JArray(_state.SetsOf(issue).Select(s => s.id)),
+                    new JArray(_state.SetsOf(issue).Select(s => s.id).Append(set.id)));
             _state.issueSets.Add(set);
             return Created(IssueSetJson(set, c));
         }
@@ -694,7 +705,8 @@ namespace CalvarixStub
             var statuses = Items(Get(q, "statuses")).Select(t => Vocabulary(t, Statuses, "statuses")).ToList();
             var priorities = Items(Get(q, "priorities")).Select(t => Vocabulary(t, Priorities, "priorities")).ToList();
             var types = Items(Get(q, "types")).Select(t => Vocabulary(t, Types, "types")).ToList();
-            var setIds = Items(Get(q, "issueSetIds")).Select(t => ParseGuid(t, "issueSetIds")).ToList();
+            var setIds = Items(Get(q, "issueSetIds"))
+                .Select(t => Str(t) == null ? (Guid?)null : ParseGuid(t, "issueSetIds")).ToList();
             var assignees = Items(Get(q, "assigneeUserIds")).Select(Long).ToList();
             var ownedByMe = (bool?)Get(q, "ownedByMe") ?? false;
             var overdueBy = Date(Get(q, "overdueByDate"), "overdueByDate");
@@ -702,9 +714,10 @@ namespace CalvarixStub
 
             var found = _state.issues.Where(i => i.projectId == project.id
                     && (statuses.Count == 0 || statuses.Contains(i.status))
-                    && (priorities.Count == 0 || priorities.Contains(i.priority ?? "None"))
+                    && (priorities.Count == 0 || priorities.Contains(i.priority ?? "NoPriority"))
                     && (types.Count == 0 || types.Contains(i.type))
-                    && (setIds.Count == 0 || _state.SetsOf(i).Any(s => setIds.Contains(s.id)))
+                    && (setIds.Count == 0 || _state.SetsOf(i).Any(s => setIds.Contains(s.id))
+                        || (setIds.Contains(null) && !_state.SetsOf(i).Any()))
                     && (assignees.Count == 0 || assignees.Contains(i.assigneeUserId))
                     && (!ownedByMe || i.ownerUserIds.Contains(me))
                     && (overdueBy == null || (i.dueDate < overdueBy && i.status != "Solved" && i.status != "Closed"))
@@ -776,6 +789,7 @@ namespace CalvarixStub
             var sets = SetsIn(project, Items(Get(b, "IssueSetIds")).Select(t => ParseGuid(t, "IssueSetIds")));
             _state.issues.Add(issue);
             sets.ForEach(s => s.issueIds.Add(issue.id));
+            Record(issue, c, "IssueCreated");
             return Created(IssueJson(issue, c));
         }
 
@@ -791,29 +805,42 @@ namespace CalvarixStub
             }
 
             // Validate everything first, then apply, so a refused update changes nothing.
-            var title = Get(b, "Title") == null ? issue.title : Title(Str(Get(b, "Title")));
-            var description = Get(b, "description") == null ? issue.description : Description(Str(Get(b, "description")));
+            var title = Title(Str(Get(b, "Title")));
+            var description = Description(Str(Get(b, "description")) ?? "");
             var type = Get(b, "type") == null ? issue.type : Vocabulary(Get(b, "type"), Types, "type");
             var status = Get(b, "status") == null ? issue.status : Vocabulary(Get(b, "status"), Statuses, "status");
-            var priority = Get(b, "Priority") == null ? issue.priority : Vocabulary(Get(b, "Priority"), Priorities, "Priority");
-            var dueDate = Get(b, "dueDate") == null ? issue.dueDate : Date(Get(b, "dueDate"), "dueDate");
-            var assignee = Long(Get(b, "assigneeId")) is long a
-                ? (a == 0 ? (long?)null : AssignableMember(project, a)) : issue.assigneeUserId;
+            var priority = Get(b, "Priority") == null ? null : Vocabulary(Get(b, "Priority"), Priorities, "Priority");
+            var dueDate = Date(Get(b, "dueDate"), "dueDate");
+            var assignee = Long(Get(b, "assigneeId")) is long a ? AssignableMember(project, a) : (long?)null;
             List<IssueSet> sets = null;
             if (Get(b, "issueSetIds") != null)
                 sets = SetsIn(project, Items(Get(b, "issueSetIds")).Select(t => ParseGuid(t, "issueSetIds")));
             else if (Get(b, "issueSetId") != null)
                 sets = SetsIn(project, new[] { ParseGuid(Get(b, "issueSetId"), "issueSetId") }.Where(g => g != Guid.Empty));
+            var setsChanged = sets != null && !new HashSet<IssueSet>(sets).SetEquals(_state.SetsOf(issue));
 
             if (title != issue.title) Require("canEdit", "the title");
             if (description != issue.description) Require("canEdit", "the description");
             if (type != issue.type) Require("canEdit", "the type");
             if (priority != issue.priority) Require("canEdit", "the priority");
             if (dueDate != issue.dueDate) Require("canEdit", "the due date");
-            if (sets != null && !new HashSet<IssueSet>(sets).SetEquals(_state.SetsOf(issue))) Require("canEdit", "the issue sets");
+            if (setsChanged) Require("canEdit", "the issue sets");
             if (status != issue.status) Require("canEditStatus", "the status");
             if (assignee != issue.assigneeUserId) Require("canEditAssignee", "the assignee");
 
+            void Changed(string activityType, JToken before, JToken after)
+            {
+                if (!JToken.DeepEquals(before, after)) Record(issue, c, activityType, before, after);
+            }
+            Changed("IssueTitleChanged", issue.title, title);
+            Changed("IssueDescriptionChanged", issue.description, description);
+            Changed("IssueTypeChanged", issue.type, type);
+            Changed("IssueStatusChanged", issue.status, status);
+            Changed("IssuePriorityChanged", issue.priority, priority);
+            Changed("IssueAssigneeChanged", UserDetails(issue.assigneeUserId), UserDetails(assignee));
+            Changed("IssueDueDateChanged", issue.dueDate, dueDate);
+            if (setsChanged)
+                Record(issue, c, "IssueSetChanged", new JArray(_state.SetsOf(issue).Select(s => s.id)), new JArray(sets.Select(s => s.id)));
             (issue.title, issue.description, issue.type, issue.status) = (title, description, type, status);
             (issue.priority, issue.dueDate, issue.assigneeUserId) = (priority, dueDate, assignee);
             if (sets != null)
@@ -841,8 +868,21 @@ namespace CalvarixStub
             description != null && description.Length > 1000
                 ? throw BadRequest("description is longer than 1000 characters") : description;
 
-        private static JArray SubjectsJson(Issue issue) => new JArray(issue.subjects.Select(s =>
+        private static JArray SubjectsJson(IEnumerable<Subject> subjects) => new JArray(subjects.Select(s =>
             new JObject { ["modelStackId"] = s.modelStackId, ["modelRevisionId"] = s.modelRevisionId }));
+
+        /// <summary>Adds an activity of the calling user to the issue's history.</summary>
+        private void Record(Issue issue, Call c, string type, JToken before = null, JToken after = null)
+        {
+            var agent = (c.Request.UserAgent ?? "").Split(' ')[0].Split('/');
+            issue.activities.Add(new JObject
+            {
+                ["Id"] = Guid.NewGuid(), ["IssueId"] = issue.id, ["ProjectId"] = issue.projectId, ["Type"] = type,
+                ["CreatedBy"] = Actor(c.User.userId), ["CreatedOn"] = DateTime.UtcNow,
+                ["UserAgent"] = new JObject { ["name"] = agent[0], ["version"] = agent.Length > 1 ? agent[1] : null },
+                ["Payload"] = new JObject { ["Before"] = before, ["After"] = after }
+            });
+        }
 
         private Answer UpdateSubjects(Call c)
         {
@@ -861,10 +901,14 @@ namespace CalvarixStub
                 if (subjects.All(s => s.modelStackId != stackId))
                     subjects.Add(new Subject { modelStackId = stackId, modelRevisionId = revisionId });
             }
+            var added = subjects.Where(s => issue.subjects.All(o => o.modelStackId != s.modelStackId)).ToList();
+            var removed = issue.subjects.Where(o => subjects.All(s => s.modelStackId != o.modelStackId)).ToList();
+            if (added.Count > 0) Record(issue, c, "IssueRelatedModelAdded", null, SubjectsJson(added));
+            if (removed.Count > 0) Record(issue, c, "IssueRelatedModelRemoved", null, SubjectsJson(removed));
             issue.subjects = subjects;
             issue.lastModifiedBy = c.User.userId;
             issue.lastModifiedOn = DateTime.UtcNow;
-            return Ok(SubjectsJson(issue));
+            return Ok(SubjectsJson(issue.subjects));
         }
 
         private string StoreViewpoint(Project project, JToken viewpoint)

@@ -116,6 +116,7 @@ namespace CalvarixStub
         public List<Subject> subjects = new List<Subject>();
         public List<Comment> comments = new List<Comment>();
         public List<string> viewpointIds = new List<string>();
+        public List<JObject> activities = new List<JObject>();
     }
 
     internal sealed class IssueSet

@@ -68,7 +68,7 @@ namespace CalsaTo.Integrations.Common.Services
 
         /// <summary>
         /// Changes only the status and the assignee, and each only when it differs from its
-        /// original value; the other fields keep the values the server has.
+        /// original value; the other fields are sent with the values the server has.
         /// </summary>
         public Task<bool> UpdateStatusAssignee(long projectId, Guid issueId, IssueStatus status, IssueStatus? originalStatus,
             long? assigneeId, long? originalAssigneeId, bool handleErrors)
@@ -79,9 +79,13 @@ namespace CalsaTo.Integrations.Common.Services
                     .ConfigureAwait(false);
                 var update = new UpdateIssueDto
                 {
+                    Title = issue.title,
+                    Description = issue.description,
+                    DueDate = issue.dueDate?.ToString("O"),
+                    Priority = issue.priority,
                     Type = issue.type,
                     Status = status != originalStatus ? status : issue.status,
-                    AssigneeId = assigneeId != originalAssigneeId ? assigneeId ?? 0 : (long?)null
+                    AssigneeId = assigneeId != originalAssigneeId ? assigneeId : issue.assignee?.userId
                 };
                 await _bimApiService.UpdateDesignIssue(projectId, issueId, update).ConfigureAwait(false);
             }, handleErrors, $"Updating status and assignee of issue {issueId}");

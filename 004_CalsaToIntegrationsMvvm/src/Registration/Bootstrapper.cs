@@ -10,6 +10,7 @@ using CalsaTo.Integrations.Dialogs;
 using CalsaTo.Integrations.Mvvm.Issues.Collections;
 using CalsaTo.Integrations.Mvvm.Issues.Services;
 using CalsaTo.Integrations.Mvvm.Issues.ViewModels;
+using CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails.EventLog;
 using CalsaTo.Integrations.Mvvm.ModelsAssociation.Services;
 using CalsaTo.Integrations.Mvvm.Prism.Adapters;
 using CalsaTo.Integrations.Mvvm.Prism.RegionBehaviors;
@@ -86,6 +87,7 @@ public abstract class Bootstrapper : PrismBootstrapper
         containerRegistry.RegisterSingleton<IssuesDataSource, IssuesDataSource>();
         containerRegistry.RegisterSingleton<IIssuesSourceProvider, IssuesSourceProvider>();
         containerRegistry.RegisterSingleton<IssuesListViewModel, IssuesListViewModel>();
+        containerRegistry.RegisterSingleton<IEventLogTextBuilder, EventLogTextBuilder>();
 
         // Models association; the host registers its IModelsProvider
         containerRegistry.RegisterSingleton<IModelsMappingStorage, ModelsMappingStorage>();

@@ -5,6 +5,10 @@ namespace CalsaTo.Integrations.Common.Dtos.Clashes
     /// </summary>
     public class ClashPoint
     {
+        public ClashPoint()
+        {
+        }
+
         public ClashPoint(double x, double y, double z, double scaleToMetres)
         {
             X = x * scaleToMetres;

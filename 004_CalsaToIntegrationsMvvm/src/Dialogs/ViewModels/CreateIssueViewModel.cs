@@ -97,7 +97,7 @@ public class CreateIssueViewModel : CreateIssueBaseDialogViewModel
             Description = IssueDescription ?? string.Empty,
             Type = IssueType,
             Status = IssueStatus.Open,
-            Priority = IssuePriority == IssuePriority.None ? null : IssuePriority,
+            Priority = IssuePriority == IssuePriority.Uninitialized ? null : IssuePriority,
             DueDate = IssueDueDate,
             IssueSetIds = IssueSetSelectorViewModel.SelectedItems.Select(s => s.Guid).ToList()
         };

@@ -29,6 +29,7 @@ public class IssueViewModel : BindableBase
     private string _description;
     private string _issueNumber;
     private long? _assigneeId;
+    private string _assigneeName;
     private IssueStatus _issueStatus;
     private List<IssueStatus> _allowedIssueStatuses = new();
     private IssuePriority _issuePriority;
@@ -71,10 +72,11 @@ public class IssueViewModel : BindableBase
     }
 
     /// <summary>
-    /// The viewpoints loaded for the issue: the first one, once it has been downloaded.
+    /// The viewpoints loaded for the issue: the first one, once it has been downloaded; none (so no
+    /// preview) when the issue has no viewpoint.
     /// </summary>
     public IEnumerable<ViewpointViewModel> ViewpointViewModels =>
-        Viewpoint == null ? new List<ViewpointViewModel>() : new List<ViewpointViewModel> { Viewpoint };
+        Viewpoint?.ViewpointId == null ? new List<ViewpointViewModel>() : new List<ViewpointViewModel> { Viewpoint };
 
     public string FirstViewpointId
     {
@@ -116,6 +118,15 @@ public class IssueViewModel : BindableBase
     {
         get => _assigneeId;
         set => SetProperty(ref _assigneeId, value);
+    }
+
+    /// <summary>
+    /// The assignee's name; null without an assignee.
+    /// </summary>
+    public string AssigneeName
+    {
+        get => _assigneeName;
+        set => SetProperty(ref _assigneeName, value);
     }
 
     public IssueStatus IssueStatus

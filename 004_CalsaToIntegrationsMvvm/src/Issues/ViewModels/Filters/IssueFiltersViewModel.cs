@@ -96,7 +96,8 @@ namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels.Filters
                 Priorities = IssuePriorityFilterViewModel.SelectedItems.Select(i => i.IssuePriority.ToString()).ToList(),
                 Statuses = IssueStatusFilterViewModel.SelectedItems.Select(i => i.IssueStatus.ToString()).ToList(),
                 Types = IssueTypeFilterViewModel.SelectedItems.Select(i => i.IssueType.ToString()).ToList(),
-                IssueSetIds = IssueSetFilterViewModel.SelectedItems.Where(i => i.Id != null).Select(i => i.Id.ToString()).ToList(),
+                // "Not in a set" has no id and is sent as a null entry.
+                IssueSetIds = IssueSetFilterViewModel.SelectedItems.Select(i => i.Id?.ToString()).ToList(),
                 OverdueOnly = OverdueOnly,
                 SearchQuery = _issuesListFilterService.FilterModel?.SearchQuery
             });

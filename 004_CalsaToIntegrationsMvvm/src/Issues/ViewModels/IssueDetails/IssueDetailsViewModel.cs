@@ -1,10 +1,12 @@
 using CalsaTo.Integrations.Common;
+using CalsaTo.Integrations.Common.Enums;
 using CalsaTo.Integrations.Common.HeapAnalytics;
 using CalsaTo.Integrations.Common.HeapAnalytics.Events;
 using CalsaTo.Integrations.Common.Logging;
 using CalsaTo.Integrations.Mvvm.Behaviors;
 using CalsaTo.Integrations.Mvvm.Issues.ViewModels.Data;
 using CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails.Base;
+using CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails.EventLog;
 using CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails.ItemsSelector;
 using CalsaTo.Integrations.Mvvm.Properties;
 using CalsaTo.Integrations.Mvvm.Services;
@@ -12,6 +14,7 @@ using CalsaTo.Integrations.Mvvm.Viewpoints.ViewModels;
 using Prism.Commands;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -27,8 +30,12 @@ namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails
     {
         private readonly IViewerService _viewerService;
         private readonly Analytics _analytics;
+        private readonly IBimApiService _bimApiService;
+        private readonly IAppSettings _appSettings;
+        private readonly IEventLogTextBuilder _eventLogTextBuilder;
 
         private bool _isEventLogsExpanded;
+        private ObservableCollection<EventLogItemViewModel> _eventLogItems = new ObservableCollection<EventLogItemViewModel>();
         private bool _isClashMetadataExpanded;
         private bool _isBimClashMetadataExpanded;
 
@@ -38,11 +45,17 @@ namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails
                                      Analytics analytics,
                                      IApplicationLoggingService logger,
                                      IssueSetSelectorViewModel issueSetSelectorViewModel,
-                                     IssueAssigneeSelectorViewModel issueAssigneeSelectorViewModel)
+                                     IssueAssigneeSelectorViewModel issueAssigneeSelectorViewModel,
+                                     IBimApiService bimApiService,
+                                     IAppSettings appSettings,
+                                     IEventLogTextBuilder eventLogTextBuilder)
             : base(logger, Resources.IssueDetailsTabText)
         {
             _viewerService = viewerService ?? throw new ArgumentNullException(nameof(viewerService));
             _analytics = analytics ?? throw new ArgumentNullException(nameof(analytics));
+            _bimApiService = bimApiService ?? throw new ArgumentNullException(nameof(bimApiService));
+            _appSettings = appSettings ?? throw new ArgumentNullException(nameof(appSettings));
+            _eventLogTextBuilder = eventLogTextBuilder ?? throw new ArgumentNullException(nameof(eventLogTextBuilder));
 
             IssueSetSelectorViewModel = issueSetSelectorViewModel ?? throw new ArgumentNullException(nameof(issueSetSelectorViewModel));
             IssueAssigneeSelectorViewModel = issueAssigneeSelectorViewModel ?? throw new ArgumentNullException(nameof(issueAssigneeSelectorViewModel));
@@ -89,8 +102,18 @@ namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails
                 if (SetProperty(ref _isEventLogsExpanded, value) && value)
                 {
                     _analytics.RaiseViewIssuesPanelClickedEventLog();
+                    ShowEventLogs();
                 }
             }
+        }
+
+        /// <summary>
+        /// The issue's history, read when the event log is shown.
+        /// </summary>
+        public ObservableCollection<EventLogItemViewModel> EventLogItems
+        {
+            get => _eventLogItems;
+            private set => SetProperty(ref _eventLogItems, value);
         }
 
         public bool IsClashMetadataExpanded
@@ -152,6 +175,11 @@ namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails
                 {
                     ApplyViewpoint(IssueViewModel.ViewpointViewModels.FirstOrDefault());
                 }
+
+                // The log is read while it is shown; expanding it later reads it then.
+                EventLogItems = IsEventLogsExpanded
+                    ? await LoadEventLogs(cancellationToken)
+                    : new ObservableCollection<EventLogItemViewModel>();
             }
             else if (DisplayMode == IssueDisplayMode.Edit)
             {
@@ -163,6 +191,36 @@ namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails
         }
 
         #region View Methods
+        /// <summary>
+        /// Async void because expanding the log starts it; a failure is logged.
+        /// </summary>
+        private async void ShowEventLogs()
+        {
+            try
+            {
+                EventLogItems = await LoadEventLogs(CancellationToken.None);
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex);
+            }
+        }
+
+        /// <summary>
+        /// Set changes and description changes have their own kinds of item; every other activity
+        /// gets the detailed one.
+        /// </summary>
+        private async Task<ObservableCollection<EventLogItemViewModel>> LoadEventLogs(CancellationToken cancellationToken)
+        {
+            var activities = await _bimApiService.GetActivities(_appSettings.SelectedProjectId, IssueViewModel.IssueId, cancellationToken);
+            return new ObservableCollection<EventLogItemViewModel>(activities.Select(activity => activity.Type switch
+            {
+                ActivityType.IssueSetChanged => _eventLogTextBuilder.CreateIssueSetChangedDetailedEventLogItemViewModel(activity),
+                ActivityType.IssueDescriptionChanged => _eventLogTextBuilder.CreateChangedEventLogItemViewModel(activity),
+                _ => (EventLogItemViewModel)_eventLogTextBuilder.CreateBaseDetailedEventLogItemViewModel(activity)
+            }));
+        }
+
         private void ViewpointClicked(ItemClickedRoutedEventArgs args)
         {
             // Clicks whose data context is not a viewpoint, including a null args, are ignored and
