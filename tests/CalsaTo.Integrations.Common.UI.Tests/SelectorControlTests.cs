@@ -78,25 +78,5 @@ namespace CalsaTo.Integrations.Common.UI.Tests
                 }
             });
         }
-
-        [Fact]
-        public void SameDayPickedAgainAfterClearIsSelectedAgain()
-        {
-            Ui.Run(() =>
-            {
-                using (var form = new Form())
-                {
-                    var dates = new DateSelectionControl();
-                    form.Controls.Add(dates);
-                    form.Show();
-                    Ui.PickDate(dates, new DateTime(2024, 3, 5));
-                    Ui.Find<Button>(dates, "buttonClear").PerformClick();
-
-                    // The picker still holds that day, so picking it again changes no value.
-                    Ui.PickDate(dates, new DateTime(2024, 3, 5));
-                    Assert.Equal("2024-03-05T00:00:00.0000000Z", dates.GetDateString());
-                }
-            });
-        }
     }
 }

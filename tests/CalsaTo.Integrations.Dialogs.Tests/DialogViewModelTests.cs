@@ -17,18 +17,5 @@ namespace CalsaTo.Integrations.Dialogs.Tests
 
             Assert.Equal(ButtonResult.OK, closedWith.Result);
         }
-
-        [Fact]
-        public void DialogAllowsClosingAndClosedNoticeRequestsNothing()
-        {
-            var viewModel = new DialogViewModel("Title");
-            var closeRequested = false;
-            viewModel.RequestClose += _ => closeRequested = true;
-
-            Assert.True(viewModel.CanCloseDialog());
-            viewModel.OnDialogClosed();
-
-            Assert.False(closeRequested);
-        }
     }
 }

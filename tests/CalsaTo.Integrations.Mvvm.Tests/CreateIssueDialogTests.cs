@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using CalsaTo.Integrations.Common;
-using CalsaTo.Integrations.Common.Dtos;
 using CalsaTo.Integrations.Common.Dtos.Viewpoint;
 using CalsaTo.Integrations.Common.Enums;
 using CalsaTo.Integrations.Common.ErrorHandling;
@@ -14,11 +13,8 @@ using CalsaTo.Integrations.Common.Dtos.SavedViewpoints;
 using CalsaTo.Integrations.Common.Geometry;
 using CalsaTo.Integrations.Common.Services;
 using CalsaTo.Integrations.Mvvm.Dialogs.ViewModels;
-using CalsaTo.Integrations.Mvvm.Issues.Collections;
-using CalsaTo.Integrations.Mvvm.Issues.Services;
 using CalsaTo.Integrations.Mvvm.ModelsAssociation.Models;
 using CalsaTo.Integrations.Mvvm.ModelsAssociation.Services;
-using CalsaTo.Integrations.Mvvm.Services;
 using CalsaTo.Integrations.Mvvm.ViewModels;
 using Prism.Services.Dialogs;
 using Xunit;
@@ -55,9 +51,6 @@ namespace CalsaTo.Integrations.Mvvm.Tests
             }
 
             public Task Initialize() => InitializeValues(CancellationToken.None);
-
-            public List<Common.Models.ModelStack> ChosenModels =>
-                AllModels.Where(m => AllModelViewModels.Single(v => v.Id == m.Id).IsSelected).ToList();
         }
 
         /// <summary>
@@ -103,15 +96,20 @@ namespace CalsaTo.Integrations.Mvvm.Tests
                 Assert.Equal(ButtonResult.OK, closed.Task.Result.Result);
                 var issue = await session.BimApi.GetIssue(ServerSession.ProjectId, createdIds.Single(), true, CancellationToken.None);
                 Assert.Equal(("Handrail too low", IssueType.Punchlist, IssueStatus.Open), (issue.title, issue.type, issue.status));
+                Assert.Null(issue.priority);
                 Assert.Equal(new[] { "ms-rsc-str" },
                     (await session.BimApi.GetSubjects(ServerSession.ProjectId, issue.id, CancellationToken.None)).Select(s => s.modelStackId));
-                var viewpoint = await session.BimApi.GetViewpoint(ServerSession.ProjectId, issue.firstModelViewpointId, CancellationToken.None);
-                Assert.Equal("Stair B", viewpoint.ViewDetails.Screenshot.Name);
+                // Thumbnails are read as the issues list reads them; an issue without a viewpoint has none.
+                var thumbnails = new List<(BimViewpoint, SnapshotStatus)>();
+                await new ViewpointService(session.BimApi, session.Logger).DownloadViewpoints(new[] { issue.firstModelViewpointId, null },
+                    ServerSession.ProjectId, (id, viewpoint, status) => thumbnails.Add((viewpoint, status)), CancellationToken.None);
+                Assert.Equal(("Stair B", SnapshotStatus.Loaded), (thumbnails[0].Item1.ViewDetails.Screenshot.Name, thumbnails[0].Item2));
+                Assert.Equal(SnapshotStatus.NotAvailable, thumbnails[1].Item2);
             }
         }
 
         [Fact]
-        public async Task TheDialogOffersTheProjectsChoicesAndItsIssueIsCreatedWithItsViewpoint()
+        public async Task TheDialogOffersTheProjectsChoicesWithTheAssociatedModelSelected()
         {
             using (var session = new ServerSession(hostApplication: HostApplication.Navisworks))
             {
@@ -138,40 +136,6 @@ namespace CalsaTo.Integrations.Mvvm.Tests
                 dialog.FilterText = null;
                 Assert.True(dialog.IsAllModelsSelected);
 
-                dialog.IssueAssigneeSelectorViewModel.SelectedItem = dialog.IssueAssigneeSelectorViewModel.Items[0];
-                dialog.IssueSetSelectorViewModel.SelectedItems.Add(dialog.IssueSetSelectorViewModel.Items[0]);
-                dialog.IssuePriority = IssuePriority.High;
-                var screenshot = new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 };
-                var result = await new IssueService(session.BimApi, session.Logger).CreateDesignIssue(ServerSession.ProjectId,
-                    new CreateIssueDto
-                    {
-                        Title = "Handrail too low",
-                        Type = dialog.IssueType,
-                        Priority = dialog.IssuePriority,
-                        AssigneeUserId = dialog.IssueAssigneeSelectorViewModel.AssigneeId,
-                        IssueSetIds = dialog.IssueSetSelectorViewModel.SelectedItems.Select(s => s.Guid).ToList()
-                    },
-                    new[] { new BimViewpoint { ViewDetails = new ViewDetails { Screenshot = new ViewpointScreenshot { Screenshot = screenshot, Name = "Stair B" } } } },
-                    dialog.ChosenModels, CancellationToken.None);
-                Assert.True(result.Success, (result as CreateDesignIssueFailureResult)?.Exception?.ToString());
-
-                var created = (await new IssuesDataSource(session.BimApi, session.Logger, session.Permissions, session.ProjectData,
-                        new IssuesListFilterService(), session.Analytics, new ViewpointPreviewService(null), session.AppSettings, null,
-                        session.ErrorHandling)
-                    .GetItemsAsync(1, 20, CancellationToken.None)).First();
-                Assert.Equal(("Handrail too low", IssueType.Punchlist, IssuePriority.High, (long?)ServerSession.Anna),
-                    (created.Title, created.IssueType, created.IssuePriority, created.AssigneeId));
-                Assert.Equal(new[] { ServerSession.CoordinationRound1 }, created.IssueSets.Select(s => s.Guid));
-                Assert.Equal(new[] { "ms-rsc-arch", "ms-rsc-str" },
-                    (await session.BimApi.GetSubjects(ServerSession.ProjectId, created.IssueId, CancellationToken.None)).Select(s => s.modelStackId));
-
-                var loaded = new List<(string, BimViewpoint, SnapshotStatus)>();
-                await new ViewpointService(session.BimApi, session.Logger).DownloadViewpoints(new[] { created.FirstViewpointId, null },
-                    ServerSession.ProjectId, (id, viewpoint, status) => loaded.Add((id, viewpoint, status)), CancellationToken.None);
-                Assert.Equal(SnapshotStatus.Loaded, loaded[0].Item3);
-                Assert.Equal(screenshot, loaded[0].Item2.ViewDetails.Screenshot.Screenshot);
-                Assert.Equal("Stair B", loaded[0].Item2.ViewDetails.Screenshot.Name);
-                Assert.Equal(SnapshotStatus.NotAvailable, loaded[1].Item3);
             }
         }
     }

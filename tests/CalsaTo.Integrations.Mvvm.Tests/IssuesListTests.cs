@@ -3,13 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using CalsaTo.Integrations.Common;
 using CalsaTo.Integrations.Mvvm.Issues.Collections;
 using CalsaTo.Integrations.Mvvm.Issues.Data;
 using CalsaTo.Integrations.Mvvm.Issues.Filters;
 using CalsaTo.Integrations.Mvvm.Issues.Services;
+using CalsaTo.Integrations.Mvvm.Issues.ViewModels.Filters;
 using CalsaTo.Integrations.Mvvm.Issues.ViewModels.Filters.ItemsSelector;
 using CalsaTo.Integrations.Mvvm.Services;
 using Prism.Events;
+using Prism.Regions;
 using Xunit;
 
 namespace CalsaTo.Integrations.Mvvm.Tests
@@ -68,6 +71,36 @@ namespace CalsaTo.Integrations.Mvvm.Tests
 
                 await issues.LoadNextPageAsync(CancellationToken.None);
                 Assert.Equal(new[] { "1" }, issues.Select(i => i.IssueNumber));
+            }
+        }
+
+        [Fact]
+        public async Task NotInASetAndNoPriorityChosenInTheFiltersPanelNarrowTheList()
+        {
+            using (var session = new ServerSession())
+            {
+                var (issues, filter) = CreateList(session, 20);
+                var filters = new IssueFiltersViewModel(new DataRefreshingService(), new EventAggregator(), session.Logger, filter,
+                    new AssigneeFilterViewModel(session.BimApi, session.Analytics, session.Logger, session.AppSettings, session.ProjectData),
+                    new IssueStatusFilterViewModel(session.Analytics, session.Logger), new IssuePriorityFilterViewModel(session.Analytics, session.Logger),
+                    new IssueTypeFilterViewModel(session.Analytics, session.Logger),
+                    new IssueSetFilterViewModel(session.BimApi, session.Analytics, session.Logger, session.AppSettings));
+                filters.OnNavigatedTo(new NavigationContext(new RegionNavigationService(new Region(), null), null));
+                for (var i = 0; i < 100 && filters.IsLoading; i++)
+                {
+                    await Task.Delay(100);
+                }
+
+                filters.IssueSetFilterViewModel.SelectedItems.Add(filters.IssueSetFilterViewModel.NotInSetItem);
+                filters.ApplyFiltersCommand.Execute();
+                await issues.LoadNextPageAsync(CancellationToken.None);
+                Assert.Equal(new[] { "4", "3" }, issues.Select(i => i.IssueNumber));
+
+                var priorities = filters.IssuePriorityFilterViewModel;
+                priorities.SelectedItems.Add(priorities.Items.Single(p => p.IssuePriority == IssuePriority.NoPriority));
+                filters.ApplyFiltersCommand.Execute();
+                await issues.LoadNextPageAsync(CancellationToken.None);
+                Assert.Equal(new[] { "4" }, issues.Select(i => i.IssueNumber));
             }
         }
 
