@@ -9,8 +9,8 @@ using CalsaTo.Integrations.Mvvm.ViewModels;
 namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails.ItemsSelector.Base
 {
     /// <summary>
-    /// Base class for single-choice pickers. A refresh reloads the items, and GetItems sets the
-    /// selection again; SearchFilter adapts the view's object-typed filter to T.
+    /// Base class for single-choice pickers. A refresh resets the selection and reloads the items,
+    /// and SearchFilter adapts the view's object-typed filter to T.
     /// </summary>
     public abstract class ItemsSelectorDetailsViewModel<T> : RefreshableViewModel, ISearchable
         where T : class
@@ -41,8 +41,16 @@ namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails.ItemsSelector
 
         protected override async Task RefreshData(CancellationToken cancellationToken)
         {
+            // The selection is reset before the await. GetItems overrides may then set
+            // SelectedItem themselves, and that value wins.
+            SelectedItem = GetSelectedItem();
             var items = await GetItems(cancellationToken);
             Items = new ObservableCollection<T>(items);
+        }
+
+        protected virtual T GetSelectedItem()
+        {
+            return default;
         }
 
         public Func<object, string, bool> SearchFilter { get; }
