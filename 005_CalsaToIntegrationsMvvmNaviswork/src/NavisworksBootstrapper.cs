@@ -1,6 +1,6 @@
 using Autodesk.Navisworks.Api;
 using Autodesk.Navisworks.Api.ApplicationParts;
-using CalsaTo.Integrations.Mvvm.Navisworks.IssuesFromViewpoints.Views;
+using CalsaTo.Integrations.Common.UI.IssuesFromViewpoints.Views;
 using CalsaTo.Integrations.Mvvm.Navisworks.ModelsAssociation.Dialogs.Views;
 using CalsaTo.Integrations.Mvvm.Navisworks.ModelsAssociation.Services;
 using CalsaTo.Integrations.Mvvm.Navisworks.Providers;

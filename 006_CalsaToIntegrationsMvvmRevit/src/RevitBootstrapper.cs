@@ -5,6 +5,9 @@ using CalsaTo.Integrations.Common.ErrorHandling;
 using CalsaTo.Integrations.Common.Interfaces;
 using CalsaTo.Integrations.Common.UI;
 using CalsaTo.Integrations.Common.UI.Interfaces;
+using CalsaTo.Integrations.Common.UI.IssuesFromViewpoints.Views;
+using CalsaTo.Integrations.Mvvm.ModelsAssociation.Services;
+using CalsaTo.Integrations.Mvvm.Revit.ModelsAssociation.Services;
 using CalsaTo.Integrations.Mvvm.Revit.Providers;
 using CalsaTo.Integrations.Registration;
 using CalsaTo.Integrations.Revit.UI;
@@ -32,6 +35,9 @@ public class RevitBootstrapper(SynchronizationContext uiSynchronizationContext) 
         // service.
         containerRegistry.RegisterSingleton<IHostApplicationService, RevitHostApplicationService>();
 
+        // The dialog the "Publish 3D view" button opens, under the name it uses.
+        containerRegistry.Register(typeof(object), typeof(IssuesFromViewpointsView), nameof(IssuesFromViewpointsView));
+
         // One Revit UI service for the plug-in and the shared UI code; the plug-in gives it the application.
         var applicationUiService = new RevitApplicationUiService();
         containerRegistry.RegisterInstance(typeof(RevitApplicationUiService), applicationUiService);
@@ -41,5 +47,6 @@ public class RevitBootstrapper(SynchronizationContext uiSynchronizationContext) 
         containerRegistry.RegisterSingleton<ISavedViewpointService, SavedViewpointService>();
         containerRegistry.RegisterSingleton<UIConnectionStateController, UIConnectionStateController>();
         containerRegistry.RegisterSingleton<ICalsaToDockablePaneHostProvider, CalsaToDockablePaneHostProvider>();
+        containerRegistry.RegisterSingleton<IModelsProvider, RevitModelsProvider>();
     }
 }

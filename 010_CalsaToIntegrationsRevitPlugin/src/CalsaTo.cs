@@ -35,6 +35,9 @@ using RestSharp;
 using CalsaTo.Integrations.Common.UI.Commands;
 using System.IO;
 using System.ComponentModel;
+using CalsaTo.Integrations.Dialogs;
+using CalsaTo.Integrations.Mvvm.Events;
+using Prism.Events;
 using RibbonButton = Autodesk.Windows.RibbonButton;
 
 
@@ -333,6 +336,18 @@ namespace CalsaTo.Integrations.Revit.Plugin {
         public async Task OnButtonRefreshClick(CancellationToken cancellationToken)
         {
             await ProjectChangeHandler.RefreshProjectListWithCdeData(cancellationToken);
+        }
+
+        /// <summary>
+        /// Hides the pane, signs the user out, closes the open dialogs and puts the ribbon into the disconnected state.
+        /// </summary>
+        internal void Logout()
+        {
+            ProjectChangeHandler.CalsaToPaneHideEvent?.Raise();
+            BimApiService.LogoutUser();
+            ContainerProvider.Resolve<IDesignIssueDialogService>().WindowsForceClose();
+            ContainerProvider.Resolve<IEventAggregator>().GetEvent<LogoutEvent>().Publish();
+            UiConnectionStateController.ChangeState(false);
         }
 
         private (

@@ -14,6 +14,7 @@ namespace CalsaTo.Integrations.Revit.UI;
 public class ModelStackFormStateServiceImpl : ModelStackFormStateService
 {
     private readonly IBimApiService _bimApiService;
+    private List<ModelStackDto> _modelStacks = new List<ModelStackDto>();
 
     public ModelStackFormStateServiceImpl(IBimApiService bimApiService)
     {
@@ -21,10 +22,23 @@ public class ModelStackFormStateServiceImpl : ModelStackFormStateService
     }
 
     /// <summary>
-    /// The revision starts shared with the whole project; the uploader keeps admin access to it.
+    /// The form starts from the stack's current revision, as read with the stacks of the combo: shared with the whole
+    /// project, or with the users of its access list. A stack without one starts shared with the whole project, the
+    /// uploader keeping admin access.
     /// </summary>
     public ModelRevisionUploadFormInitialState GetInitialFormStateForModelStack(global::CalsaTo.Integrations.Common.Models.ModelStack modelStack)
     {
+        var currentRevision = _modelStacks.FirstOrDefault(stack => stack.id == modelStack.Id)?.revisions?
+                                          .FirstOrDefault(revision => revision.Id == modelStack.CurrentRevision);
+        if (currentRevision != null)
+        {
+            return new ModelRevisionUploadFormInitialState
+            {
+                SharedUsers = new HashSet<SharedUser>(currentRevision.AccessControlList.Select(entry => new SharedUser(entry))),
+                ProjectWideFlag = currentRevision.ProjectWide
+            };
+        }
+
         var uploader = new SharedUser(_bimApiService.GetCurrentUser()) { accessLevel = AccessLevel.ADMIN };
         return new ModelRevisionUploadFormInitialState
         {
@@ -46,9 +60,8 @@ public class ModelStackFormStateServiceImpl : ModelStackFormStateService
     public async Task<ComboState<global::CalsaTo.Integrations.Common.Models.ModelStack>> GetModelStackComboState(long projectId)
     {
         var mapper = new ModelStackDtoMapper();
-        var modelStacks = (await _bimApiService.ListModelStacks(projectId, CancellationToken.None))
-                          .Select(mapper.MapToModelStack)
-                          .ToList();
+        _modelStacks = (await _bimApiService.ListModelStacks(projectId, CancellationToken.None)).ToList();
+        var modelStacks = _modelStacks.Select(mapper.MapToModelStack).ToList();
         return new ComboState<global::CalsaTo.Integrations.Common.Models.ModelStack>
         {
             Entries = modelStacks.Select(stack => new ComboEntry<global::CalsaTo.Integrations.Common.Models.ModelStack>(stack, stack.DisplayName)).ToList(),

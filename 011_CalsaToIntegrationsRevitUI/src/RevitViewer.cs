@@ -61,7 +61,7 @@ namespace CalsaTo.Integrations.Revit.UI
             var document = uiDocument.Document;
             if (!(document.ActiveView is View3D view3D))
             {
-                throw new InvalidOperationException("The active view is not a 3D view.");
+                throw new InvalidOperationException(Common.UI.Properties.Resources.OPEN_3D_VIEW_BEFORE_CREATE_ISSUE_MESSAGE);
             }
 
             var orientation = ViewOrientation3DConverter.AdjustFromRevitToCalvarix(view3D.GetOrientation(),

@@ -1,10 +1,11 @@
-// Host example: plays Revit's part for the CalsaTo plug-in: loads it the way Revit loads an add-in (by path and class
-// name, through CalsaToPluginLoadProxy), calls its start, presses the ribbon buttons named on the command line and
-// shuts it down. Usage: RevitHost [--model <name>] <button name | "..."> ...
+// Host example: plays Revit's part for the CalsaTo plug-in: loads it the way Revit loads an add-in (the application
+// class and assembly named by the .addin manifest beside it), calls its start, presses the ribbon buttons named on the
+// command line and shuts it down. Usage: RevitHost [--model <name>] <button name | "..."> ...
 using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Xml.Linq;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -13,9 +14,6 @@ namespace RevitHost
 {
     internal static class Program
     {
-        private const string PluginAssembly = "CalsaTo.Integrations.Revit.Plugin.dll";
-        private const string PluginClass = "CalsaTo.Integrations.Revit.Plugin.CalsaToPluginLoadProxy";
-
         [STAThread]
         private static int Main(string[] args)
         {
@@ -31,8 +29,12 @@ namespace RevitHost
                 buttons.RemoveRange(model, 2);
             }
 
-            var pluginPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, PluginAssembly);
-            var plugin = (IExternalApplication)Assembly.LoadFrom(pluginPath).CreateInstance(PluginClass, false);
+            var manifest = Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.addin").Single();
+            var addIn = XDocument.Load(manifest).Root.Elements("AddIn").Single(a => (string)a.Attribute("Type") == "Application");
+            var pluginPath = Path.Combine(Path.GetDirectoryName(manifest), (string)addIn.Element("Assembly"));
+            var pluginClass = (string)addIn.Element("FullClassName");
+            Console.WriteLine($"add-in {Path.GetFileName(manifest)}: {pluginClass} from {Path.GetFileName(pluginPath)}");
+            var plugin = (IExternalApplication)Assembly.LoadFrom(pluginPath).CreateInstance(pluginClass, false);
             Console.WriteLine($"OnStartup: {plugin.OnStartup(uiControlled)}");
             controlled.RaiseApplicationInitialized(uiControlled.Application);
             var uiApplication = new UIApplication(uiControlled.Application);
@@ -72,7 +74,7 @@ namespace RevitHost
             }
 
             string message = null;
-            var result = ((IExternalCommand)Activator.CreateInstance(type)).Execute(new ExternalCommandData { Application = uiApplication }, ref message, new ElementSet());
+            var result = ExternalCommandData.Run(type, uiApplication, ref message);
             return message == null ? result.ToString() : $"{result} ({message})";
         }
 

@@ -26,6 +26,8 @@ namespace CalsaTo.Integrations.Revit.Tests
                 var document = new Document("Riverside Clinic", "/models/Riverside Clinic.rvt");
                 document.AddElement(new FamilyInstance { Name = "Basic Wall" });
                 ModelRevisionUploadParameters parameters = null;
+                bool structureProjectWide = true;
+                long[] structureSharedWith = null;
 
                 Ui.Run(() =>
                 {
@@ -40,6 +42,10 @@ namespace CalsaTo.Integrations.Revit.Tests
                         }
 
                         timer.Stop();
+                        // A stack starts from its current revision: the structure's is shared with Anna by Marco.
+                        stacks.SelectedItem = stacks.Items.Cast<ComboEntry<ModelStack>>().Single(entry => entry.Item.Id == "ms-rsc-str");
+                        structureProjectWide = Ui.Find<CheckBox>(form, "projectWideCheckBox").Checked;
+                        structureSharedWith = Ui.Find<SharedUsersListView>(form, "sharedUsersListView").SharedUsers.Select(u => u.userInfo.userId).OrderBy(id => id).ToArray();
                         stacks.SelectedItem = stacks.Items.Cast<ComboEntry<ModelStack>>().Single(entry => entry.Item.Id == "ms-rsc-arch");
                         Ui.Find<Button>(form, "publishButton").PerformClick();
                     };
@@ -54,6 +60,8 @@ namespace CalsaTo.Integrations.Revit.Tests
                         .Publish(new DocumentRevit(document), parameters);
                 });
 
+                Assert.False(structureProjectWide);
+                Assert.Equal(new[] { 101L, 102L }, structureSharedWith);
                 Assert.Equal("ms-rsc-arch", parameters.DestinationStack.ModelStackId);
                 Assert.True(parameters.ProjectWideFlag);
                 var stack = session.Api.ListModelStacks(CalvarixTestSession.Riverside, CancellationToken.None).Result.Single(s => s.id == "ms-rsc-arch");

@@ -11,6 +11,7 @@ namespace CalsaTo.Integrations.Common.Dtos
         public long Size { get; set; }
         public int VersionNumber { get; set; }
         public UserInfo UploadedBy { get; set; }
+        public bool ProjectWide { get; set; }
         public List<AccessControlEntry> AccessControlList { get; set; }
     }
 }

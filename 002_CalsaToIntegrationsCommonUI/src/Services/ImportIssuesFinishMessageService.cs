@@ -43,7 +43,7 @@ namespace CalsaTo.Integrations.Common.UI.Services
             }
 
             // Placeholders: {0} published, {1} chosen, {2} failed, {3} not processed, {4} the noun.
-            var message = string.Format(template ?? "{0} of {1} {4} published, {2} failed, {3} not processed.",
+            var message = string.Format(template,
                 summary.Succeeded, summary.Total, summary.Failed, summary.NotProcessed, GetImportTypeName(importExportType));
             return new MessageAndTitle(message, title);
         }

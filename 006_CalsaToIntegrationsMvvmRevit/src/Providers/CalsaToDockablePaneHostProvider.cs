@@ -1,12 +1,14 @@
 using System;
 using Autodesk.Revit.UI;
+using CalsaTo.Integrations.Mvvm.Issues;
 using CalsaTo.Integrations.Mvvm.Prism.Regions;
 using CalsaTo.Integrations.Mvvm.Providers;
 
 namespace CalsaTo.Integrations.Mvvm.Revit.Providers;
 
 /// <summary>
-/// Puts the shared WPF shell into the Revit dock pane; the pane starts hidden, docked on the right.
+/// Puts the shared WPF shell into the Revit dock pane; the pane starts hidden, docked on the right. Once the shell
+/// has loaded, its region shows the issues list, as the Navisworks pane does.
 /// </summary>
 public class CalsaToDockablePaneHostProvider : DockablePaneProviderBase, ICalsaToDockablePaneHostProvider
 {
@@ -21,7 +23,11 @@ public class CalsaToDockablePaneHostProvider : DockablePaneProviderBase, ICalsaT
 
     public void SetupDockablePane(DockablePaneProviderData data)
     {
-        data.FrameworkElement = CreateShell(_regionManager, _hidePane);
+        data.FrameworkElement = CreateShell(_regionManager, () =>
+        {
+            _regionManager.RequestNavigate("ShellContent", IssueViewNames.IssuesListView);
+            _hidePane?.Invoke();
+        });
         data.InitialState = new DockablePaneState { DockPosition = DockPosition.Right };
     }
 }

@@ -1,6 +1,7 @@
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 
 namespace CalsaTo.Integrations.Revit.Plugin.Commands
@@ -9,6 +10,7 @@ namespace CalsaTo.Integrations.Revit.Plugin.Commands
     /// Tells the plug-in and host versions and whether an update is available, then puts the ribbon back into its
     /// state.
     /// </summary>
+    [Transaction(TransactionMode.Manual)]
     public class ExternalCommandAboutLoadProxy : ExternalCommandLoadProxy
     {
         protected override Task ExecuteAsync(CalsaTo calsaTo, ExternalCommandData commandData)

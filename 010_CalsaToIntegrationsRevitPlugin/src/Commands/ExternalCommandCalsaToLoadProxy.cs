@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using CalsaTo.Integrations.Common.HeapAnalytics.Events;
 
@@ -7,6 +8,7 @@ namespace CalsaTo.Integrations.Revit.Plugin.Commands
     /// <summary>
     /// Shows or hides the CalsaTo dock pane with the issues.
     /// </summary>
+    [Transaction(TransactionMode.Manual)]
     public class ExternalCommandCalsaToLoadProxy : ExternalCommandLoadProxy
     {
         protected override Task ExecuteAsync(CalsaTo calsaTo, ExternalCommandData commandData)

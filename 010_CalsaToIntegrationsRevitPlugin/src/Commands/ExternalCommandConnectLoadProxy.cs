@@ -1,11 +1,10 @@
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using CalsaTo.Integrations.Common.UI;
 using CalsaTo.Integrations.Dialogs;
-using CalsaTo.Integrations.Mvvm.Events;
-using Prism.Events;
 using Prism.Ioc;
 using Prism.Services.Dialogs;
 
@@ -15,6 +14,7 @@ namespace CalsaTo.Integrations.Revit.Plugin.Commands
     /// Signs in through the sign-in dialog when no user is authenticated, and otherwise hides the pane and logs out.
     /// The command data is kept on the button so that a reconnect request can post this command again.
     /// </summary>
+    [Transaction(TransactionMode.Manual)]
     public class ExternalCommandConnectLoadProxy : ExternalCommandLoadProxy
     {
         protected override async Task ExecuteAsync(CalsaTo calsaTo, ExternalCommandData commandData)
@@ -24,14 +24,9 @@ namespace CalsaTo.Integrations.Revit.Plugin.Commands
                 connectButton.Tag = commandData;
             }
 
-            var dialogService = calsaTo.ContainerProvider.Resolve<IDesignIssueDialogService>();
             if (calsaTo.BimApiService.UserHasAuthenticated)
             {
-                calsaTo.ProjectChangeHandler.CalsaToPaneHideEvent?.Raise();
-                calsaTo.BimApiService.LogoutUser();
-                dialogService.WindowsForceClose();
-                calsaTo.ContainerProvider.Resolve<IEventAggregator>().GetEvent<LogoutEvent>().Publish();
-                calsaTo.UiConnectionStateController.ChangeState(false);
+                calsaTo.Logout();
                 return;
             }
 
@@ -40,7 +35,7 @@ namespace CalsaTo.Integrations.Revit.Plugin.Commands
                 { "OwnerWindowHandle", commandData.Application.MainWindowHandle },
                 { "ISignInManager", new SignInManager(calsaTo.ContainerProvider) }
             };
-            dialogService.ShowManagedDialog("SignInView", parameters, null);
+            calsaTo.ContainerProvider.Resolve<IDesignIssueDialogService>().ShowManagedDialog("SignInView", parameters, null);
             if (!calsaTo.BimApiService.UserHasAuthenticated)
             {
                 return;

@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using CalsaTo.Integrations.Revit.Plugin.OpenCde;
 
@@ -7,6 +8,7 @@ namespace CalsaTo.Integrations.Revit.Plugin.Commands
     /// <summary>
     /// Uploads the active model to the CDE through the Documents API.
     /// </summary>
+    [Transaction(TransactionMode.Manual)]
     public class ExternalCommandDocumentsApiExportLoadProxy : ExternalCommandLoadProxy
     {
         protected override async Task ExecuteAsync(CalsaTo calsaTo, ExternalCommandData commandData)

@@ -7,7 +7,8 @@ namespace CalsaTo.Integrations.Revit.Plugin.Commands
     /// <summary>
     /// Base of the ribbon commands Revit creates by class name: the command runs on the CalsaTo instance of the
     /// plug-in's load context. Revit gets Succeeded at once; the work runs on, and its errors go to HandleError.
-    /// The same class tells Revit whether its button is available.
+    /// The same class tells Revit whether its button is available; Revit asks that whenever it refreshes its ribbon,
+    /// which is when a session the server no longer accepts is acted on, as Navisworks does at its state poll.
     /// </summary>
     public abstract class ExternalCommandLoadProxy : IExternalCommand, IExternalCommandAvailability
     {
@@ -26,7 +27,16 @@ namespace CalsaTo.Integrations.Revit.Plugin.Commands
 
         public virtual bool IsCommandAvailable(UIApplication applicationData, CategorySet selectedCategories)
         {
-            return CalsaTo.Instance != null;
+            var calsaTo = CalsaTo.Instance;
+            if (calsaTo?.BimApiService.RequireDisconnect == true)
+            {
+                // Read before the logout, which resets it.
+                var showReconnectWarning = calsaTo.BimApiService.ShowReconnectWarning;
+                calsaTo.Logout();
+                calsaTo.MessageBoxService.DisplayWarning(showReconnectWarning);
+            }
+
+            return calsaTo != null;
         }
 
         protected abstract Task ExecuteAsync(CalsaTo calsaTo, ExternalCommandData commandData);

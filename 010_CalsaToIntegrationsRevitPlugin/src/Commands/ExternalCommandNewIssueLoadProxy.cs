@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using CalsaTo.Integrations.Common;
 using CalsaTo.Integrations.Common.HeapAnalytics.Events;
@@ -11,6 +12,7 @@ namespace CalsaTo.Integrations.Revit.Plugin.Commands
     /// <summary>
     /// Opens the new-issue dialog, which captures the current 3D view; only with a project model open.
     /// </summary>
+    [Transaction(TransactionMode.Manual)]
     public class ExternalCommandNewIssueLoadProxy : ExternalCommandLoadProxy
     {
         protected override Task ExecuteAsync(CalsaTo calsaTo, ExternalCommandData commandData)

@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using CalsaTo.Integrations.Common.HeapAnalytics.Events;
 using CalsaTo.Integrations.Common.UI.Factories;
@@ -9,6 +10,7 @@ namespace CalsaTo.Integrations.Revit.Plugin.Commands
     /// <summary>
     /// Opens the issue-set form for a new issue set.
     /// </summary>
+    [Transaction(TransactionMode.Manual)]
     public class ExternalCommandNewIssueSetLoadProxy : ExternalCommandLoadProxy
     {
         protected override Task ExecuteAsync(CalsaTo calsaTo, ExternalCommandData commandData)

@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using CalsaTo.Integrations.Common.HeapAnalytics.Events;
 using CalsaTo.Integrations.Dialogs;
@@ -10,6 +11,7 @@ namespace CalsaTo.Integrations.Revit.Plugin.Commands
     /// <summary>
     /// Opens the dialog that publishes the model's saved 3D views as issues.
     /// </summary>
+    [Transaction(TransactionMode.Manual)]
     public class ExternalCommandPublish3DViewLoadProxy : ExternalCommandLoadProxy
     {
         protected override Task ExecuteAsync(CalsaTo calsaTo, ExternalCommandData commandData)

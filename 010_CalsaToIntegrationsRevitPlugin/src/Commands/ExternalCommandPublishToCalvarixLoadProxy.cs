@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using CalsaTo.Integrations.Common;
 using CalsaTo.Integrations.Revit.UI.ModelStack;
@@ -13,6 +14,7 @@ namespace CalsaTo.Integrations.Revit.Plugin.Commands
     /// Uploads the active model as a new IFC revision of a model stack: the upload form picks the stack and who may
     /// see it, the model is exported and sent with a progress dialog, and the user is told how it ended.
     /// </summary>
+    [Transaction(TransactionMode.Manual)]
     public class ExternalCommandPublishToCalvarixLoadProxy : ExternalCommandLoadProxy
     {
         public const string COMPLETION_TITLE = "Publish to Calvarix";

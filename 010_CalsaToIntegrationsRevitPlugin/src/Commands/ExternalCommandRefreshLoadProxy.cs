@@ -1,5 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
+using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 
 namespace CalsaTo.Integrations.Revit.Plugin.Commands
@@ -7,6 +8,7 @@ namespace CalsaTo.Integrations.Revit.Plugin.Commands
     /// <summary>
     /// Reloads the project list and the project's data.
     /// </summary>
+    [Transaction(TransactionMode.Manual)]
     public class ExternalCommandRefreshLoadProxy : ExternalCommandLoadProxy
     {
         protected override Task ExecuteAsync(CalsaTo calsaTo, ExternalCommandData commandData)

@@ -34,8 +34,24 @@ namespace Autodesk.Revit.ApplicationServices
 
         public event EventHandler<ApplicationInitializedEventArgs> ApplicationInitialized;
 
-        /// <summary>Host side: the document the user works in (null when none is open).</summary>
-        public Document ActiveDocument { get; set; }
+        private Document activeDocument;
+
+        /// <summary>Host side: the document the user works in (null when none is open); it is one of the open documents.</summary>
+        public Document ActiveDocument
+        {
+            get => activeDocument;
+            set
+            {
+                if (value != null && !Documents.Contains(value))
+                {
+                    Documents.Add(value);
+                }
+                activeDocument = value;
+            }
+        }
+
+        /// <summary>The documents open in the session.</summary>
+        public DocumentSet Documents { get; } = new DocumentSet();
     }
 }
 

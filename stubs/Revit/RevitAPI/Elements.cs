@@ -173,6 +173,7 @@ namespace Autodesk.Revit.DB
 
         public string Title { get; set; }
         public string PathName { get; set; }
+        public Guid CreationGUID { get; } = Guid.NewGuid();
         public bool IsFamilyDocument { get; set; }
         public bool IsModelInCloud { get; set; }
         public Guid CloudModelGuid { get; set; }
@@ -219,6 +220,8 @@ namespace Autodesk.Revit.DB
             return true;
         }
     }
+
+    public class DocumentSet : List<Document> { }
 
     public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed, Pending, Error, Proceed }
 

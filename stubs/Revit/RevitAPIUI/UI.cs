@@ -39,6 +39,20 @@ namespace Autodesk.Revit.UI
     public class ExternalCommandData
     {
         public UIApplication Application { get; set; }
+
+        /// <summary>
+        /// Host side: runs a command class as the host does when its button is pressed; a class without its own
+        /// TransactionAttribute is refused and not run.
+        /// </summary>
+        public static Result Run(Type commandType, UIApplication application, ref string message)
+        {
+            if (!Attribute.IsDefined(commandType, typeof(Autodesk.Revit.Attributes.TransactionAttribute), false))
+            {
+                message = $"{commandType.FullName} has no TransactionAttribute; the command is not run.";
+                return Result.Failed;
+            }
+            return ((IExternalCommand)Activator.CreateInstance(commandType)).Execute(new ExternalCommandData { Application = application }, ref message, new ElementSet());
+        }
     }
 
     public enum ExternalEventRequest { Accepted, Pending, Denied, TimedOut }

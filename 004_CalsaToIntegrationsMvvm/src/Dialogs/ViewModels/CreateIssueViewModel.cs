@@ -89,7 +89,19 @@ public class CreateIssueViewModel : CreateIssueBaseDialogViewModel
     /// </summary>
     private async void Create()
     {
-        var viewpoint = _viewer.GetViewpoint(includeSectionPlanes: true, includeMarkups: true, includeFilterVisibility: false);
+        Common.Dtos.Viewpoint.BimViewpoint viewpoint;
+        try
+        {
+            viewpoint = _viewer.GetViewpoint(includeSectionPlanes: true, includeMarkups: true, includeFilterVisibility: false);
+        }
+        catch (InvalidOperationException exception)
+        {
+            // The viewer refuses a view it cannot capture (in Revit, one that is not 3D); the user is told why
+            // and the dialog stays open.
+            System.Windows.Forms.MessageBox.Show(exception.Message, Title);
+            return;
+        }
+
         var selectedModelIds = AllModelViewModels.Where(m => m.IsSelected).Select(m => m.Id).ToList();
         var createIssue = new CreateIssueDto
         {

@@ -2,7 +2,7 @@ using CalsaTo.Integrations.Common.Dtos.SavedViewpoints;
 using CalsaTo.Integrations.Common.Dtos.SavedViewpoints.Enums;
 using Prism.Mvvm;
 
-namespace CalsaTo.Integrations.Mvvm.Navisworks.IssuesFromViewpoints.ViewModels
+namespace CalsaTo.Integrations.Common.UI.IssuesFromViewpoints.ViewModels
 {
     /// <summary>
     /// One saved viewpoint of the host as the dialog lists it; folders and groups are listed but

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace CalsaTo.Integrations.Mvvm.Navisworks.IssuesFromViewpoints.Views
+namespace CalsaTo.Integrations.Common.UI.IssuesFromViewpoints.Views
 {
     /// <summary>
     /// Interaction logic for IssuesFromViewpointsView.xaml

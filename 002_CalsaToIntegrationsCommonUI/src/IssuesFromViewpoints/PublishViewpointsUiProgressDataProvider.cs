@@ -3,7 +3,7 @@ using CalsaTo.Integrations.Common.Interfaces;
 using CalsaTo.Integrations.Mvvm.Dialogs.ProgressDialog;
 using CalsaTo.Integrations.Mvvm.Properties;
 
-namespace CalsaTo.Integrations.Mvvm.Navisworks.IssuesFromViewpoints
+namespace CalsaTo.Integrations.Common.UI.IssuesFromViewpoints
 {
     /// <summary>
     /// Turns publish progress messages into dialog text and a ratio, measured against a total fixed

@@ -17,7 +17,7 @@ using CalsaTo.Integrations.Mvvm.ViewModels;
 using Prism.Commands;
 using Prism.Services.Dialogs;
 
-namespace CalsaTo.Integrations.Mvvm.Navisworks.IssuesFromViewpoints.ViewModels
+namespace CalsaTo.Integrations.Common.UI.IssuesFromViewpoints.ViewModels
 {
     /// <summary>
     /// The "IssuesFromViewpointsView" dialog: one issue is created for each picked saved viewpoint,

@@ -10,7 +10,7 @@ using CalsaTo.Integrations.Common.Logging;
 using CalsaTo.Integrations.Common.Models;
 using CalsaTo.Integrations.Common.UI.Interfaces;
 
-namespace CalsaTo.Integrations.Mvvm.Navisworks.IssuesFromViewpoints
+namespace CalsaTo.Integrations.Common.UI.IssuesFromViewpoints
 {
     /// <summary>
     /// Runs one publish and exposes its outcome through GetResult. The completion source can be set
