@@ -68,9 +68,9 @@ namespace CalsaTo.Integrations.Revit.UI
                 document.ActiveProjectLocation.GetProjectPosition(XYZ.Zero), _logger);
             var viewDetails = new ViewDetails();
             var uiView = RevitApiUtilities.GetUiViewByView(uiDocument, view3D);
+            var camera = uiView == null ? null : new RevitCameraManager(uiDocument, view3D, uiView);
             if (view3D.IsPerspective)
             {
-                var camera = uiView == null ? null : new RevitCameraManager(uiDocument, view3D, uiView);
                 viewDetails.PerspectiveCamera = new PerspectiveCamera
                 {
                     CameraViewPoint = ToPoint(orientation.EyePosition),
@@ -83,7 +83,6 @@ namespace CalsaTo.Integrations.Revit.UI
             }
             else
             {
-                var camera = uiView == null ? null : new RevitCameraManager(uiDocument, view3D, uiView);
                 viewDetails.OrthogonalCamera = new OrthogonalCamera
                 {
                     CameraViewPoint = ToPoint(orientation.EyePosition),

@@ -48,8 +48,7 @@ namespace CalsaTo.Integrations.Revit.Plugin.Commands
             }
             else
             {
-                calsaTo.BimApiService.LogoutUser();
-                calsaTo.UiConnectionStateController.ChangeState(false);
+                calsaTo.Logout();
             }
         }
     }

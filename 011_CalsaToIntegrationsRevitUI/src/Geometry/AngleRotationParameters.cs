@@ -16,12 +16,9 @@ namespace CalsaTo.Integrations.Revit.UI.Geometry
 
         public AngleRotationParameters(double angle)
         {
-            Angle = angle;
             _cos = Math.Cos(angle);
             _sin = Math.Sin(angle);
         }
-
-        public double Angle { get; }
 
         public Point2D Rotate(Point2D point)
         {
