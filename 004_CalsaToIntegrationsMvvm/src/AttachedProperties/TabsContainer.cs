@@ -15,9 +15,4 @@ public static class TabsContainer
     {
         return (Style)element?.GetValue(TabItemStyleProperty);
     }
-
-    public static void SetTabItemStyle(DependencyObject element, Style value)
-    {
-        element.SetValue(TabItemStyleProperty, value);
-    }
 }

@@ -4,8 +4,8 @@ using System.Windows.Controls;
 namespace CalsaTo.Integrations.Mvvm.AutomationPeers;
 
 /// <summary>
-/// Makes a text block visible to UI automation as text, named by what it shows, also inside
-/// templates where the standard peer hides it.
+/// Makes a text block visible to UI automation as text, also inside templates where the standard
+/// peer hides it.
 /// </summary>
 public class TextBlockCustomControlAutomationPeer : TextBlockAutomationPeer
 {
@@ -14,6 +14,4 @@ public class TextBlockCustomControlAutomationPeer : TextBlockAutomationPeer
     }
 
     protected override bool IsControlElementCore() => true;
-
-    protected override string GetNameCore() => ((TextBlock)Owner).Text;
 }

@@ -13,7 +13,6 @@ using CalsaTo.Integrations.Mvvm.Issues.ViewModels;
 using CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails.EventLog;
 using CalsaTo.Integrations.Mvvm.ModelsAssociation.Services;
 using CalsaTo.Integrations.Mvvm.Prism.Adapters;
-using CalsaTo.Integrations.Mvvm.Prism.RegionBehaviors;
 using CalsaTo.Integrations.Mvvm.Prism.Regions;
 using CalsaTo.Integrations.Mvvm.Services;
 using DryIoc;
@@ -74,7 +73,6 @@ public abstract class Bootstrapper : PrismBootstrapper
         // Regions
         containerRegistry.RegisterSingleton<StackPanelRegionAdapter, StackPanelRegionAdapter>();
         containerRegistry.RegisterSingleton<TabControlRegionAdapter, TabControlRegionAdapter>();
-        containerRegistry.Register(typeof(ClearChildRegionsRegionBehavior), typeof(ClearChildRegionsRegionBehavior));
 
         // Mvvm services
         containerRegistry.RegisterSingleton<IDataRefreshingService, DataRefreshingService>();
