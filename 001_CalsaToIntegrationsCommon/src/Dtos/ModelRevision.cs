@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace CalsaTo.Integrations.Common.Dtos
@@ -6,11 +5,8 @@ namespace CalsaTo.Integrations.Common.Dtos
     public class ModelRevision
     {
         public string Id { get; set; }
-        public string ModelStackId { get; set; }
-        public string FileName { get; set; }
         public long Size { get; set; }
         public int VersionNumber { get; set; }
-        public UserInfo UploadedBy { get; set; }
         public bool ProjectWide { get; set; }
         public List<AccessControlEntry> AccessControlList { get; set; }
     }

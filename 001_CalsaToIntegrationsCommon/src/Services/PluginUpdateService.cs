@@ -14,6 +14,7 @@ namespace CalsaTo.Integrations.Common.Services
     /// </summary>
     public class PluginUpdateService
     {
+        private static readonly IHttpClientProvider HttpClients = new HttpClientProvider();
         private readonly IAppSettings _appSettings;
         private readonly IApplicationLoggingService _logger;
         private JObject _descriptor;
@@ -47,10 +48,7 @@ namespace CalsaTo.Integrations.Common.Services
                 }
                 else
                 {
-                    using (var client = new HttpClient())
-                    {
-                        json = await client.GetStringAsync(source.Url).ConfigureAwait(false);
-                    }
+                    json = await HttpClients.GetClient().GetStringAsync(source.Url).ConfigureAwait(false);
                 }
 
                 _descriptor = JObject.Parse(json);
