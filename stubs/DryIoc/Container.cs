@@ -22,6 +22,4 @@ public class Container : IContainer
         _unity.RegisterFactory(serviceType, null, (_, _, _) => factory(), new TransientLifetimeManager());
 
     public object Resolve(Type serviceType, string serviceKey = null) => _unity.Resolve(serviceType, serviceKey);
-
-    public bool IsRegistered(Type serviceType, string serviceKey = null) => _unity.IsRegistered(serviceType, serviceKey);
 }

@@ -17,6 +17,4 @@ public interface IRegistrator
 public interface IContainer : IRegistrator
 {
     object Resolve(Type serviceType, string serviceKey = null);
-
-    bool IsRegistered(Type serviceType, string serviceKey = null);
 }

@@ -6,8 +6,8 @@ using Prism.Regions;
 namespace Prism;
 
 /// <summary>
-/// Run makes the container, registers Prism's own services (RegisterRequiredTypes), then the
-/// application's (RegisterTypes), then calls OnInitialized.
+/// Run makes the container, registers Prism's own services and the application's
+/// (RegisterRequiredTypes), then calls OnInitialized.
 /// </summary>
 public abstract class PrismBootstrapperBase
 {
@@ -19,7 +19,6 @@ public abstract class PrismBootstrapperBase
     {
         _containerExtension = CreateContainerExtension();
         RegisterRequiredTypes(_containerExtension);
-        RegisterTypes(_containerExtension);
         OnInitialized();
     }
 
@@ -30,12 +29,7 @@ public abstract class PrismBootstrapperBase
         containerRegistry.RegisterInstance(typeof(IContainerExtension), _containerExtension);
         containerRegistry.RegisterInstance(typeof(IContainerProvider), _containerExtension);
         containerRegistry.RegisterSingleton<IEventAggregator, EventAggregator>();
-        containerRegistry.RegisterSingleton<IRegionManager, RegionManager>();
         containerRegistry.RegisterSingleton<IRegionBehaviorFactory, RegionBehaviorFactory>();
-    }
-
-    protected virtual void RegisterTypes(IContainerRegistry containerRegistry)
-    {
     }
 
     protected virtual void OnInitialized()

@@ -33,11 +33,9 @@ public class DelegateCommand<T>(Action<T> executeMethod, Func<T, bool> canExecut
 
     public void Execute(T parameter) => executeMethod(parameter);
 
-    public bool CanExecute(T parameter) => canExecuteMethod(parameter);
-
     protected override void Execute(object parameter) => Execute((T)parameter);
 
-    protected override bool CanExecute(object parameter) => CanExecute((T)parameter);
+    protected override bool CanExecute(object parameter) => canExecuteMethod((T)parameter);
 
     public DelegateCommand<T> ObservesProperty<TType>(Expression<Func<TType>> propertyExpression)
     {

@@ -24,7 +24,7 @@ public abstract class DelegateCommandBase : ICommand
     protected abstract void Execute(object parameter);
 
     /// <summary>Raised on the context the command was made on, if there was one.</summary>
-    public void RaiseCanExecuteChanged()
+    private void RaiseCanExecuteChanged()
     {
         var context = _synchronizationContext;
         if (context != null && context != SynchronizationContext.Current)

@@ -16,8 +16,6 @@ public abstract class ParametersBase : IEnumerable<KeyValuePair<string, object>>
 
     public void Add(string key, object value) => _entries.Add(new KeyValuePair<string, object>(key, value));
 
-    public bool ContainsKey(string key) => _entries.Any(e => e.Key == key);
-
     public T GetValue<T>(string key) => TryGetValue(key, out T value) ? value : default;
 
     public bool TryGetValue<T>(string key, out T value)

@@ -37,6 +37,4 @@ public class DryIocContainerExtension : IContainerExtension
         Instance.Register(from, to, Reuse.Transient, name);
         return this;
     }
-
-    public bool IsRegistered(Type type) => Instance.IsRegistered(type);
 }

@@ -21,8 +21,6 @@ public interface IContainerRegistry
     IContainerRegistry Register(Type from, Type to);
 
     IContainerRegistry Register(Type from, Type to, string name);
-
-    bool IsRegistered(Type type);
 }
 
 public interface IContainerExtension : IContainerProvider, IContainerRegistry

@@ -38,8 +38,6 @@ public class Region : IRegion
     private IRegionManager _regionManager;
     private object _activeView;
 
-    public Region() => Behaviors = new RegionBehaviorCollection(this);
-
     public event PropertyChangedEventHandler PropertyChanged;
 
     public string Name { get; set; }
@@ -66,7 +64,7 @@ public class Region : IRegion
         }
     }
 
-    public IRegionBehaviorCollection Behaviors { get; }
+    public IRegionBehaviorCollection Behaviors { get; } = new RegionBehaviorCollection();
 
     public IRegionNavigationService NavigationService { get; set; }
 

@@ -5,16 +5,11 @@ namespace Prism.Regions;
 
 public interface IRegionBehavior
 {
-    IRegion Region { get; set; }
-
-    void Attach();
 }
 
 public abstract class RegionBehavior : IRegionBehavior
 {
     public IRegion Region { get; set; }
-
-    public void Attach() => OnAttach();
 
     protected abstract void OnAttach();
 }
@@ -24,25 +19,16 @@ public interface IRegionBehaviorCollection
     IRegionBehavior this[string key] { get; }
 
     bool ContainsKey(string key);
-
-    void Add(string key, IRegionBehavior behavior);
 }
 
-/// <summary>A behavior added under a key is given the region and attached.</summary>
-public class RegionBehaviorCollection(IRegion region) : IRegionBehaviorCollection
+/// <summary>A region's behaviors by key; the project adds none, so it stays empty.</summary>
+public class RegionBehaviorCollection : IRegionBehaviorCollection
 {
     private readonly Dictionary<string, IRegionBehavior> _behaviors = new();
 
     public IRegionBehavior this[string key] => _behaviors[key];
 
     public bool ContainsKey(string key) => _behaviors.ContainsKey(key);
-
-    public void Add(string key, IRegionBehavior behavior)
-    {
-        _behaviors.Add(key, behavior);
-        behavior.Region = region;
-        behavior.Attach();
-    }
 }
 
 /// <summary>Handed to region adapters; this stand-in makes no behaviors itself.</summary>

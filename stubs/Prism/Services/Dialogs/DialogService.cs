@@ -7,18 +7,11 @@ using Prism.Ioc;
 
 namespace Prism.Services.Dialogs;
 
-public interface IDialogService
-{
-    void Show(string name, IDialogParameters parameters, Action<IDialogResult> callback);
-
-    void ShowDialog(string name, IDialogParameters parameters, Action<IDialogResult> callback);
-}
-
 /// <summary>
 /// Shows the view registered under a dialog name in a resolved IDialogWindow: the window is
 /// created, its events wired, its content set, then it is shown.
 /// </summary>
-public class DialogService(IContainerExtension containerExtension) : IDialogService
+public class DialogService(IContainerExtension containerExtension)
 {
     public void Show(string name, IDialogParameters parameters, Action<IDialogResult> callback) =>
         ShowDialogInternal(name, parameters, callback, false);

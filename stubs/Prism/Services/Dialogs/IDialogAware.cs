@@ -6,8 +6,6 @@ namespace Prism.Services.Dialogs;
 /// <summary>The view model of a dialog.</summary>
 public interface IDialogAware
 {
-    string Title { get; }
-
     event Action<IDialogResult> RequestClose;
 
     bool CanCloseDialog();
