@@ -32,7 +32,6 @@
 //                                           installerUrl (absolute), releaseNotes} from the seed (PluginUpdate)
 //  POST /analytics/events   body {event, properties?, ...} or an array of them -> 200 {accepted:n}; 400 if an
 //                           event name is missing. Kept with receivedOn and userId (when a valid Bearer is sent).
-//  GET  /analytics/events[?event=<name>] -> [received events]
 //
 // REST (Bearer; {p} = project id, the user must be a member: 404 unknown project, 403 not a member; writes need
 // accessLevel EDITOR or ADMIN):
@@ -64,9 +63,9 @@
 //                                        calvarixOrganizationId, externalUserId}, createdOn, lastModifiedOn, clashMetadata}
 //  GET  /api/v1/projects/{p}/issues/{id} -> IssueDto
 //  PUT  /api/v1/projects/{p}/issues/{id} UpdateIssueDto {Title, description, dueDate, type, status, assigneeId,
-//       issueSetId | issueSetIds, Priority} -> IssueDto. The fields sent replace the issue's: Title is required, a null
-//       or absent description, dueDate, Priority or assigneeId clears it; type and status are applied when present;
-//       the sets are replaced when issueSetIds (or issueSetId; Guid.Empty, [] clear) is sent, else kept.
+//       issueSetIds, Priority} -> IssueDto. The fields sent replace the issue's: Title is required, a null or absent
+//       description, dueDate, Priority or assigneeId clears it; type and status are applied when present; the sets are
+//       replaced when issueSetIds is sent ([] clears them), else kept.
 //       Rights: Permissions.canEdit for title/description/type/priority/dueDate/sets, canEditStatus, canEditAssignee.
 //  GET  /api/v1/projects/{p}/issues/{id}/subjects -> [ModelRevisionSpecifier {modelStackId, modelRevisionId}]
 //  PUT  /api/v1/projects/{p}/issues/{id}/subjects [ModelRevisionSpecifier] -> the stored list (stacks and
@@ -87,9 +86,8 @@
 //       uploaded by or shared with the user). ModelRevision: {id, modelStackId, fileName, size, versionNumber,
 //       uploadedOn, uploadedBy:UserInfo, projectWide, accessControlList:[{userInfo, accessLevel}]} (uploader ADMIN,
 //       shared users EDITOR)
-//  POST /api/v1/projects/{p}/model-stacks/{stackId}/revisions[?fileName=..&projectWide=true|false]  body: the file,
-//       raw (application/octet-stream; fileName required) or multipart/form-data (first part with a filename; the
-//       fields fileName/projectWide may also be parts) -> 201 ModelRevision (size = bytes received; 400 when empty)
+//  POST /api/v1/projects/{p}/model-stacks/{stackId}/revisions?fileName=..&projectWide=true|false  body: multipart/
+//       form-data, the file in the first part with a filename -> 201 ModelRevision (size = bytes received; 400 when empty)
 //  POST /api/v1/projects/{p}/model-stacks/{stackId}/revisions/{revisionId}/shares {userIds:[..]} -> ModelRevision;
 //       the uploader or a project ADMIN shares with project members (others 400)
 //
@@ -118,12 +116,9 @@
 //       project (server_context if the user is a member, else their first); &user_cancelled_selection=true when there
 //       is none or OpenCdeUserCancels is set
 //  GET  /documents/1.0/selections/{s} -> {server_context, documents:[DocumentVersion]}
-//  GET  /documents/1.0/documents/{d} -> its latest DocumentVersion;  .../documents/{d}/versions -> {server_context,
-//       documents:[DocumentVersion]};  .../versions/{n} -> DocumentVersion;  .../versions/{n}/metadata -> {metadata:
-//       [{name, value:[..], data_type}]};  .../versions/{n}/download -> 200 the file's bytes (application/octet-stream)
-//  DocumentVersion: {links:{document_version, document_version_metadata, document_version_download, document_versions,
-//       document_details: {url}}, version_number, version_index, creation_date, title, file_description:{name,
-//       size_in_bytes}, document_id}. Stored documents: OpenCdeDocuments.
+//  GET  /documents/1.0/documents/{d}/versions/{n}/download -> 200 the file's bytes (application/octet-stream)
+//  DocumentVersion: {links:{document_version_download:{url}}, version_number, version_index, creation_date, title,
+//       file_description:{name, size_in_bytes}, document_id}. Stored documents: OpenCdeDocuments.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -134,7 +129,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Web;
 using Newtonsoft.Json;
@@ -142,7 +136,7 @@ using Newtonsoft.Json.Linq;
 
 namespace CalvarixStub
 {
-    public sealed partial class CalvarixServer : IDisposable
+    public sealed partial class CalvarixServer
     {
         private static readonly string[] Statuses = { "Open", "InProgress", "Solved", "Closed" };
         private static readonly string[] Types =
@@ -228,8 +222,6 @@ namespace CalvarixStub
             try { listener?.Close(); } catch (Exception ex) when (ex is ObjectDisposedException || ex is AggregateException || ex is IOException) { }
         }
 
-        public void Dispose() => Stop();
-
         private List<Route> BuildRoutes() => new List<Route>
         {
             new Route("GET", "oauth2/authorize", false, Authorize),
@@ -241,8 +233,6 @@ namespace CalvarixStub
             })),
             new Route("GET", "plugin-updates/descriptor.json", false, UpdateDescriptor),
             new Route("POST", "analytics/events", false, PostAnalytics),
-            new Route("GET", "analytics/events", false, c => Ok(new JArray(_analytics
-                .Where(e => c.Query["event"] == null || (string)e["event"] == c.Query["event"])))),
             new Route("GET", "api/v1/users/me", true, c => Ok(UserJson(c.User, null))),
             new Route("GET", "api/v1/projects", true, c => Ok(new JArray(_state.projects
                 .Where(p => p.MemberOf(c.User.userId) != null).Select(p => ProjectJson(p, c.User))))),
@@ -282,10 +272,6 @@ namespace CalvarixStub
             new Route("POST", "documents/1.0/select-documents", true, StartSelection),
             new Route("GET", "documents/1.0/select-ui/{}", false, SelectionUi),
             new Route("GET", "documents/1.0/selections/{}", true, SelectedDocuments),
-            new Route("GET", "documents/1.0/documents/{}", true, Details),
-            new Route("GET", "documents/1.0/documents/{}/versions", true, Versions),
-            new Route("GET", "documents/1.0/documents/{}/versions/{}", true, Version),
-            new Route("GET", "documents/1.0/documents/{}/versions/{}/metadata", true, Metadata),
             new Route("GET", "documents/1.0/documents/{}/versions/{}/download", true, Download),
         };
 
@@ -469,13 +455,11 @@ namespace CalvarixStub
         {
             var accessToken = NewSecret();
             _accessTokens[accessToken] = new Grant(user, clientId, DateTime.UtcNow + AccessTokenLifetime);
-            var answer = Ok(new JObject
+            return Ok(new JObject
             {
                 ["access_token"] = accessToken, ["refresh_token"] = refreshToken, ["token_type"] = "Bearer",
                 ["expires_in"] = (int)Math.Ceiling(AccessTokenLifetime.TotalSeconds)
             });
-            answer.Headers["Cache-Control"] = "no-store";
-            return answer;
         }
 
         private static HttpError InvalidGrant(string message) => new HttpError(400, "invalid_grant", message, true);
@@ -814,11 +798,8 @@ namespace CalvarixStub
             var priority = Get(b, "Priority") == null ? null : Vocabulary(Get(b, "Priority"), Priorities, "Priority");
             var dueDate = Date(Get(b, "dueDate"), "dueDate");
             var assignee = Long(Get(b, "assigneeId")) is long a ? AssignableMember(project, a) : (long?)null;
-            List<IssueSet> sets = null;
-            if (Get(b, "issueSetIds") != null)
-                sets = SetsIn(project, Items(Get(b, "issueSetIds")).Select(t => ParseGuid(t, "issueSetIds")));
-            else if (Get(b, "issueSetId") != null)
-                sets = SetsIn(project, new[] { ParseGuid(Get(b, "issueSetId"), "issueSetId") }.Where(g => g != Guid.Empty));
+            var sets = Get(b, "issueSetIds") == null ? null
+                : SetsIn(project, Items(Get(b, "issueSetIds")).Select(t => ParseGuid(t, "issueSetIds")));
             var setsChanged = sets != null && !new HashSet<IssueSet>(sets).SetEquals(_state.SetsOf(issue));
 
             if (title != issue.title) Require("canEdit", "the title");
@@ -985,12 +966,8 @@ namespace CalvarixStub
         {
             var project = Project(c, true);
             var stack = Stack(c, project);
-            var fields = new NameValueCollection(c.Query);
-            var content = c.Body;
-            var contentType = c.Request.ContentType ?? "";
-            if (contentType.StartsWith("multipart/form-data", StringComparison.OrdinalIgnoreCase))
-                content = MultipartFile(c.Body, contentType, fields);
-            var fileName = (fields["fileName"] ?? "").Split('/', '\\').Last().Trim();
+            var content = MultipartFile(c.Body, c.Request.ContentType ?? "");
+            var fileName = (c.Query["fileName"] ?? "").Split('/', '\\').Last().Trim();
             if (fileName == "") throw BadRequest("fileName is required");
             if (content == null || content.Length == 0) throw BadRequest("the uploaded file is empty");
             var revision = new Revision
@@ -998,7 +975,7 @@ namespace CalvarixStub
                 id = "rev-" + Guid.NewGuid().ToString("N"), fileName = fileName, size = content.Length,
                 versionNumber = stack.revisions.Select(r => r.versionNumber).DefaultIfEmpty(0).Max() + 1,
                 uploadedBy = c.User.userId, uploadedOn = DateTime.UtcNow,
-                projectWide = bool.TryParse(fields["projectWide"], out var wide) && wide
+                projectWide = bool.TryParse(c.Query["projectWide"], out var wide) && wide
             };
             stack.revisions.Add(revision);
             return Created(RevisionJson(revision, stack));
@@ -1019,18 +996,14 @@ namespace CalvarixStub
             return Ok(RevisionJson(revision, stack));
         }
 
-        /// <summary>
-        /// The bytes of the first part that has a filename; that filename and the plain fields are added to fields
-        /// unless already there (query values win).
-        /// </summary>
-        private static byte[] MultipartFile(byte[] body, string contentType, NameValueCollection fields)
+        /// <summary>The bytes of the first part of a multipart/form-data body that has a filename; null when none has.</summary>
+        private static byte[] MultipartFile(byte[] body, string contentType)
         {
             var boundaryParameter = contentType.Split(';').Select(p => p.Trim())
                 .FirstOrDefault(p => p.StartsWith("boundary=", StringComparison.OrdinalIgnoreCase))
                 ?? throw BadRequest("multipart body without boundary");
             var delimiter = Encoding.ASCII.GetBytes("--" + boundaryParameter.Substring(9).Trim('"'));
             var nextDelimiter = Encoding.ASCII.GetBytes("\r\n").Concat(delimiter).ToArray();
-            byte[] file = null;
             var position = IndexOf(body, delimiter, 0);
             while (position >= 0)
             {
@@ -1039,21 +1012,11 @@ namespace CalvarixStub
                 var headersEnd = IndexOf(body, Encoding.ASCII.GetBytes("\r\n\r\n"), headersStart);
                 var next = headersEnd < 0 ? -1 : IndexOf(body, nextDelimiter, headersEnd + 4);
                 if (next < 0) throw BadRequest("malformed multipart body");
-                var headers = Encoding.UTF8.GetString(body, headersStart, headersEnd - headersStart);
-                var name = Regex.Match(headers, "(?<![\\w])name=\"([^\"]*)\"");
-                var fileName = Regex.Match(headers, "filename=\"([^\"]*)\"");
-                var length = next - headersEnd - 4;
-                if (fileName.Success && file == null)
-                {
-                    file = new byte[length];
-                    Array.Copy(body, headersEnd + 4, file, 0, length);
-                    fields["fileName"] = fields["fileName"] ?? fileName.Groups[1].Value;
-                }
-                else if (!fileName.Success && name.Success)
-                    fields[name.Groups[1].Value] = fields[name.Groups[1].Value] ?? Encoding.UTF8.GetString(body, headersEnd + 4, length);
+                if (Encoding.UTF8.GetString(body, headersStart, headersEnd - headersStart).Contains("filename=\""))
+                    return body.Skip(headersEnd + 4).Take(next - headersEnd - 4).ToArray();
                 position = next + 2;
             }
-            return file;
+            return null;
         }
 
         private static int IndexOf(byte[] haystack, byte[] needle, int start)
@@ -1117,12 +1080,11 @@ namespace CalvarixStub
 
             public Route(string method, string path, bool needsUser, Func<Call, Answer> handler)
             {
-                (Method, Path, NeedsUser, Handler) = (method, path, needsUser, handler);
+                (Method, NeedsUser, Handler) = (method, needsUser, handler);
                 _segments = path.Split('/');
             }
 
             public string Method { get; }
-            public string Path { get; }
             public bool NeedsUser { get; }
             public Func<Call, Answer> Handler { get; }
 

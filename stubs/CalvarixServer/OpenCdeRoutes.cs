@@ -310,58 +310,22 @@ namespace CalvarixStub
             });
         }
 
-        private Answer DocumentVersion(Call c, Func<OpenCdeDocument, OpenCdeVersion, Answer> answer)
+        private Answer Download(Call c)
         {
             var document = Document(c.Args[0], c.User);
             var version = int.TryParse(c.Args[1], out var i) && i >= 1 && i <= document.Versions.Count
                 ? document.Versions[i - 1] : throw NotFound("unknown version " + c.Args[1]);
-            return answer(document, version);
+            return new Answer(200, null) { Raw = version.Content };
         }
 
-        private Answer Version(Call c) => DocumentVersion(c, (d, v) => Ok(VersionJson(c, d, v)));
-
-        private Answer Download(Call c) => DocumentVersion(c, (d, v) => new Answer(200, null) { Raw = v.Content });
-
-        private Answer Versions(Call c)
-        {
-            var document = Document(c.Args[0], c.User);
-            return Ok(new JObject
-            {
-                ["server_context"] = document.ProjectId.ToString(),
-                ["documents"] = new JArray(document.Versions.Select(v => VersionJson(c, document, v)))
-            });
-        }
-
-        private Answer Details(Call c)
-        {
-            var document = Document(c.Args[0], c.User);
-            return Ok(VersionJson(c, document, document.Versions.Last()));
-        }
-
-        private Answer Metadata(Call c) => DocumentVersion(c, (d, v) => Ok(new JObject
-        {
-            ["metadata"] = new JArray(
-                Field("file_name", v.FileName, "string"), Field("size_in_bytes", v.Content.Length.ToString(), "integer64"),
-                Field("creation_date", v.CreatedOn.ToString("o"), "date-time"),
-                Field("uploaded_by", _state.FindUser(v.UploadedBy)?.email, "string"), Field("server_context", d.ProjectId.ToString(), "string"))
-        }));
-
-        private static JObject Field(string name, string value, string type) =>
-            new JObject { ["name"] = name, ["value"] = new JArray(value), ["data_type"] = type };
-
+        /// <summary>A document version; of its links the client follows the download alone, the one served.</summary>
         private JObject VersionJson(Call c, OpenCdeDocument d, OpenCdeVersion v)
         {
-            var documentUrl = $"{Base(c)}/documents/1.0/documents/{d.Id}";
-            var versionUrl = $"{documentUrl}/versions/{v.Index}";
             return new JObject
             {
                 ["links"] = new JObject
                 {
-                    ["document_version"] = new JObject { ["url"] = versionUrl },
-                    ["document_version_metadata"] = new JObject { ["url"] = versionUrl + "/metadata" },
-                    ["document_version_download"] = new JObject { ["url"] = versionUrl + "/download" },
-                    ["document_versions"] = new JObject { ["url"] = documentUrl + "/versions" },
-                    ["document_details"] = new JObject { ["url"] = documentUrl }
+                    ["document_version_download"] = new JObject { ["url"] = $"{Base(c)}/documents/1.0/documents/{d.Id}/versions/{v.Index}/download" }
                 },
                 ["version_number"] = v.Index.ToString(), ["version_index"] = v.Index, ["creation_date"] = v.CreatedOn,
                 ["title"] = Path.GetFileNameWithoutExtension(v.FileName),
