@@ -11,10 +11,6 @@ namespace Autodesk.Navisworks.Api
 
         public Color(double r, double g, double b) => _rgb = new[] { r, g, b };
 
-        public double R => _rgb[0];
-        public double G => _rgb[1];
-        public double B => _rgb[2];
-
         public static Color FromByteRGB(byte r, byte g, byte b) => new Color(r / 255.0, g / 255.0, b / 255.0);
 
         /// <summary>Channel 0, 1 or 2 as a byte.</summary>

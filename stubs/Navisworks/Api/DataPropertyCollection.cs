@@ -9,7 +9,5 @@ namespace Autodesk.Navisworks.Api
     public class DataPropertyCollection : Collection<DataProperty>
     {
         public DataProperty FindPropertyByDisplayName(string displayName) => this.FirstOrDefault(x => x.DisplayName == displayName);
-
-        public DataProperty FindPropertyByName(string name) => this.FirstOrDefault(x => x.Name == name);
     }
 }

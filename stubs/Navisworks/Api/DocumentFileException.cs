@@ -7,8 +7,5 @@ namespace Autodesk.Navisworks.Api
 {
     public class DocumentFileException : Exception
     {
-        public DocumentFileException(string message) : base(message)
-        {
-        }
     }
 }

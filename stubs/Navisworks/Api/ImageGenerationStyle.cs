@@ -5,7 +5,6 @@ namespace Autodesk.Navisworks.Api
 {
     public enum ImageGenerationStyle
     {
-        Scene,
-        ScenePlusOverlay
+        Scene
     }
 }

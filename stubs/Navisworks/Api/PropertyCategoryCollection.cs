@@ -9,7 +9,5 @@ namespace Autodesk.Navisworks.Api
     public class PropertyCategoryCollection : Collection<PropertyCategory>
     {
         public PropertyCategory FindCategoryByDisplayName(string displayName) => this.FirstOrDefault(x => x.DisplayName == displayName);
-
-        public PropertyCategory FindCategoryByName(string name) => this.FirstOrDefault(x => x.Name == name);
     }
 }

@@ -8,13 +8,6 @@ namespace Autodesk.Navisworks.Api
         /// <summary>The factor that turns a length in <paramref name="from"/> into one in <paramref name="to"/>.</summary>
         public static double ScaleFactor(Units from, Units to) => InMeters(from) / InMeters(to);
 
-        private static double InMeters(Units unit) => unit switch
-        {
-            Units.Centimeters => 0.01,
-            Units.Millimeters => 0.001,
-            Units.Feet => 0.3048,
-            Units.Inches => 0.0254,
-            _ => 1
-        };
+        private static double InMeters(Units unit) => unit == Units.Feet ? 0.3048 : 1;
     }
 }

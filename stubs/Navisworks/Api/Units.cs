@@ -6,9 +6,6 @@ namespace Autodesk.Navisworks.Api
     public enum Units
     {
         Meters,
-        Centimeters,
-        Millimeters,
-        Feet,
-        Inches
+        Feet
     }
 }

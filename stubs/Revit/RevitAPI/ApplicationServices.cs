@@ -5,7 +5,7 @@ using Autodesk.Revit.DB.Events;
 
 namespace Autodesk.Revit.ApplicationServices
 {
-    public enum LanguageType { English_USA, German }
+    public enum LanguageType { English_USA }
 
     public class ControlledApplication
     {

@@ -77,7 +77,7 @@ namespace Autodesk.Revit.DB
     public class FamilyInstance : Element { }
     public class ProjectInfo : Element { }
 
-    public enum ViewFamily { Invalid, ThreeDimensional, FloorPlan, Drafting }
+    public enum ViewFamily { Invalid, ThreeDimensional }
 
     public class ViewFamilyType : ElementType
     {
@@ -85,7 +85,7 @@ namespace Autodesk.Revit.DB
         public string FamilyName { get; set; } = string.Empty;
     }
 
-    public enum DisplayStyle { Undefined, Wireframe, HLR, Shading, ShadingWithEdges, Realistic }
+    public enum DisplayStyle { Undefined, Shading }
 
     public class View : Element
     {
@@ -105,7 +105,6 @@ namespace Autodesk.Revit.DB
         public bool IsSectionBoxActive { get; set; }
         public XYZ UpDirection => orientation.UpDirection;
         public XYZ RightDirection => orientation.ForwardDirection.CrossProduct(orientation.UpDirection);
-        public XYZ ViewDirection => orientation.ForwardDirection.Negate();
 
         public static View3D CreateIsometric(Document document, ElementId viewFamilyTypeId) => document.AddElement(new View3D { TypeId = viewFamilyTypeId, Name = "{3D}" });
         public static View3D CreatePerspective(Document document, ElementId viewFamilyTypeId) => document.AddElement(new View3D { TypeId = viewFamilyTypeId, Name = "{3D}", IsPerspective = true });
@@ -223,7 +222,7 @@ namespace Autodesk.Revit.DB
 
     public class DocumentSet : List<Document> { }
 
-    public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed, Pending, Error, Proceed }
+    public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed, Error }
 
     public class Transaction : IDisposable
     {

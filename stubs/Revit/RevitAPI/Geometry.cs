@@ -23,7 +23,6 @@ namespace Autodesk.Revit.DB
         public static XYZ operator -(XYZ a, XYZ b) => new XYZ(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static XYZ operator -(XYZ a) => a.Negate();
         public static XYZ operator *(XYZ a, double f) => a.Multiply(f);
-        public static XYZ operator *(double f, XYZ a) => a.Multiply(f);
         public static XYZ operator /(XYZ a, double f) => a.Divide(f);
 
         public XYZ Add(XYZ other) => this + other;
@@ -38,7 +37,6 @@ namespace Autodesk.Revit.DB
         public XYZ Normalize() { var l = GetLength(); return l == 0 ? new XYZ() : Divide(l); }
         public bool IsZeroLength() => GetLength() < 1e-9;
         public bool IsAlmostEqualTo(XYZ o) => DistanceTo(o) < 1e-9;
-        public bool IsAlmostEqualTo(XYZ o, double tolerance) => DistanceTo(o) < tolerance;
 
         public override string ToString() => $"({X}, {Y}, {Z})";
     }
@@ -55,9 +53,6 @@ namespace Autodesk.Revit.DB
         public XYZ BasisZ { get => basis[2]; set => basis[2] = value; }
 
         public XYZ get_Basis(int index) => basis[index];
-
-        public XYZ OfPoint(XYZ p) => Origin + OfVector(p);
-        public XYZ OfVector(XYZ v) => basis[0] * v.X + basis[1] * v.Y + basis[2] * v.Z;
     }
 
     public class BoundingBoxXYZ
@@ -65,7 +60,6 @@ namespace Autodesk.Revit.DB
         public XYZ Min { get; set; } = XYZ.Zero;
         public XYZ Max { get; set; } = XYZ.Zero;
         public Transform Transform { get; set; } = Transform.Identity;
-        public bool Enabled { get; set; } = true;
     }
 
     public class ViewOrientation3D
@@ -102,7 +96,6 @@ namespace Autodesk.Revit.DB
     public static class UnitTypeId
     {
         public static ForgeTypeId Meters { get; } = new ForgeTypeId("autodesk.unit.unit:meters-1.0.1");
-        public static ForgeTypeId Feet { get; } = new ForgeTypeId("autodesk.unit.unit:feet-1.0.1");
     }
 
     public static class UnitUtils

@@ -39,7 +39,7 @@ namespace Autodesk.Revit.DB
         public static string ConvertModelPathToUserVisiblePath(ModelPath path) => path.UserVisiblePath;
     }
 
-    public enum ExternalFileReferenceType { CADLink, DWFMarkup, Decal, RevitLink, KeynoteTable, AssemblyCodeTable }
+    public enum ExternalFileReferenceType { CADLink, RevitLink }
 
     public class ExternalFileReference
     {
@@ -76,9 +76,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 {
     public class Schema
     {
-        public Schema(Guid guid, string name) { GUID = guid; SchemaName = name; }
+        public Schema(Guid guid) { GUID = guid; }
         public Guid GUID { get; }
-        public string SchemaName { get; }
     }
 
     public class Entity

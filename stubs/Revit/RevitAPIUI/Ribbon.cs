@@ -79,14 +79,7 @@ namespace Autodesk.Revit.UI
 
         internal PulldownButton(RibbonPanel panel, PulldownButtonData data) : base(data) { this.panel = panel; }
 
-        public List<PushButton> Items { get; } = new List<PushButton>();
-
-        public PushButton AddPushButton(PushButtonData buttonData)
-        {
-            var button = panel.Record(buttonData);
-            Items.Add(button);
-            return button;
-        }
+        public PushButton AddPushButton(PushButtonData buttonData) => panel.Record(buttonData);
     }
 
     public class RibbonPanel
@@ -102,21 +95,10 @@ namespace Autodesk.Revit.UI
 
         public string Name { get; }
         public string Title { get => source.Title; set => source.Title = value; }
-        public List<RibbonItem> Items { get; } = new List<RibbonItem>();
 
-        public RibbonItem AddItem(RibbonItemData itemData)
-        {
-            var item = Create(itemData);
-            Items.Add(item);
-            return item;
-        }
+        public RibbonItem AddItem(RibbonItemData itemData) => Create(itemData);
 
-        public IList<RibbonItem> AddStackedItems(RibbonItemData item1, RibbonItemData item2)
-        {
-            var items = new List<RibbonItem> { Create(item1), Create(item2) };
-            Items.AddRange(items);
-            return items;
-        }
+        public IList<RibbonItem> AddStackedItems(RibbonItemData item1, RibbonItemData item2) => new List<RibbonItem> { Create(item1), Create(item2) };
 
         private RibbonItem Create(RibbonItemData itemData) =>
             itemData is PulldownButtonData pulldown ? new PulldownButton(this, pulldown) : Record((PushButtonData)itemData);

@@ -55,7 +55,7 @@ namespace Autodesk.Revit.UI
         }
     }
 
-    public enum ExternalEventRequest { Accepted, Pending, Denied, TimedOut }
+    public enum ExternalEventRequest { Accepted, Pending }
 
     public class ExternalEvent : IDisposable
     {
@@ -138,10 +138,9 @@ namespace Autodesk.Revit.UI
     {
         public System.Windows.FrameworkElement FrameworkElement { get; set; }
         public DockablePaneState InitialState { get; set; } = new DockablePaneState();
-        public bool VisibleByDefault { get; set; } = true;
     }
 
-    public enum DockPosition { Floating, Left, Right, Top, Bottom, Tabbed }
+    public enum DockPosition { Floating, Right }
 
     public class DockablePaneState
     {
@@ -157,11 +156,6 @@ namespace Autodesk.Revit.UI
     {
         internal static readonly Dictionary<DockablePaneId, DockablePane> Registered = new Dictionary<DockablePaneId, DockablePane>();
 
-        internal DockablePane(DockablePaneId id, string title, IDockablePaneProvider provider) { Id = id; Title = title; Provider = provider; }
-
-        public DockablePaneId Id { get; }
-        public string Title { get; }
-        public IDockablePaneProvider Provider { get; }
         public bool Shown { get; private set; }
 
         public static bool PaneExists(DockablePaneId id) => Registered.ContainsKey(id);
@@ -214,17 +208,10 @@ namespace Autodesk.Revit.UI
             {
                 throw new ArgumentException("A pane with this id is already registered.", nameof(id));
             }
-            DockablePane.Registered[id] = new DockablePane(id, title, provider);
+            DockablePane.Registered[id] = new DockablePane();
         }
 
         public DockablePane GetDockablePane(DockablePaneId id) => DockablePane.Registered[id];
-
-        /// <summary>Host side: the user switches views.</summary>
-        public void RaiseViewActivating(Document document, View current, View next)
-        {
-            ViewActivating?.Invoke(this, new ViewActivatingEventArgs(document, current, next));
-            ViewActivated?.Invoke(this, new ViewActivatedEventArgs(document, current, next));
-        }
     }
 
     public class UIApplication
@@ -240,9 +227,6 @@ namespace Autodesk.Revit.UI
 
         public UIDocument ActiveUIDocument => Application.ActiveDocument == null ? null : UIDocument.For(this, Application.ActiveDocument);
 
-        /// <summary>Host side: the commands posted, in order.</summary>
-        public static List<RevitCommandId> PostedCommands { get; } = new List<RevitCommandId>();
-
         public event EventHandler<IdlingEventArgs> Idling;
 
         public void PostCommand(RevitCommandId commandId)
@@ -251,7 +235,6 @@ namespace Autodesk.Revit.UI
             {
                 throw new ArgumentNullException(nameof(commandId));
             }
-            PostedCommands.Add(commandId);
         }
 
         public DockablePane GetDockablePane(DockablePaneId id) => DockablePane.Registered[id];
@@ -294,10 +277,7 @@ namespace Autodesk.Revit.UI
         /// <summary>Host side: the views open in windows.</summary>
         public List<UIView> OpenViews { get; } = new List<UIView>();
 
-        /// <summary>Host side: how many times the active view was refreshed.</summary>
-        public int Refreshes { get; private set; }
-
-        public void RefreshActiveView() => Refreshes++;
+        public void RefreshActiveView() { }
         public IList<UIView> GetOpenUIViews() => OpenViews.ToList();
     }
 
@@ -330,24 +310,13 @@ namespace Autodesk.Revit.UI.Selection
 
 namespace Autodesk.Revit.UI.Events
 {
-    public class IdlingEventArgs : EventArgs
-    {
-        public void SetRaiseWithoutDelay() { }
-    }
+    public class IdlingEventArgs : EventArgs { }
 
     public class ViewActivatingEventArgs : EventArgs
     {
-        public ViewActivatingEventArgs(Document document, View currentActiveView, View newActiveView) { Document = document; CurrentActiveView = currentActiveView; NewActiveView = newActiveView; }
+        public ViewActivatingEventArgs(Document document) { Document = document; }
         public Document Document { get; }
-        public View CurrentActiveView { get; }
-        public View NewActiveView { get; }
     }
 
-    public class ViewActivatedEventArgs : EventArgs
-    {
-        public ViewActivatedEventArgs(Document document, View previousActiveView, View currentActiveView) { Document = document; PreviousActiveView = previousActiveView; CurrentActiveView = currentActiveView; }
-        public Document Document { get; }
-        public View PreviousActiveView { get; }
-        public View CurrentActiveView { get; }
-    }
+    public class ViewActivatedEventArgs : EventArgs { }
 }

@@ -9,7 +9,7 @@ namespace Autodesk.Navisworks.Api.DocumentParts
 {
     public class DocumentModels : ObservableCollection<Model>
     {
-        public new Model First => Count > 0 ? this[0] : null;
+        public Model First => Count > 0 ? this[0] : null;
 
         public ModelItemEnumerableCollection RootItems => new ModelItemEnumerableCollection(this.Where(m => m.RootItem != null).Select(m => m.RootItem).ToList());
 

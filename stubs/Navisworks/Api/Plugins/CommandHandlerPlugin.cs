@@ -7,6 +7,6 @@ namespace Autodesk.Navisworks.Api.Plugins
     {
         public abstract int ExecuteCommand(string name, params string[] parameters);
 
-        public virtual CommandState CanExecuteCommand(string name) => new CommandState(true);
+        public virtual CommandState CanExecuteCommand(string name) => new CommandState { IsEnabled = true };
     }
 }

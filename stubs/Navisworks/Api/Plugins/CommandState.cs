@@ -5,12 +5,6 @@ namespace Autodesk.Navisworks.Api.Plugins
 {
     public class CommandState
     {
-        public CommandState()
-        {
-        }
-
-        public CommandState(bool isEnabled) => IsEnabled = isEnabled;
-
         public bool IsEnabled { get; set; }
         public bool IsVisible { get; set; } = true;
         public bool IsChecked { get; set; }

@@ -9,7 +9,9 @@ namespace Autodesk.Navisworks.Api.Interop
     {
         public static LcClClashResultHighlighter GetInstance(LcOpState state) => new LcClClashResultHighlighter();
 
-        public void LoadCurrentResultView() => LcClCurrentIssue.ViewLoaded = true;
+        public void LoadCurrentResultView()
+        {
+        }
 
         public void Dispose()
         {

@@ -8,20 +8,15 @@ namespace Autodesk.Navisworks.Api.Interop
 {
     public class LcClCurrentIssue : IDisposable
     {
-        /// <summary>What Clash Detective currently shows.</summary>
-        public static ClashTest CurrentTest { get; private set; }
-        public static SavedItem CurrentIssue { get; private set; }
-        public static bool ViewLoaded { get; internal set; }
-
         public static LcClCurrentIssue GetInstance(LcOpState state) => new LcClCurrentIssue();
 
         public void SetCurrentTest(ClashTest test)
         {
-            CurrentTest = test;
-            ViewLoaded = false;
         }
 
-        public void SetCurrentIssueFromSavedItem(SavedItem item, int index, bool select) => CurrentIssue = item;
+        public void SetCurrentIssueFromSavedItem(SavedItem item, int index, bool select)
+        {
+        }
 
         public void Dispose()
         {
