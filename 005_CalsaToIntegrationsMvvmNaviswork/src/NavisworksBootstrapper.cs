@@ -1,10 +1,20 @@
 using Autodesk.Navisworks.Api;
 using Autodesk.Navisworks.Api.ApplicationParts;
+using CalsaTo.Integrations.Common.HeapAnalytics;
+using CalsaTo.Integrations.Common.Interfaces;
+using CalsaTo.Integrations.Common.Logging;
+using CalsaTo.Integrations.Common.Services;
+using CalsaTo.Integrations.Common.UI;
+using CalsaTo.Integrations.Common.UI.Interfaces;
 using CalsaTo.Integrations.Common.UI.IssuesFromViewpoints.Views;
+using CalsaTo.Integrations.Mvvm.ModelsAssociation.Services;
 using CalsaTo.Integrations.Mvvm.Navisworks.ModelsAssociation.Dialogs.Views;
 using CalsaTo.Integrations.Mvvm.Navisworks.ModelsAssociation.Services;
 using CalsaTo.Integrations.Mvvm.Navisworks.Providers;
 using CalsaTo.Integrations.Navisworks.UI;
+using CalsaTo.Integrations.Navisworks.UI.ClashReporter;
+using CalsaTo.Integrations.Navisworks.UI.Controls.PublishClashes;
+using CalsaTo.Integrations.Navisworks.UI.Services;
 using CalsaTo.Integrations.Registration;
 using CalsaTo.Integrations.WinFormsIntegration.ViewModels;
 using CalsaTo.Integrations.WinFormsIntegration.Views;
@@ -53,19 +63,19 @@ namespace CalsaTo.Integrations.Mvvm.Navisworks
             // single instances, because they keep state between calls.
             var container = containerRegistry.GetContainer();
             container.RegisterMany(Made.Of(() => new NavisworksViewer(
-                (Common.Logging.IApplicationLoggingService)container.Resolve(typeof(Common.Logging.IApplicationLoggingService), null),
-                (Common.HeapAnalytics.Analytics)container.Resolve(typeof(Common.HeapAnalytics.Analytics), null))), Reuse.Singleton);
-            containerRegistry.RegisterSingleton<Common.UI.Interfaces.AbstractApplicationUiService, Integrations.Navisworks.UI.Services.NavisworksApplicationUiService>();
-            containerRegistry.RegisterSingleton<Mvvm.ModelsAssociation.Services.IModelsProvider, NavisworksModelsProvider>();
+                (IApplicationLoggingService)container.Resolve(typeof(IApplicationLoggingService), null),
+                (Analytics)container.Resolve(typeof(Analytics), null))), Reuse.Singleton);
+            containerRegistry.RegisterSingleton<AbstractApplicationUiService, NavisworksApplicationUiService>();
+            containerRegistry.RegisterSingleton<IModelsProvider, NavisworksModelsProvider>();
             containerRegistry.RegisterSingleton<IDockablePaneHostProvider, DockablePaneHostProvider>();
-            containerRegistry.RegisterSingleton<Common.Interfaces.ISavedViewpoint, SavedViewpoints>();
-            containerRegistry.RegisterSingleton<Common.UI.Interfaces.ISavedViewpointService, SavedViewpointService>();
-            containerRegistry.RegisterSingleton<Common.Services.IWorkloadService, Common.Services.WorkloadService>();
-            containerRegistry.RegisterSingleton<Integrations.Navisworks.UI.ClashReporter.IClashReporter, Integrations.Navisworks.UI.ClashReporter.ClashReporter>();
-            containerRegistry.RegisterSingleton<Integrations.Navisworks.UI.Services.IPublishClashService, Integrations.Navisworks.UI.Services.PublishClashService>();
-            containerRegistry.RegisterSingleton<Integrations.Navisworks.UI.Controls.PublishClashes.PublishClashesControl, Integrations.Navisworks.UI.Controls.PublishClashes.PublishClashesControl>();
-            containerRegistry.RegisterSingleton<Common.UI.UIConnectionStateController, Common.UI.UIConnectionStateController>();
-            containerRegistry.RegisterSingleton<Common.UI.UpdateRequiredMessageService, Common.UI.UpdateRequiredMessageService>();
+            containerRegistry.RegisterSingleton<ISavedViewpoint, SavedViewpoints>();
+            containerRegistry.RegisterSingleton<ISavedViewpointService, SavedViewpointService>();
+            containerRegistry.RegisterSingleton<IWorkloadService, WorkloadService>();
+            containerRegistry.RegisterSingleton<IClashReporter, ClashReporter>();
+            containerRegistry.RegisterSingleton<IPublishClashService, PublishClashService>();
+            containerRegistry.RegisterSingleton<PublishClashesControl, PublishClashesControl>();
+            containerRegistry.RegisterSingleton<UIConnectionStateController, UIConnectionStateController>();
+            containerRegistry.RegisterSingleton<UpdateRequiredMessageService, UpdateRequiredMessageService>();
         }
 
         /// <summary>

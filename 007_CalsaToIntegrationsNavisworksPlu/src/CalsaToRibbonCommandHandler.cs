@@ -826,7 +826,7 @@ namespace CalsaTo.Integrations.Navisworks.Plugin
         {
             if (_hostApplicationService.IsClashDetectiveApiAvailable())
             {
-                var pluginName = "PublishClashDockPanePlugin";
+                var pluginName = Constants.PluginConstants.PublishClashDockPanePluginName;
                 return GetPlugin(pluginName);
             }
 

@@ -13,7 +13,6 @@ namespace CalsaTo.Integrations.Common.UI.Controls.DataGridView
     /// </summary>
     public class HeaderMenuService
     {
-        private readonly List<ColumnMetadata> _columns;
         private readonly System.Windows.Forms.DataGridView _dataGridView;
         private readonly Action _columnsChanged;
         private readonly SettingsCacheService _settingsCacheService;
@@ -25,7 +24,6 @@ namespace CalsaTo.Integrations.Common.UI.Controls.DataGridView
         public HeaderMenuService(List<ColumnMetadata> columns, System.Windows.Forms.DataGridView dataGridView, Action columnsChanged,
             SettingsCacheService settingsCacheService, List<SubheadingRow> headers, Analytics analytics, IWin32Window owner)
         {
-            _columns = columns;
             _dataGridView = dataGridView;
             _columnsChanged = columnsChanged;
             _settingsCacheService = settingsCacheService;
@@ -62,14 +60,6 @@ namespace CalsaTo.Integrations.Common.UI.Controls.DataGridView
             foreach (DataGridViewColumn column in columns)
             {
                 if (column.Tag is ColumnMetadata metadata && metadata.CanBeHiddenByUser && cached.TryGetValue(metadata.DataPropertyName, out var visible))
-                {
-                    metadata.IsVisible = visible;
-                }
-            }
-
-            foreach (var metadata in _columns)
-            {
-                if (metadata.CanBeHiddenByUser && cached.TryGetValue(metadata.DataPropertyName, out var visible))
                 {
                     metadata.IsVisible = visible;
                 }

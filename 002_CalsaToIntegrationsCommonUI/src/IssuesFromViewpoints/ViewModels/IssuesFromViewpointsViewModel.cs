@@ -107,7 +107,7 @@ namespace CalsaTo.Integrations.Common.UI.IssuesFromViewpoints.ViewModels
             var selectedModelIds = (AllModelViewModels ?? new List<ModelStackViewModel>()).Where(m => m.IsSelected).Select(m => m.Id).ToList();
             var selectedModels = (AllModels ?? new List<Common.Models.ModelStack>()).Where(m => selectedModelIds.Contains(m.Id)).ToList();
             var issueSets = IssueSetSelectorViewModel.SelectedItems.Select(s => s.Guid).ToList();
-            IssuePriority? issuePriority = IssuePriority == IssuePriority.None ? null : IssuePriority;
+            IssuePriority? issuePriority = IssuePriority == IssuePriority.Uninitialized ? null : IssuePriority;
 
             var progressDataProvider = new PublishViewpointsUiProgressDataProvider(savedViewpoints.Count);
             var publishingProcess = new ViewpointsPublishingProcess(progressDataProvider, _savedViewpointService, ApplicationLoggingService, ErrorHandingService);

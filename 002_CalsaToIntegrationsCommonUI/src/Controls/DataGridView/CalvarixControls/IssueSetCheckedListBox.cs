@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using CalsaTo.Integrations.Common.Dtos;
 using CalsaTo.Integrations.Common.HeapAnalytics;
+using CalsaTo.Integrations.Common.UI.Constants;
 
 namespace CalsaTo.Integrations.Common.UI.Controls.DataGridView.CalvarixControls;
 
@@ -111,7 +112,7 @@ public class IssueSetCheckedListBox : CalvarixCheckedListBox<IssueSetDto>, IAnal
         // First throws if no column is bound to OpenedIssueSets, so the grid must always include
         // that column.
         var value = row.Cells.Cast<System.Windows.Forms.DataGridViewCell>()
-            .First(c => c.OwningColumn.DataPropertyName == "OpenedIssueSets").Value;
+            .First(c => c.OwningColumn.DataPropertyName == ClashesTableFieldNames.OpenedIssueSets).Value;
 
         if (value == DBNull.Value)
         {
