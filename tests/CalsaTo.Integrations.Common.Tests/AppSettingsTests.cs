@@ -1,6 +1,4 @@
 using System;
-using System.Configuration;
-using System.IO;
 using System.Linq;
 using CalsaTo.Integrations.Common.Dtos;
 using CalsaTo.Integrations.Common.Enums;
@@ -10,48 +8,12 @@ namespace CalsaTo.Integrations.Common.Tests
 {
     public class AppSettingsTests
     {
-        private class TestHostApplicationService : AbstractHostApplicationService
-        {
-            public TestHostApplicationService() : base(HostApplication.Civil3D, "1.0")
-            {
-            }
-
-            public override string HostApplicationShortName => "Test";
-            public override string HostApplicationTechnicalName => "TestHost";
-            public override bool HasOpenModels() => false;
-        }
-
-        /// <summary>
-        /// The product's own file map, with the user files moved to a fresh folder.
-        /// </summary>
-        private class TestFileMapProvider : IExeConfigurationFileMapProvider
-        {
-            private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            private readonly IHostApplicationService _host;
-            public string DefaultSettingsPath;
-
-            public TestFileMapProvider(IHostApplicationService host)
-            {
-                _host = host;
-                Directory.CreateDirectory(_folder);
-            }
-
-            public ExeConfigurationFileMap GetExeConfigurationFileMap()
-            {
-                var map = new ExeConfigurationFileMapProvider(_host).GetExeConfigurationFileMap();
-                map.ExeConfigFilename = DefaultSettingsPath ?? map.ExeConfigFilename;
-                map.LocalUserConfigFilename = Path.Combine(_folder, "local.config");
-                map.RoamingUserConfigFilename = Path.Combine(_folder, "roaming.config");
-                return map;
-            }
-        }
-
-        private static readonly IHostApplicationService Host = new TestHostApplicationService();
+        private static readonly IHostApplicationService Host = new CalvarixTestSession.TestHost(HostApplication.Civil3D);
 
         [Fact]
         public void SavedSelectionIsReadByTheNextInstance()
         {
-            var files = new TestFileMapProvider(Host);
+            var files = new CalvarixTestSession.FileMap(Host, defaults => defaults);
             var settings = new AppSettings(files, Host);
             Assert.Equal("Local", settings.SelectedPluginDataSourceName);
             Assert.Equal(0, settings.SelectedProjectId);
@@ -75,8 +37,7 @@ namespace CalsaTo.Integrations.Common.Tests
         [Fact]
         public void MissingRequiredKeyFails()
         {
-            var files = new TestFileMapProvider(Host) { DefaultSettingsPath = Path.GetTempFileName() };
-            File.WriteAllText(files.DefaultSettingsPath, "<?xml version=\"1.0\"?><configuration/>");
+            var files = new CalvarixTestSession.FileMap(Host, _ => "<?xml version=\"1.0\"?><configuration/>");
             var settings = new AppSettings(files, Host);
 
             Assert.Throws<ArgumentNullException>(() => settings.SelectedPluginDataSourceName);
@@ -87,9 +48,7 @@ namespace CalsaTo.Integrations.Common.Tests
         [Fact]
         public void DevelopmentFeaturesFollowTheSetting()
         {
-            var files = new TestFileMapProvider(Host) { DefaultSettingsPath = Path.GetTempFileName() };
-            File.WriteAllText(files.DefaultSettingsPath, File.ReadAllText(new ExeConfigurationFileMapProvider(Host)
-                    .GetExeConfigurationFileMap().ExeConfigFilename)
+            var files = new CalvarixTestSession.FileMap(Host, defaults => defaults
                 .Replace("\"DevelopmentFeaturesEnabled\" value=\"\"", $"\"DevelopmentFeaturesEnabled\" value=\" Other, {DevelopmentFeatures.OpenCDEProto}\""));
 
             DevelopmentFeaturesEnabledState.Initialize(new AppSettings(files, Host));

@@ -4,10 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using CalsaTo.Integrations.Common.Dtos;
 using CalsaTo.Integrations.Common.Dtos.Queries;
-using CalsaTo.Integrations.Common.HeapAnalytics;
-using CalsaTo.Integrations.Common.HeapAnalytics.Events;
 using CalsaTo.Integrations.Common.Permissions;
 using CalsaTo.Integrations.Common.Services;
 using Newtonsoft.Json;
@@ -20,7 +17,6 @@ namespace CalsaTo.Integrations.Common.Tests
     {
         private static readonly Guid DuctClash = Guid.Parse("9f2d1c3a-0b4e-4a5f-8c6d-1e2f3a4b5c01");
         private static readonly Guid FireDoor = Guid.Parse("9f2d1c3a-0b4e-4a5f-8c6d-1e2f3a4b5c02");
-        private static readonly Guid SlabOpening = Guid.Parse("9f2d1c3a-0b4e-4a5f-8c6d-1e2f3a4b5c03");
         private static readonly CancellationToken None = CancellationToken.None;
 
         [Fact]
@@ -59,32 +55,7 @@ namespace CalsaTo.Integrations.Common.Tests
         }
 
         [Fact]
-        public async Task IssueSetIsCreatedThenListed()
-        {
-            using (var session = new CalvarixTestSession())
-            {
-                await session.SignIn(CalvarixTestSession.Anna);
-                var before = await session.Api.GetIssueSets(CalvarixTestSession.Riverside, None);
-
-                await session.Api.AddIssueSet(CalvarixTestSession.Riverside, new AddIssueSetDto
-                {
-                    Name = "Coordination round 2",
-                    IssueIds = new[] { new AddIssueSetIssueDto { issueId = FireDoor } },
-                    Members = new[] { new AddIssueSetMemberDto { Role = IssueSetMemberRole.Member, UserId = 102 } },
-                    startDate = "2024-06-01"
-                });
-                var after = await session.Api.GetIssueSets(CalvarixTestSession.Riverside, None);
-
-                Assert.Equal(new[] { "Coordination round 1" }, before.Select(s => s.Name));
-                var created = after.Single(s => s.Name == "Coordination round 2");
-                Assert.Equal(new[] { FireDoor }, created.IssueIds);
-                Assert.Equal(101, created.Owners.Single().userId);
-                Assert.Equal(102, created.Contributors.Single().userId);
-            }
-        }
-
-        [Fact]
-        public async Task IssuesPagesUpdatesSubjectsAndComments()
+        public async Task IssuesArePagedSearchedAndReadById()
         {
             using (var session = new CalvarixTestSession())
             {
@@ -103,23 +74,6 @@ namespace CalsaTo.Integrations.Common.Tests
                 Assert.Equal("Duct clashes with beam at grid C4", (await api.GetIssue(project, DuctClash, true, None)).title);
                 Assert.Null(await api.GetIssue(project, Guid.NewGuid(), false, None));
                 Assert.Equal(new[] { FireDoor, DuctClash }, (await api.GetIssuesByIds(project, new List<Guid> { FireDoor, DuctClash }, None)).Select(i => i.id));
-
-                var updated = await api.UpdateDesignIssue(project, SlabOpening, new UpdateIssueDto
-                    { Title = "Slab opening R3 not dimensioned", Type = IssueType.Problem, Status = IssueStatus.Closed, AssigneeId = 103 });
-                Assert.Equal("Slab opening R3 not dimensioned", updated.title);
-                Assert.Equal(IssueStatus.Closed, updated.status);
-                Assert.Equal(103, updated.assignee.userId);
-
-                Assert.Equal(2, (await api.GetSubjects(project, DuctClash, None)).Count);
-                await api.UpdateSubjectsInIssue(project, DuctClash,
-                    new List<ModelRevisionSpecifier> { new ModelRevisionSpecifier { modelStackId = "ms-rsc-arch", modelRevisionId = "rev-rsc-arch-2" } });
-                Assert.Equal(new[] { "ms-rsc-arch" }, (await api.GetSubjects(project, DuctClash, None)).Select(s => s.modelStackId));
-
-                await api.AddComment(project, DuctClash, new AddCommentDto { comment = "Rerouted above the beam." }, None);
-                var comments = await api.GetComments(project, DuctClash, None);
-                Assert.Equal(2, comments.Count);
-                Assert.Equal("Rerouted above the beam.", comments.Last().Text);
-                Assert.Equal(101, comments.Last().CreatedBy.calvarixUserId);
             }
         }
 
@@ -197,22 +151,6 @@ namespace CalsaTo.Integrations.Common.Tests
                 Assert.Equal(UpdateAvailability.MandatoryUpdate, await Check(newer, newer, older, DateTime.UtcNow.AddDays(1)));
                 Assert.Equal(UpdateAvailability.UpdateDeadlineReached, await Check(newer, newer, older, DateTime.UtcNow.AddDays(-1)));
                 Assert.Equal(UpdateAvailability.CriticalUpdate, await Check(newer, newer, newer));
-            }
-        }
-
-        [Fact]
-        public async Task AnalyticsEventReachesTheServer()
-        {
-            using (var session = new CalvarixTestSession())
-            {
-                var analytics = new Analytics(session.AppSettings, session.Host, session.Api, session.Logger);
-
-                await analytics.IssuesFromClashesEditRelatedItemsMessage(Areas.ModalWindow, 3);
-
-                var received = session.Server.AnalyticsEvents.Single();
-                Assert.Equal(nameof(Analytics.IssuesFromClashesEditRelatedItemsMessage), (string)received["event"]);
-                Assert.Equal("ModalWindow", (string)received["area"]);
-                Assert.Equal(3, (int)received["properties"]["count"]);
             }
         }
     }

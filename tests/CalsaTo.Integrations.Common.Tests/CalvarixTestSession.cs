@@ -36,7 +36,7 @@ namespace CalsaTo.Integrations.Common.Tests
             Server = new CalvarixServer();
             Server.Start();
             Host = new TestHost(hostApplication);
-            AppSettings = new AppSettings(new FileMap(Host, Server.BaseUrl), Host);
+            AppSettings = new AppSettings(new FileMap(Host, defaults => defaults.Replace("http://127.0.0.1:5055", Server.BaseUrl)), Host);
             Logger = LoggingConfiguration.CreateLoggingService(AppSettings, Host);
             Api = new BimApiService(new ExceptionService(Logger), Logger);
         }
@@ -91,7 +91,7 @@ namespace CalsaTo.Integrations.Common.Tests
             Server.Stop();
         }
 
-        private sealed class TestHost : AbstractHostApplicationService
+        internal sealed class TestHost : AbstractHostApplicationService
         {
             public TestHost(HostApplication hostApplication) : base(hostApplication, "2024")
             {
@@ -103,20 +103,20 @@ namespace CalsaTo.Integrations.Common.Tests
         }
 
         /// <summary>
-        /// The product's DefaultSettings.config with the server's address instead of the default
-        /// one; the user files in a fresh folder.
+        /// The product's DefaultSettings.config as the given edit leaves it (the session's: with the
+        /// server's address instead of the default one); the user files in a fresh folder.
         /// </summary>
-        private sealed class FileMap : IExeConfigurationFileMapProvider
+        internal sealed class FileMap : IExeConfigurationFileMapProvider
         {
             private readonly ExeConfigurationFileMap _map;
 
-            public FileMap(IHostApplicationService host, string baseUrl)
+            public FileMap(IHostApplicationService host, Func<string, string> editDefaults)
             {
                 var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(folder);
                 _map = new ExeConfigurationFileMapProvider(host).GetExeConfigurationFileMap();
                 var defaults = Path.Combine(folder, ExeConfigurationFileMapProvider.DefaultSettingsFileName);
-                File.WriteAllText(defaults, File.ReadAllText(_map.ExeConfigFilename).Replace("http://127.0.0.1:5055", baseUrl));
+                File.WriteAllText(defaults, editDefaults(File.ReadAllText(_map.ExeConfigFilename)));
                 _map.ExeConfigFilename = defaults;
                 _map.LocalUserConfigFilename = Path.Combine(folder, "local.config");
                 _map.RoamingUserConfigFilename = Path.Combine(folder, "roaming.config");

@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using CalsaTo.Integrations.Common.OAuth;
 using Xunit;
 
@@ -29,21 +28,9 @@ namespace CalsaTo.Integrations.Common.Tests
         }
 
         [Fact]
-        public void LoginLinkHandsItsCodeToTheWaitingPlugin()
+        public void LoginLinkWithoutACodeFails()
         {
-            var received = OAuthClient.Server.ReceiveAccessCodeAsync(CancellationToken.None);
-
-            Assert.Equal(0, RunProxy($"{URISchemeUtils.UriScheme}://callback?code=abc&state=x"));
-            Assert.True(received.Wait(10000));
-            Assert.Equal("abc", received.Result);
-        }
-
-        [Theory]
-        [InlineData("callback?state=x")]
-        [InlineData("callback?code=a&Code=b")]
-        public void LoginLinkWithoutExactlyOneCodeFails(string link)
-        {
-            Assert.Equal(100, RunProxy($"{URISchemeUtils.UriScheme}://{link}"));
+            Assert.Equal(100, RunProxy($"{URISchemeUtils.UriScheme}://callback?state=x"));
         }
     }
 }

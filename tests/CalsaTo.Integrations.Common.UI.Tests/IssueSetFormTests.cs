@@ -81,11 +81,13 @@ namespace CalsaTo.Integrations.Common.UI.Tests
                         Ui.Pump(() => users.Text == "");
                         users.SelectedIndex = users.FindStringExact("Marco Rossi - Rossi Ingegneria");
                         Ui.Find<Button>(form, "AddButton").PerformClick();
+                        Assert.Equal(Resources.SELECT_USER, users.Text);
                         Assert.Equal(2, grid.Rows.Count);
                         Assert.Equal("Marco Rossi", grid.Rows[1].Cells["DisplayName"].Value);
                         Assert.Equal(IssueSetMemberRole.Member, grid.Rows[1].Cells["Role"].Value);
 
-                        Ui.PickDate(Ui.Find<DateSelectionControl>(form, "dateSelectionControlStart"), new DateTime(2024, 3, 5));
+                        // The day picked, whatever the time of day.
+                        Ui.PickDate(Ui.Find<DateSelectionControl>(form, "dateSelectionControlStart"), new DateTime(2024, 3, 5, 14, 30, 0));
                         Ui.PickDate(Ui.Find<DateSelectionControl>(form, "dateSelectionControlEnd"), new DateTime(2024, 4, 30));
                         Save(form);
                     }
@@ -103,7 +105,7 @@ namespace CalsaTo.Integrations.Common.UI.Tests
         }
 
         [Fact]
-        public async Task EmptyNameAndStartAfterEndAreRefused()
+        public async Task EmptyNameAndStartAfterEndAreRefusedUntilTheEndIsCleared()
         {
             using (var session = new CalvarixTestSession())
             {
@@ -121,15 +123,21 @@ namespace CalsaTo.Integrations.Common.UI.Tests
 
                         Ui.Find<TextBox>(form, "IssueSetNameTextBox").Text = "Backwards";
                         Ui.PickDate(Ui.Find<DateSelectionControl>(form, "dateSelectionControlStart"), new DateTime(2024, 5, 10));
-                        Ui.PickDate(Ui.Find<DateSelectionControl>(form, "dateSelectionControlEnd"), new DateTime(2024, 5, 1));
+                        var end = Ui.Find<DateSelectionControl>(form, "dateSelectionControlEnd");
+                        Ui.PickDate(end, new DateTime(2024, 5, 1));
                         Save(form);
                         Assert.Equal(Resources.ISSUE_SET_DATES_VALIDATION_MESSAGE, messages.Messages.Last());
                         Assert.True(form.Visible);
+
+                        // Without an end date the start is no longer after it.
+                        Ui.Find<Button>(end, "buttonClear").PerformClick();
+                        Save(form);
+                        Assert.Equal(2, messages.Messages.Count);
                     }
                 });
 
                 var sets = await session.Api.GetIssueSets(CalvarixTestSession.Riverside, CancellationToken.None);
-                Assert.DoesNotContain(sets, s => s.Name == "Backwards");
+                Assert.Contains(sets, s => s.Name == "Backwards");
             }
         }
 

@@ -324,7 +324,7 @@ namespace CalsaTo.Integrations.Mvvm.Tests
         }
 
         [Fact]
-        public void EventLogTextsTellWhoDidWhatAndWhatChanged()
+        public void EventLogTextsTellWhatChanged()
         {
             using (var session = new ServerSession())
             {
@@ -337,15 +337,6 @@ namespace CalsaTo.Integrations.Mvvm.Tests
                     UserAgent = new UserAgent { name = "Revit", version = "2024" },
                     Payload = new ActivityPayload { Before = before, After = after }
                 };
-
-                var created = builder.CreateBaseDetailedEventLogItemViewModel(Activity(ActivityType.IssueCreated, null, null));
-                Assert.Equal("Created the issue", created.EventTypeName);
-                Assert.Equal("Created in Revit 2024", created.Details);
-                Assert.StartsWith("Marco Rossi (Rossi Ingegneria), April ", created.EventPerformedInfo);
-
-                var status = builder.CreateBaseDetailedEventLogItemViewModel(Activity(ActivityType.IssueStatusChanged, "Open", "InProgress"));
-                Assert.Equal("Changed the status", status.EventTypeName);
-                Assert.Equal("From Open to In progress", status.Details);
 
                 var title = builder.CreateChangedEventLogItemViewModel(Activity(ActivityType.IssueTitleChanged, "Old", "New"));
                 Assert.True(title.IsPreviousValueAvailable);

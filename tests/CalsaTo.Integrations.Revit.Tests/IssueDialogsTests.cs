@@ -76,6 +76,7 @@ namespace CalsaTo.Integrations.Revit.Tests
                 document.AddElement(new ViewFamilyType { ViewFamily = ViewFamily.ThreeDimensional, FamilyName = "3D View" });
                 document.AddElement(new View3D { Name = "{3D}" });
                 document.AddElement(new View3D { Name = "Entrance", IsPerspective = true });
+                document.AddElement(new View3D { Name = "Template", IsTemplate = true });
                 var plan = document.ActiveView = document.AddElement(new ViewPlan { Name = "Level 1" });
                 var uiService = new RevitApplicationUiService();
                 uiService.SetApplication(Revit(document));
@@ -97,6 +98,7 @@ namespace CalsaTo.Integrations.Revit.Tests
 
                 dialog.OnDialogOpened(new DialogParameters());
                 Assert.Same(loaded.Task, await Task.WhenAny(loaded.Task, Task.Delay(10000)));
+                // The model's 3D views under their family's folder; a view template is none.
                 Assert.Equal(new[] { "3D Views:False", "{3D}:True", "Entrance:True" },
                     dialog.Viewpoints.Select(v => $"{v.SavedViewpoint.Name}:{v.CanBeSelected}"));
                 dialog.Viewpoints.Single(v => v.SavedViewpoint.Name == "Entrance").IsSelected = true;
