@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
+using CalsaTo.Integrations.Common;
 using CalsaTo.Integrations.Common.Services;
 using CalsaTo.Integrations.Common.UI.IssuesFromViewpoints.ViewModels;
 using CalsaTo.Integrations.Dialogs;
@@ -107,7 +108,7 @@ namespace CalsaTo.Integrations.Revit.Tests
 
                 Assert.Equal(ButtonResult.OK, closed.Task.Result.Result);
                 var issue = await session.BimApi.GetIssue(ServerSession.ProjectId, created.Single(), true, CancellationToken.None);
-                Assert.Equal("Entrance", issue.title);
+                Assert.Equal(("Entrance", (IssuePriority?)null), (issue.title, issue.priority));
                 var viewpoint = await session.BimApi.GetViewpoint(ServerSession.ProjectId, issue.firstModelViewpointId, CancellationToken.None);
                 Assert.NotNull(viewpoint.ViewDetails.PerspectiveCamera);
                 Assert.Same(plan, document.ActiveView);
