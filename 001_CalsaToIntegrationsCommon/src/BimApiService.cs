@@ -34,12 +34,15 @@ namespace CalsaTo.Integrations.Common
         };
 
         private readonly IApplicationLoggingService _logger;
+        private readonly SynchronizationContext _uiSynchronizationContext;
         private CalvarixOAuth2Authenticator _authenticator;
 
-        public BimApiService(ExceptionService exceptionService, IApplicationLoggingService logger)
+        public BimApiService(ExceptionService exceptionService, IApplicationLoggingService logger,
+            SynchronizationContext uiSynchronizationContext)
         {
             ExceptionService = exceptionService;
             _logger = logger;
+            _uiSynchronizationContext = uiSynchronizationContext;
         }
 
         public CancellationTokenSource CancellationTokenSource { get; set; } = new CancellationTokenSource();
@@ -323,7 +326,15 @@ namespace CalsaTo.Integrations.Common
             }
             else if ((int)response.StatusCode == 426)
             {
-                UnsupportedClientDetected?.Invoke();
+                // Its handlers change the ribbon, so it is raised on the UI context when there is one.
+                if (_uiSynchronizationContext != null)
+                {
+                    _uiSynchronizationContext.Post(_ => UnsupportedClientDetected?.Invoke(), null);
+                }
+                else
+                {
+                    UnsupportedClientDetected?.Invoke();
+                }
             }
 
             var message = $"{request.Method} {request.Resource} failed ({(int)response.StatusCode}): " +

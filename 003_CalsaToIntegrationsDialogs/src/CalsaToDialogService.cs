@@ -71,9 +71,9 @@ public class CalsaToDialogService : DialogService, IDesignIssueDialogService
 	{
 		// Reverse buffers the values first, because each Close removes an entry from the
 		// dictionary inside the Closed handler.
-		foreach (var window in _windowsCollection.Values.Reverse().Cast<Window>())
+		foreach (var window in _windowsCollection.Values.Reverse().Cast<DialogWindow>())
 		{
-			window.Close();
+			window.ForceClose();
 		}
 	}
 

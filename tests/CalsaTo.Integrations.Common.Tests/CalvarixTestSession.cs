@@ -38,7 +38,7 @@ namespace CalsaTo.Integrations.Common.Tests
             Host = new TestHost(hostApplication);
             AppSettings = new AppSettings(new FileMap(Host, defaults => defaults.Replace("http://127.0.0.1:5055", Server.BaseUrl)), Host);
             Logger = LoggingConfiguration.CreateLoggingService(AppSettings, Host);
-            Api = new BimApiService(new ExceptionService(Logger), Logger);
+            Api = new BimApiService(new ExceptionService(Logger), Logger, null);
         }
 
         public CalvarixServer Server { get; }

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using CalsaTo.Integrations.Mvvm.Dialogs.ProgressDialog.ProgressDataReporters;
 using CalsaTo.Integrations.Mvvm.Dialogs.ViewModels;
@@ -9,26 +10,35 @@ namespace CalsaTo.Integrations.Mvvm.Tests
 {
     /// <summary>
     /// The progress dialog closes when its work ends, even when the work ends at once: the dialog
-    /// service listens for close requests only after opening it, once its window has loaded.
+    /// service listens for close requests only after opening it, once its window has loaded. Work
+    /// that ends on another thread closes the window on the dialog's UI context.
     /// </summary>
     public class ProgressDialogTests
     {
+        /// <summary>The dialog's UI context: what is posted to it runs on a thread whose context it is.</summary>
+        private sealed class DialogContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback callback, object state) =>
+                new Thread(() => { SetSynchronizationContext(this); callback(state); }).Start();
+        }
+
         [Fact]
-        public async Task WorkThatEndsAtOnceStillClosesTheDialog()
+        public async Task WorkThatEndsAtOnceOnAnotherThreadClosesTheDialogOnItsContext()
         {
             var progress = new UiProgressDataReporter();
-            IDialogAware dialog = new ProgressDialogViewModel();
-            var closed = new TaskCompletionSource<IDialogResult>();
+            var uiContext = new DialogContext();
+            IDialogAware dialog = new ProgressDialogViewModel(uiContext);
+            var closed = new TaskCompletionSource<(ButtonResult, SynchronizationContext)>();
 
             dialog.OnDialogOpened(new DialogParameters
             {
                 { "ProgressDataProviderParameterKey", progress },
-                { "DialogOpenedActionParameterKey", new Func<Task>(() => { progress.Abort(); return Task.CompletedTask; }) }
+                { "DialogOpenedActionParameterKey", new Func<Task>(() => Task.Run(progress.Abort)) }
             });
-            dialog.RequestClose += closed.SetResult;
+            dialog.RequestClose += result => closed.SetResult((result.Result, SynchronizationContext.Current));
 
             Assert.Same(closed.Task, await Task.WhenAny(closed.Task, Task.Delay(5000)));
-            Assert.Equal(ButtonResult.Ignore, closed.Task.Result.Result);
+            Assert.Equal((ButtonResult.Ignore, uiContext), closed.Task.Result);
             Assert.True(dialog.CanCloseDialog());
         }
     }

@@ -57,7 +57,7 @@ namespace CalsaTo.Integrations.Revit.Tests
             public WindowToken ShowManagedDialog(string dialogName, IDialogParameters parameters, Action<IDialogResult> callback = null)
             {
                 Assert.Equal("ProgressDialogView", dialogName);
-                var dialog = new ProgressDialogViewModel();
+                var dialog = new ProgressDialogViewModel(null);
                 dialog.RequestClose += result => callback?.Invoke(result);
                 dialog.OnDialogOpened(parameters);
                 return new WindowToken();
@@ -99,9 +99,9 @@ namespace CalsaTo.Integrations.Revit.Tests
 
                 dialog.OnDialogOpened(new DialogParameters());
                 Assert.Same(loaded.Task, await Task.WhenAny(loaded.Task, Task.Delay(10000)));
-                // The model's 3D views under their family's folder; a view template is none.
-                Assert.Equal(new[] { "3D Views:False", "{3D}:True", "Entrance:True" },
-                    dialog.Viewpoints.Select(v => $"{v.SavedViewpoint.Name}:{v.CanBeSelected}"));
+                // The model's 3D views under their family's folder, indented alike; a view template is none.
+                Assert.Equal(new[] { "3D Views:False", "    {3D}:True", "    Entrance:True" },
+                    dialog.Viewpoints.Select(v => $"{v.Name}:{v.CanBeSelected}"));
                 dialog.Viewpoints.Single(v => v.SavedViewpoint.Name == "Entrance").IsSelected = true;
                 dialog.PublishCommand.Execute();
                 Assert.Same(closed.Task, await Task.WhenAny(closed.Task, Task.Delay(10000)));

@@ -19,7 +19,23 @@ namespace CalsaTo.Integrations.Common.UI.IssuesFromViewpoints.ViewModels
 
         public SavedViewpoint SavedViewpoint { get; }
 
-        public string Name => new string(' ', SavedViewpoint.Depth * 4) + SavedViewpoint.Name;
+        /// <summary>
+        /// Indented by the nesting level; Depth is the position among siblings.
+        /// </summary>
+        public string Name => new string(' ', NestingLevel * 4) + SavedViewpoint.Name;
+
+        private int NestingLevel
+        {
+            get
+            {
+                var level = 0;
+                for (var parent = SavedViewpoint.Parent; parent != null; parent = parent.Parent)
+                {
+                    level++;
+                }
+                return level;
+            }
+        }
 
         public bool CanBeSelected => SavedViewpoint.Type != SavedViewpointType.Folder
                                      && SavedViewpoint.Type != SavedViewpointType.Group;

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using CalsaTo.Integrations.Dialogs.ViewModels;
 using CalsaTo.Integrations.Mvvm.Dialogs.ProgressDialog;
@@ -12,6 +13,7 @@ namespace CalsaTo.Integrations.Mvvm.Dialogs.ViewModels;
 /// dialog service listens for close requests (when the window has loaded); the operation's progress
 /// provider updates the dialog and closes it when it completes or aborts, even at once.
 /// Until then the dialog cannot be closed, only cancelled while cancellation is available.
+/// The operation may report from any thread: the window is closed and activated on the UI context.
 /// </summary>
 public class ProgressDialogViewModel : DialogViewModel, IDialogAware
 {
@@ -35,9 +37,11 @@ public class ProgressDialogViewModel : DialogViewModel, IDialogAware
     private float _progressRatio;
     private bool _isCancellationAvailable = true;
     private readonly TaskCompletionSource<bool> _closeRequestsHeard = new(TaskCreationOptions.RunContinuationsAsynchronously);
+    private readonly SynchronizationContext _uiSynchronizationContext;
 
-    public ProgressDialogViewModel() : base(string.Empty)
+    public ProgressDialogViewModel(SynchronizationContext uiSynchronizationContext) : base(string.Empty)
     {
+        _uiSynchronizationContext = uiSynchronizationContext;
         CancelCommand = new DelegateCommand(() => _cancelRequestedAction?.Invoke(), () => IsCancellationAvailable)
             .ObservesProperty(() => IsCancellationAvailable);
     }
@@ -91,6 +95,22 @@ public class ProgressDialogViewModel : DialogViewModel, IDialogAware
     }
 
     public override bool CanCloseDialog() => _isFinished;
+
+    protected override void Close(IDialogResult dialogResult) => OnUiContext(() => base.Close(dialogResult));
+
+    protected override void Activate() => OnUiContext(base.Activate);
+
+    private void OnUiContext(Action action)
+    {
+        if (_uiSynchronizationContext == null || _uiSynchronizationContext == SynchronizationContext.Current)
+        {
+            action();
+        }
+        else
+        {
+            _uiSynchronizationContext.Post(_ => action(), null);
+        }
+    }
 
     public override async void OnDialogOpened(IDialogParameters parameters)
     {
