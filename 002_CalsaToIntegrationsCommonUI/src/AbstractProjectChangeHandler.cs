@@ -105,6 +105,7 @@ namespace CalsaTo.Integrations.Common.UI
         /// </summary>
         private async Task DoUpdateProjectRelatedData(long projectId, bool performRefresh, bool receiveProjectListFromCde, CancellationToken cancellationToken)
         {
+            var refreshPending = false;
             try
             {
                 if (cancellationToken.IsCancellationRequested)
@@ -119,6 +120,7 @@ namespace CalsaTo.Integrations.Common.UI
                 if (performRefresh)
                 {
                     OnRefreshStarted();
+                    refreshPending = true;
                 }
 
                 // Only the list refresh passes -1; in that case the project id is replaced by the
@@ -157,6 +159,7 @@ namespace CalsaTo.Integrations.Common.UI
                     if (performRefresh)
                     {
                         CancelRequestedRefresh();
+                        refreshPending = false;
                     }
                     throw new OperationCanceledException("OnProjectChangeRequested task was cancelled.");
                 }
@@ -169,6 +172,7 @@ namespace CalsaTo.Integrations.Common.UI
                 var refreshingUpdate = performRefresh
                     ? PerformRefresh(cancellationToken)
                     : _projectChangedService.ProjectChanged(cancellationToken);
+                refreshPending = false;
 
                 // WhenAll waits for both tasks, so an exception from either one reaches the catch
                 // only after the other has finished.
@@ -177,6 +181,10 @@ namespace CalsaTo.Integrations.Common.UI
             catch (Exception exception)
             {
                 HandleError(exception);
+                if (refreshPending)
+                {
+                    CancelRequestedRefresh();
+                }
                 // The error is logged and the ribbon disabled, then rethrown so callers still see
                 // the failure.
                 throw;
