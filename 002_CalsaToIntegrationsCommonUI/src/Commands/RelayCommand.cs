@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using System.Runtime.ExceptionServices;
 using System.Windows.Input;
 using CalsaTo.Integrations.Common.ErrorHandling;
 using System.Windows.Threading;
@@ -112,9 +113,9 @@ public class RelayCommand : ICommand
         else if (_executeAsync != null)
         {
             // Step into a relay runner, this guarantees that execute delegate won't run on the UI thread.
+            _isExecuting = true;
             Task.Run(async () =>
             {
-                _isExecuting = true;
                 // Requery is triggered after the flag is set so bound controls disable during the
                 // run.
                 InvalidateCanExecute();
@@ -131,7 +132,7 @@ public class RelayCommand : ICommand
                     }
                     else
                     {
-                        throw;
+                        _uiDispatcher.BeginInvoke((Action)(() => ExceptionDispatchInfo.Capture(e).Throw()));
                     }
                 }
                 finally
