@@ -114,7 +114,7 @@ public class IssueSetCheckedListBox : CalvarixCheckedListBox<IssueSetDto>, IAnal
         var value = row.Cells.Cast<System.Windows.Forms.DataGridViewCell>()
             .First(c => c.OwningColumn.DataPropertyName == ClashesTableFieldNames.OpenedIssueSets).Value;
 
-        if (value == DBNull.Value)
+        if (value == null || value == DBNull.Value)
         {
             return new HashSet<Guid>();
         }
