@@ -6,9 +6,9 @@ namespace CalsaTo.Integrations.Common.UI.Controls.DataGridView
     public class DataGridViewMultiSelectCell : DataGridViewTextBoxCell
     {
         /// <summary>
-        /// Editing, value and display types are all fixed to string, whatever the bound data holds.
+        /// Value and display types are fixed to string, whatever the bound data holds; editing uses a text box.
         /// </summary>
-        public override Type EditType => typeof(string);
+        public override Type EditType => typeof(DataGridViewTextBoxEditingControl);
 
         public override Type ValueType
         {
