@@ -32,6 +32,15 @@ namespace CalsaTo.Integrations.Common.UI.Tests
                     using (var grid = new DataGridView())
                     {
                         grid.Columns.AddRange(metadata.ToDataGridViewColumns().ToArray());
+                        // A choice that is cancelled leaves the columns as they were.
+                        using (var form = new ChooseColumnsForm("Columns", grid.Columns, settings, headers, analytics))
+                        {
+                            form.Show();
+                            Ui.Find<CheckedListBox>(form, "clbColumns").SetItemChecked(2, false);
+                            Ui.Find<Button>(form, "butCancel").PerformClick();
+                            Assert.True(level.IsVisible);
+                        }
+
                         using (var form = new ChooseColumnsForm("Columns", grid.Columns, settings, headers, analytics))
                         {
                             form.Show();
@@ -44,11 +53,10 @@ namespace CalsaTo.Integrations.Common.UI.Tests
                             list.SetItemChecked(0, false);
                             list.SetItemChecked(2, false);
                             list.SetItemChecked(3, true);
+                            Ui.Find<Button>(form, "butOk").PerformClick();
                             Assert.True(testName.IsVisible);
                             Assert.False(level.IsVisible);
                             Assert.True(distance.IsVisible);
-
-                            Ui.Find<Button>(form, "butOk").PerformClick();
                         }
                     }
                 });

@@ -139,9 +139,6 @@ namespace CalsaTo.Integrations.Common.UI.Controls.DataGridView.Forms
             {
                 _columnsToSave.Add(cmd.DataPropertyName);
             }
-
-            // The column's metadata changes as soon as the box changes, not on OK.
-            cmd.IsVisible = e.NewValue == CheckState.Checked;
         }
 
         private void butCancel_Click(object sender, EventArgs e)
@@ -151,6 +148,16 @@ namespace CalsaTo.Integrations.Common.UI.Controls.DataGridView.Forms
 
         private void butOk_Click(object sender, EventArgs e)
         {
+            // The column's metadata changes on OK, not as soon as the box changes.
+            for (var i = 0; i < clbColumns.Items.Count; i++)
+            {
+                var cmd = (ColumnMetadata) ((DataGridViewColumn) clbColumns.Items[i]).Tag;
+                if (cmd != null && !ShouldCheckboxBeDisabled(cmd))
+                {
+                    cmd.IsVisible = clbColumns.GetItemCheckState(i) == CheckState.Checked;
+                }
+            }
+
             SaveToCache();
             SendEventsToAnalytics();
             Close();
