@@ -18,6 +18,7 @@ public partial class DateSelectionControl : UserControl, INotifyPropertyChanged
         InitializeComponent();
         buttonClear.FlatStyle = FlatStyle.Flat;
         buttonClear.FlatAppearance.BorderSize = 0;
+        dateTimePicker.CloseUp += DateTimePicker_CloseUp;
 
         Clear();
     }
@@ -59,6 +60,15 @@ public partial class DateSelectionControl : UserControl, INotifyPropertyChanged
         dateTimePicker.Format = DateTimePickerFormat.Long;
 
         SelectedDateTimeUtc = dateTimePicker.Value;
+    }
+
+    private void DateTimePicker_CloseUp(object? sender, EventArgs e)
+    {
+        // Picking the day the picker already holds raises no ValueChanged, so a blank field takes it here.
+        if (dateTimePicker.Format == DateTimePickerFormat.Custom)
+        {
+            DateTimePicker_ValueChanged(dateTimePicker, e);
+        }
     }
 
     /// <summary>
