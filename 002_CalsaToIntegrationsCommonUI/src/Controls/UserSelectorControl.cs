@@ -184,6 +184,7 @@ namespace CalsaTo.Integrations.Common.UI.Controls
                     {
                         UsersComboBox.AutoCompleteMode = AutoCompleteMode.SuggestAppend;
                         UsersComboBox.AutoCompleteSource = AutoCompleteSource.CustomSource;
+                        autoCompleteStringCollection.AddRange(this.usersOnProject.Select(GetSelectionText).ToArray());
                         UsersComboBox.AutoCompleteCustomSource = autoCompleteStringCollection;
 
                         // The list holds projections rather than UserInfo, so selection is mapped
