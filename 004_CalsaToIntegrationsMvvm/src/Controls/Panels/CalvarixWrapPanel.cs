@@ -59,7 +59,7 @@ namespace CalsaTo.Integrations.Mvvm.Controls.Panels
                 // A zero item width would make the division meaningless, so it falls back to one
                 // per row; a row also holds at least one item when the item is wider than the
                 // constraint.
-                var effectiveChildsPerRow = itemSize.Width == 0 ? 1 : Math.Max(Math.Floor(childsPerRow), 1);
+                var effectiveChildsPerRow = itemSize.Width == 0 ? 1 : double.IsPositiveInfinity(constraint.Width) ? childrenCount : Math.Max(Math.Floor(childsPerRow), 1);
 
                 // There is no gap after the last row. For example, 7 children at 3 per row, height
                 // 40 and margin 10 give ceil(7/3) = 3 rows, so 3*50-10 = 140.
