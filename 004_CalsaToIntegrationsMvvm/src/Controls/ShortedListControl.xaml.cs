@@ -114,7 +114,7 @@ namespace CalsaTo.Integrations.Mvvm.Controls
         {
             base.OnApplyTemplate();
             _itemsControl = (ItemsControl)GetTemplateChild("PART_ItemsControl");
-            _showMoreButton = (ToggleButton)GetTemplateChild("PART_ShowMoreToggleButton");
+            _showMoreButton = (ToggleButton)GetTemplateChild("PART_ShowMoreButton");
 
             // Items is typed object, so only a value that is an IEnumerable<object> is shown; any
             // other value, such as a sequence of value types, is handled like null.
