@@ -151,7 +151,7 @@ namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails
                 clashTreeItemViewModel.IsSelected = false;
             }
 
-            if (clashTreeItemViewModel.ClashTreeItemsViewModel.Count > 0)
+            if (clashTreeItemViewModel.ClashTreeItemsViewModel?.Count > 0)
             {
                 foreach (var childClash in clashTreeItemViewModel.ClashTreeItemsViewModel)
                 {
