@@ -353,6 +353,8 @@ namespace CalsaTo.Integrations.Mvvm.Tests
                     new List<object> { new Dictionary<string, object> { ["modelStackId"] = "ms-rsc-str" } }));
                 Assert.Equal("Removed related models", models.EventTypeName);
                 Assert.Equal($"{nl}RSC-STR-M3-001", models.Details);
+                // An event that carries no model list names none.
+                Assert.Equal("", builder.CreateBaseDetailedEventLogItemViewModel(Activity(ActivityType.IssueRelatedModelRemoved, null, null)).Details);
             }
         }
     }

@@ -296,7 +296,7 @@ namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails.EventLog
         private string CreateDetailsForSubjectModels(ActivityResource activityResource)
         {
             var stringBuilder = new StringBuilder();
-            var modelStackIds = GetRelatedItemList(activityResource.Payload.After);
+            var modelStackIds = GetRelatedItemList(activityResource.Payload.After) ?? new List<string>();
             var addedSubjects = GetAddedSubjects(modelStackIds, activityResource);
             foreach (var modelStack in addedSubjects)
             {
