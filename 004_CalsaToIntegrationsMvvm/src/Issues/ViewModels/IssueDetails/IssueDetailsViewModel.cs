@@ -369,6 +369,7 @@ namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails
         /// </summary>
         public async void CancelEditMode()
         {
+            if (EditModeIssueViewModel == null) return;
             await EditModeIssueViewModel.CancelEditMode();
         }
 
