@@ -145,13 +145,6 @@ namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels
 
             foreach (var panel in _panels)
             {
-                // A reused details panel's assignee picker starts empty, as a new one does: its
-                // refresh resets the selection, which would otherwise clear the assignee set for the edit.
-                if (displayMode == IssueDisplayMode.Edit && panel is IssueDetailsViewModel details)
-                {
-                    details.IssueAssigneeSelectorViewModel.SelectedItem = null;
-                }
-
                 panel.SetParameters(parameters);
             }
 

@@ -9,7 +9,7 @@ using CalsaTo.Integrations.Mvvm.ViewModels;
 namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails.ItemsSelector.Base
 {
     /// <summary>
-    /// Base class for single-choice pickers. A refresh resets the selection and reloads the items,
+    /// Base class for single-choice pickers. A refresh resets the selection when GetSelectedItem gives one and reloads the items,
     /// and SearchFilter adapts the view's object-typed filter to T.
     /// </summary>
     public abstract class ItemsSelectorDetailsViewModel<T> : RefreshableViewModel, ISearchable
@@ -41,9 +41,10 @@ namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails.ItemsSelector
 
         protected override async Task RefreshData(CancellationToken cancellationToken)
         {
-            // The selection is reset before the await. GetItems overrides may then set
+            // The selection is reset before the await when GetSelectedItem gives one; otherwise the
+            // current selection is kept. GetItems overrides may then set
             // SelectedItem themselves, and that value wins.
-            SelectedItem = GetSelectedItem();
+            SelectedItem = GetSelectedItem() ?? SelectedItem;
             var items = await GetItems(cancellationToken);
             Items = new ObservableCollection<T>(items);
         }
