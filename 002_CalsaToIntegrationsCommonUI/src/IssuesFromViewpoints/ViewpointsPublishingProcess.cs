@@ -77,16 +77,19 @@ namespace CalsaTo.Integrations.Common.UI.IssuesFromViewpoints
             catch (Exception exception) when (
                 exception is TaskCanceledException || exception is OperationCanceledException)
             {
-                // Cancellation is only logged. No result is set and Complete is not called, so
-                // GetResult stays pending.
+                // Cancellation is logged, GetResult is cancelled and the progress is aborted.
                 _applicationLoggingService.LogInformation($"Publish viewpoints. {exception.GetType()}.\n" +
                                                           $" StackTrace {exception.StackTrace}");
+                _processResults.TrySetCanceled();
+                _publishViewpointsUiProgressDataProvider.Abort();
             }
             catch (Exception exception)
             {
-                // Other errors are not rethrown, so StartAsync finishes normally and GetResult
-                // also stays pending.
+                // Other errors are not rethrown, so StartAsync finishes normally; GetResult
+                // rethrows the error.
                 _errorHandingService.HandleError(exception);
+                _processResults.TrySetException(exception);
+                _publishViewpointsUiProgressDataProvider.Abort();
             }
         }
 

@@ -122,9 +122,6 @@ namespace CalsaTo.Integrations.Common.UI.IssuesFromViewpoints.ViewModels
                     {
                         await publishingProcess.StartAsync(AppSettings.SelectedProjectId, savedViewpoints, IssueType, selectedModels,
                             IssueDueDate, IssueAssigneeSelectorViewModel.AssigneeId, issueSets, issuePriority, cancellation.Token);
-                        // A cancelled or failed run does not complete the provider; aborting closes
-                        // the progress dialog then, and does nothing once it has closed.
-                        progressDataProvider.Abort();
                     })
                 },
                 { "CancelRequestedActionParameterKey", new Action(() => cancellation.Cancel()) }
