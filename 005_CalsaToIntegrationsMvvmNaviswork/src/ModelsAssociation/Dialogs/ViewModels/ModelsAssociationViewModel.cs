@@ -347,9 +347,16 @@ namespace CalsaTo.Integrations.Mvvm.Navisworks.ModelsAssociation.Dialogs.ViewMod
         /// </summary>
         private async void Save()
         {
-            await SaveChanges();
+            try
+            {
+                await SaveChanges();
 
-            Close(new DialogResult(ButtonResult.OK));
+                Close(new DialogResult(ButtonResult.OK));
+            }
+            catch (Exception x)
+            {
+                _loggingService.LogError(x);
+            }
         }
 
         private bool CanSave()
