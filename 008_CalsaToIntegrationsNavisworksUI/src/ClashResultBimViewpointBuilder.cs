@@ -66,7 +66,7 @@ namespace CalsaTo.Integrations.Navisworks.UI
             var bimViewpoint = _navisworksViewer.CreateBimViewpointWithoutHiddenSelectedElements(screenshotData);
 
             var dataColorGroups = GetClashGroupColorGroups(clashResultGroup);
-            // Any() is always true here, because both keys are always added, even with empty
+            // Any() is always true here, because the colour keys are always added, even with empty
             // lists.
             if (dataColorGroups.Any())
             {
@@ -144,13 +144,24 @@ namespace CalsaTo.Integrations.Navisworks.UI
         {
             ClashResultCompositeItems compositeItems = GetClashResultCompositeItems(clashResult);
 
-            // If both clash colours are set to the same value, the dictionary initializer throws
-            // on the duplicate key.
-            return new Dictionary<uint, List<string>>
+            // If both clash colours are set to the same value, both sides share one colour group.
+            return CreateColorGroups(compositeItems.CompositeItem1, compositeItems.CompositeItem2);
+        }
+
+        private Dictionary<uint, List<string>> CreateColorGroups(List<string> firstItems, List<string> secondItems)
+        {
+            var colorGroups = new Dictionary<uint, List<string>> { { _clashItemsFirstColor, firstItems } };
+            List<string> existingItems;
+            if (colorGroups.TryGetValue(_clashItemsSecondColor, out existingItems))
             {
-                {_clashItemsFirstColor, compositeItems.CompositeItem1 },
-                {_clashItemsSecondColor, compositeItems.CompositeItem2 },
-            };
+                existingItems.AddRange(secondItems);
+            }
+            else
+            {
+                colorGroups.Add(_clashItemsSecondColor, secondItems);
+            }
+
+            return colorGroups;
         }
 
         private Dictionary<uint, List<string>> GetClashGroupColorGroups(ClashResultGroup clashResultGroup)
@@ -164,11 +175,7 @@ namespace CalsaTo.Integrations.Navisworks.UI
                 compositeItem2.AddRange(compositeItems.CompositeItem2);
             }
 
-            return new Dictionary<uint, List<string>>
-            {
-                {_clashItemsFirstColor, compositeItem1 },
-                {_clashItemsSecondColor, compositeItem2 },
-            };
+            return CreateColorGroups(compositeItem1, compositeItem2);
         }
 
         /// <summary>
