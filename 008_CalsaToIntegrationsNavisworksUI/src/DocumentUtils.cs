@@ -242,6 +242,7 @@ namespace CalsaTo.Integrations.Navisworks.UI
 				}
 
 				search.Locations = SearchLocations.DescendantsAndSelf;
+				search.PruneBelowMatch = false;
 				// One group per GUID, so an item matching any one of the GUIDs is returned.
 				foreach (var instanceGuid in modelItemInstanceGuids)
 				{
