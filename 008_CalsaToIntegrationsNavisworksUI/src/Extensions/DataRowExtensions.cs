@@ -56,8 +56,8 @@ namespace CalsaTo.Integrations.Navisworks.UI.Extensions
                 return null;
             }
 
-            // This is null when the row holds no issue set list, so AddRange below would throw if
-            // the issue also has open sets.
+            // This is null when the row holds no issue set list; a list is then created below if
+            // the issue has open sets.
             var issueSets = CreateOpenIssueSets(row);
 
             if (issue?.OpenSets != null)
@@ -67,6 +67,7 @@ namespace CalsaTo.Integrations.Navisworks.UI.Extensions
                 // them.
                 var availableIssueSets = commonProjectDataService.IssueSetList.Where(i => i.Permission.canAddIssues).Select(i => i.Id).ToHashSet();
                 var issueArtDomainSets = issue.OpenSets.Where(i => availableIssueSets.All(a => a != i.Id)).ToList();
+                issueSets = issueSets ?? new List<IssueSetSummaryDto>();
                 issueSets.AddRange(issueArtDomainSets);
             }
 
