@@ -202,6 +202,7 @@ namespace CalsaTo.Integrations.Navisworks.UI
                         Visibility?.Clear();
                         Selection?.Clear();
                         this.IsVisible = true;
+                        this.IsSpacesVisible = true;
                         this.IsSelected = false;
                     }
 
