@@ -434,7 +434,19 @@ namespace CalsaTo.Integrations.OpenCde.Core
                     // thread free.
                     var response = (HttpWebResponse) await Task.Run(() =>
                     {
-                        return webClient.GetWebResponse(request);
+                        try
+                        {
+                            return webClient.GetWebResponse(request);
+                        }
+                        catch (WebException ex) when (ex.Status == WebExceptionStatus.ProtocolError
+                                                      && ex.Response is HttpWebResponse errorResponse
+                                                      && (int)errorResponse.StatusCode >= 400
+                                                      && (int)errorResponse.StatusCode <= 499
+                                                      && !IsAccessTokenInfoRefreshSuggestedOnRetry(ex))
+                        {
+                            // Client errors other than 401 and 403 are handled by the status check below.
+                            return ex.Response;
+                        }
                     }, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
 
                     using (response)
