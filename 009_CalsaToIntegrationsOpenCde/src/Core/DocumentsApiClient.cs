@@ -491,7 +491,8 @@ namespace CalsaTo.Integrations.OpenCde.Core
                             {
                                 RequestUri = curDownloadUri,
                                 HttpMethod = HttpMethod.Get,
-                                SendAccessToken = true,
+                                SendAccessToken = string.Equals(new Uri(new Uri(downloadUri), curDownloadUri).Host,
+                                    new Uri(downloadUri).Host, StringComparison.OrdinalIgnoreCase),
                                 UserRequestStream = null,
                                 UserResponseStream = outputFileStream,
                                 UserResponseStreamTransferredDataHandler = (long size) => progressReporter.AddJobComplete(size),
@@ -500,12 +501,12 @@ namespace CalsaTo.Integrations.OpenCde.Core
                             };
                             await PolyBinarySendAsync(downloadParameters, cancellationToken).ConfigureAwait(false);
 
-                            // Moved is tested twice and RedirectKeepVerb is 307; a 303 or 308
-                            // response ends the loop and is treated as the file data.
+                            // 301, 302, 303, 307 and 308 responses are followed as redirects.
                             if (downloadParameters.ResponseStatusCode == HttpStatusCode.Found
                                 || downloadParameters.ResponseStatusCode == HttpStatusCode.Moved
                                 || downloadParameters.ResponseStatusCode == HttpStatusCode.RedirectKeepVerb
-                                || downloadParameters.ResponseStatusCode == HttpStatusCode.Moved)
+                                || downloadParameters.ResponseStatusCode == HttpStatusCode.SeeOther
+                                || downloadParameters.ResponseStatusCode == (HttpStatusCode)308)
                             {
                                 // A redirect keeps the same output stream and the loop sends again
                                 // to the Location header value; if no such header is present, Find
