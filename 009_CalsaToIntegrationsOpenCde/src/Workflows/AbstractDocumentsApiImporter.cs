@@ -171,8 +171,8 @@ namespace CalsaTo.Integrations.OpenCde.Workflows
         return Result.Failure;
       else if (hostAppErrorStrings.title != null && hostAppErrorStrings.text != null)
       {
-        // The argument order is title then text, while HandleError expects text then caption.
-        HandleError(ex, hostAppErrorStrings.title, hostAppErrorStrings.text);
+        // HandleError expects text then caption.
+        HandleError(ex, hostAppErrorStrings.text, hostAppErrorStrings.title);
         return Result.Failure;
       }
       var messageText = string.Format(Resources.DOCUMENTS_API_FILE_DOWNLOAD_GENERAL_ERROR_TEXT_TEMPLATE, ex.Message);
@@ -181,12 +181,12 @@ namespace CalsaTo.Integrations.OpenCde.Workflows
     }
 
     /// <summary>
-    /// Result is assigned by the dialog-opened callback, so the value returned here depends on when
-    /// ShowManagedDialog runs that callback relative to this method's return.
+    /// Result is assigned by the dialog-opened callback, so the returned task completes only when
+    /// that callback has finished the workflow.
     /// </summary>
     public Task<Result> ExecuteAsync()
     {
-      Result result = Result.Success;
+      var resultSource = new TaskCompletionSource<Result>();
 
       try
       {
@@ -215,7 +215,7 @@ namespace CalsaTo.Integrations.OpenCde.Workflows
             {
               // Captured by the lambda so the outcome of the dialog-driven workflow flows back
               // into the result returned by ExecuteAsync.
-              result = await ProgressDialogOpened(activationProvider, uiProgressReporter, cancellationTokenSource);
+              resultSource.TrySetResult(await ProgressDialogOpened(activationProvider, uiProgressReporter, cancellationTokenSource));
             })
           },
           {"CancelRequestedActionParameterKey", new Action(() => cancellationTokenSource.Cancel())},
@@ -235,7 +235,7 @@ namespace CalsaTo.Integrations.OpenCde.Workflows
       catch (Exception ex)
       {
         HostAppHandleError(ex);
-        result = Result.Failure;
+        resultSource.TrySetResult(Result.Failure);
       }
       finally
       {
@@ -243,7 +243,7 @@ namespace CalsaTo.Integrations.OpenCde.Workflows
         _applicationUiService.UiThreadDispatcher.Invoke(() => EnabledUnrelatedControls());
       }
 
-      return Task.FromResult(result);
+      return resultSource.Task;
     }
 
     /// <summary>
