@@ -42,8 +42,8 @@ internal static class DocumentExtension
 	}
 
 	/// <summary>
-	/// A View3D is never a FamilyInstance, so the cast gives null and reading Name on it throws
-	/// once enumerated.
+	/// A View3D is never a FamilyInstance, so the cast gives null and the name is read from
+	/// the view element itself.
 	/// </summary>
 	internal static IEnumerable<string> GetFamilyNameViews(this Document document)
 	{
@@ -54,6 +54,6 @@ internal static class DocumentExtension
 				var family = (Element)e as FamilyInstance;
 				return new { Element = e, type = family };
 			})
-			.Select(f => f.type.Name);
+			.Select(f => f.Element.Name);
 	}
 }
