@@ -24,8 +24,8 @@ namespace CalsaTo.Integrations.Revit.UI.ModelStack
 
         public void SetVisibility(ModelRevisionUploadParameters uploadParameters, string modelRevisionId)
         {
-            // The share call is not cancellable and its result is not awaited or checked.
-            bimClient.ShareModelRevisionWithUsers(uploadParameters.DestinationStack.ProjectId, uploadParameters.DestinationStack.ModelStackId, modelRevisionId, uploadParameters.SharedUsers, CancellationToken.None);
+            // The share call is not cancellable; it is waited on so that a failure reaches the caller.
+            bimClient.ShareModelRevisionWithUsers(uploadParameters.DestinationStack.ProjectId, uploadParameters.DestinationStack.ModelStackId, modelRevisionId, uploadParameters.SharedUsers, CancellationToken.None).GetAwaiter().GetResult();
         }
     }
 }
