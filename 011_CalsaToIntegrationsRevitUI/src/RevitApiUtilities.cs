@@ -60,6 +60,7 @@ namespace CalsaTo.Integrations.Revit.UI
         {
             var dictionaryLinkType = GetRevitLinks(hostDocument)
                 .Select(link => link.GetTypeId())
+                .Distinct()
                 .Select(id => hostDocument.GetElement(id) as RevitLinkType)
                 .ToDictionary(
                               linkType => GetValue(linkType.Id),
@@ -80,7 +81,11 @@ namespace CalsaTo.Integrations.Revit.UI
 
                 ModelPath modelPath = linkReference.GetPath();
                 string userPath = ModelPathUtils.ConvertModelPathToUserVisiblePath(modelPath);
-                RevitLinkType linkedDocument = dictionaryLinkType[GetValue(linkId)];
+                if (!dictionaryLinkType.TryGetValue(GetValue(linkId), out RevitLinkType linkedDocument))
+                {
+                    continue;
+                }
+
                 string linkedName = linkedDocument.Name;
                 string userPathModified = userPath;
                 if (!userPathModified.EndsWith(linkedName, StringComparison.InvariantCultureIgnoreCase))
