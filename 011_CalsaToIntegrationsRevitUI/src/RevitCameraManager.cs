@@ -24,8 +24,8 @@ public class RevitCameraManager
         _uiDocument = uiDocument;
         _view3D = view3D;
         _uiView = uiView;
-        // The orientation is captured once here; later reads use this snapshot, so SetOrientation
-        // calls made afterwards are not reflected by the getters below.
+        // The orientation is captured once here; later reads of the up and forward directions use
+        // this snapshot, so SetOrientation calls made afterwards are not reflected by them.
         _viewOrientation3D = view3D.GetOrientation();
     }
 
@@ -294,13 +294,13 @@ public class RevitCameraManager
     private XYZ GetCameraUpVector() => _viewOrientation3D.UpDirection;
 
     /// <summary>
-    /// Uses the captured eye position but the current zoom corners, so it mixes the snapshot with
-    /// the live view state.
+    /// Uses the current eye position and the current zoom corners, so both come from the live view
+    /// state.
     /// </summary>
     private double GetCameraDistance()
     {
         var center = GetViewCenter();
-        var pos = _viewOrientation3D.EyePosition;
+        var pos = _view3D.GetOrientation().EyePosition;
         var distance = center.Subtract(pos).GetLength();
         return distance;
     }
