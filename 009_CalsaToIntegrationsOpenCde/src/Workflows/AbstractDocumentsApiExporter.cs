@@ -78,13 +78,13 @@ namespace CalsaTo.Integrations.OpenCde.Workflows
 
 
         /// <summary>
-        /// Always completes synchronously; the upload itself runs from the dialog's opened
-        /// callback, and its outcome is written into result by that callback.
+        /// The upload itself runs from the dialog's opened callback, so the returned task completes
+        /// only when that callback has finished the workflow.
         /// </summary>
         public Task<Result> ExecuteAsync()
         {
             _analytics?.DocumentsApiUploadClicked(Areas.Model);
-            Result result = Result.Success;
+            var resultSource = new TaskCompletionSource<Result>();
 
             InitWorkflow();
 
@@ -108,7 +108,7 @@ namespace CalsaTo.Integrations.OpenCde.Workflows
                     {"SubTitleTextParameterKey", Properties.Resources.PROGRESS_PROGRESS},
                     {"SpecificRemainingText", string.Empty},
                     {"GeneralRemainingTextParameterKey", Properties.Resources.PROGRESS_LOADING},
-                    {"DialogOpenedActionParameterKey", new Func<Task>(async () => result = await ProgressDialogOpened(activationProvider, tempFolderPath, uiProgressDataReporter, cancellationTokenSource)) },
+                    {"DialogOpenedActionParameterKey", new Func<Task>(async () => resultSource.TrySetResult(await ProgressDialogOpened(activationProvider, tempFolderPath, uiProgressDataReporter, cancellationTokenSource))) },
                     {"CancelRequestedActionParameterKey", new Action(() => cancellationTokenSource.Cancel())},
                     {"ActivationProviderParameterKey", activationProvider }
                 };
@@ -128,7 +128,7 @@ namespace CalsaTo.Integrations.OpenCde.Workflows
             catch (Exception ex)
             {
                 HostAppHandleError(ex);
-                result = Result.Failure;
+                resultSource.TrySetResult(Result.Failure);
             }
             finally
             {
@@ -143,7 +143,7 @@ namespace CalsaTo.Integrations.OpenCde.Workflows
                 );
             }
 
-            return Task.FromResult(result);
+            return resultSource.Task;
         }
 
         private async Task<Result> ProgressDialogOpened(InteractionProvider activationProvider, string tempFolderPath, UiProgressDataReporter uiProgressReporter, CancellationTokenSource cancellationTokenSource)
