@@ -174,7 +174,7 @@ namespace CalsaTo.Integrations.Common.UI.Forms
             // Maximum is set first so that a growing Total does not reject the new Current.
             progressBar.Value = e.Current;
 
-            // FB-13796, MRI-17558: we need to hack the maximum & current values of the progress bar to get green ticks at the end of the progress bar, otherwise,
+            // We need to hack the maximum & current values of the progress bar to get green ticks at the end of the progress bar, otherwise,
             // we have to increase the value (show 100% progress) and then compensate that by decreasing the maximum value if the value & max are equal
             if (e.Current == e.Total)
             {
