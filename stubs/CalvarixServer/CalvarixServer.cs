@@ -5,7 +5,7 @@
 //     ... server.BaseUrl ... server.Stop();
 // or from the command line: mono CalvarixServer.exe [--port 5055] [--seed seed.json] [--token-lifetime 3600]
 //
-// REST contract. JSON in and out (UTF-8); property names are those of 001 Resources.cs as written (case-insensitive
+// REST contract. JSON in and out (UTF-8); property names are those of CalsaTo.Integrations.Common Resources.cs as written (case-insensitive
 // on input). Enums (status, type, priority, accessLevel, Role) are answered as names; input takes a name (any case) or
 // the number in the order of the Common enums. Dates are ISO 8601 UTC. Errors: {"error","message"} with 400 (bad
 // input), 401 (token missing/unknown/expired, with WWW-Authenticate), 403 (no right), 404, 405, 409.
