@@ -170,7 +170,7 @@ namespace CalsaTo.Integrations.Navisworks.UI.Controls
                 _dataGridView.InvalidateCell(_dataGridView.Rows[rowIndex].Cells["CalvarixAction"]);
             }
 
-            if (rowIndex == 0)
+            if (rowIndex == FilterRowOrdinalPosition)
             {
                 ProcessCheckUncheckAllCheckboxCell(checkBoxIsChecked, erroredClashes);
             }
@@ -521,7 +521,7 @@ namespace CalsaTo.Integrations.Navisworks.UI.Controls
 
             // Remember the column when the filter row has focus, so that after the rows are
             // rebuilt focus can return to that filter cell and typing is not interrupted.
-            if (_dataGridView.CurrentCell != null && _dataGridView.CurrentCell.RowIndex == 0)
+            if (_dataGridView.CurrentCell != null && _dataGridView.CurrentCell.RowIndex == FilterRowOrdinalPosition)
             {
                 columnIndex = _dataGridView.CurrentCell.ColumnIndex;
             }

@@ -81,7 +81,7 @@ public class ModelStackCheckedListBox : CalvarixCheckedListBox<ModelStack>, IAna
 
             // Edits on the first row are not tracked, and neither are edits when there is no grid
             // or current row.
-            if (EditingControlDataGridView?.CurrentRow?.Index != 0)
+            if (EditingControlDataGridView?.CurrentRow?.Index != FilterRowOrdinalPosition)
             {
                 // The base handler runs first, and the analytics record uses NewValue as it is
                 // after that call.
