@@ -151,8 +151,7 @@ namespace CalsaTo.Integrations.Navisworks.UI
         private Dictionary<uint, List<string>> CreateColorGroups(List<string> firstItems, List<string> secondItems)
         {
             var colorGroups = new Dictionary<uint, List<string>> { { _clashItemsFirstColor, firstItems } };
-            List<string> existingItems;
-            if (colorGroups.TryGetValue(_clashItemsSecondColor, out existingItems))
+            if (colorGroups.TryGetValue(_clashItemsSecondColor, out var existingItems))
             {
                 existingItems.AddRange(secondItems);
             }
