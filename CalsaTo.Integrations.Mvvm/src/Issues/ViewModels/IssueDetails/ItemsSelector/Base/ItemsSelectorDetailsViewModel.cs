@@ -9,8 +9,8 @@ using CalsaTo.Integrations.Mvvm.ViewModels;
 namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails.ItemsSelector.Base
 {
     /// <summary>
-    /// Base class for single-choice pickers. A refresh resets the selection when GetSelectedItem gives one and reloads the items,
-    /// and SearchFilter adapts the view's object-typed filter to T.
+    /// Base class for single-choice pickers. A refresh resets the selection when GetSelectedItem
+    /// gives one and reloads the items, and SearchFilter adapts the view's object-typed filter to T.
     /// </summary>
     public abstract class ItemsSelectorDetailsViewModel<T> : RefreshableViewModel, ISearchable
         where T : class
