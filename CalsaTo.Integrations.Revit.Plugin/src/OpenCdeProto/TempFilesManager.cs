@@ -178,15 +178,23 @@ namespace CalsaTo.Integrations.Revit.Plugin.OpenCdeProto
 
             foreach (var tempFolder in this._tempFolderNames.Values)
             {
-                if (this.DeleteNonEmptyTempFoldersOnDispose)
+                try
                 {
-                    // Recursive deletion also removes files kept by PreserveTempFilesOnDispose.
-                    Directory.Delete(tempFolder, recursive: true);
+                    if (this.DeleteNonEmptyTempFoldersOnDispose)
+                    {
+                        // Recursive deletion also removes files kept by PreserveTempFilesOnDispose.
+                        Directory.Delete(tempFolder, recursive: true);
+                    }
+                    // Remove temp folder if it's empty
+                    else if (!Directory.EnumerateFileSystemEntries(tempFolder).Any())
+                    {
+                        Directory.Delete(tempFolder);
+                    }
                 }
-                // Remove temp folder if it's empty
-                else if (!Directory.EnumerateFileSystemEntries(tempFolder).Any())
+                catch (Exception)
                 {
-                    Directory.Delete(tempFolder);
+                    // Swallow any exception, as for the files: a folder already removed or locked
+                    // by antivirus must not fail the cleanup, least of all in the finalizer.
                 }
             }
 
