@@ -121,9 +121,13 @@ namespace CalsaTo.Integrations.Common.UI.Extensions
             }
         }
 
+        /// <summary>
+        /// y is in the grid's coordinates: the column header takes the top ColumnHeadersHeight
+        /// pixels, both bands together; below it are the rows.
+        /// </summary>
         public static bool IsHeaderMouseClick(this DataGridView dataGridView, int y)
         {
-            return y >= GroupingHeaderHeight;
+            return y < dataGridView.ColumnHeadersHeight;
         }
 
         public static string ValueAsString(this DataGridViewCell cell)

@@ -125,6 +125,12 @@ namespace CalsaTo.Integrations.Navisworks.UI.Controls
 
         private void ProcessCheckboxColumn(object sender)
         {
+            // A click on no cell, after ForceEndEdit cleared the current cell, has nothing to tick.
+            if (_dataGridView.CurrentCell == null)
+            {
+                return;
+            }
+
             var sndr = (DataGridView)sender;
             var column = sndr.Columns[_dataGridView.CurrentCell.ColumnIndex];
             var metadata = (ColumnMetadata)column.Tag;
