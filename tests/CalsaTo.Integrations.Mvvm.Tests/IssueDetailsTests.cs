@@ -100,6 +100,11 @@ namespace CalsaTo.Integrations.Mvvm.Tests
                 Assert.Equal(new[] { "RSC-ARC-M3-001", "RSC-STR-M3-001" }, details.Models.SelectedModels.Select(m => m.DocumentNumber));
                 Assert.Equal("Lena Vogt", issue.AssigneeName);
 
+                // A stack list the server does not send fails the reload; the edit below still has the stacks read before.
+                session.AppSettings.SelectedProjectId = 9999;
+                await Assert.ThrowsAnyAsync<Exception>(() => details.Models.Refresh(CancellationToken.None));
+                session.AppSettings.SelectedProjectId = ServerSession.ProjectId;
+
                 await details.Controller.SwitchToDisplayMode(IssueDisplayMode.Edit, false);
                 var edit = details.Controller.EditModeIssueViewModel;
                 edit.Title = "Duct rerouted above beam";

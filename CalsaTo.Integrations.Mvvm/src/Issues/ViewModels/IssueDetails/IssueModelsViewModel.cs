@@ -185,9 +185,10 @@ namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails
             }
             catch (Exception ex)
             {
-                // Any failure, cancellation included, is logged and yields an empty or partial
-                // list rather than propagating.
+                // Any failure, cancellation included, is logged and passed on, so no empty list is
+                // kept in Models in place of the stacks the server could not send.
                 Logger.LogError(ex, ex.ToString());
+                throw;
             }
             return models;
         }
