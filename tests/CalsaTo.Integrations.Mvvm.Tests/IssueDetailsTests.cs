@@ -281,6 +281,19 @@ namespace CalsaTo.Integrations.Mvvm.Tests
                     details.Comments.Comments.Select(c => c.Comment));
                 Assert.StartsWith("Anna Berger, ", details.Comments.Comments[0].Title);
 
+                // A post the server refuses gives the typed text back.
+                session.AppSettings.SelectedProjectId = 9999;
+                details.Comments.CommentText = "Checked on site.";
+                details.Comments.PostCommentCommand.Execute();
+                for (var i = 0; i < 100 && details.Comments.CommentText != "Checked on site."; i++)
+                {
+                    await Task.Delay(100);
+                }
+
+                Assert.Equal("Checked on site.", details.Comments.CommentText);
+                Assert.Equal(2, details.Comments.Comments.Count);
+                session.AppSettings.SelectedProjectId = ServerSession.ProjectId;
+
                 // Issue 2 has no comments: those of issue 1 are not left on show.
                 await details.Controller.ShowIssue(details.Issue("2"), true, CancellationToken.None);
                 Assert.Empty(details.Comments.Comments);

@@ -127,12 +127,13 @@ namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails
         /// </summary>
         private async void PostCommentAsync()
         {
+            // The text is copied before the box is cleared, so the value posted is the one the
+            // user typed, and a failed post can give it back.
+            var comment = CommentText;
+            var posted = false;
             try
             {
                 IsCommentEditingEnabled = false;
-                // The text is copied before the box is cleared, so the value posted is the one the
-                // user typed.
-                var comment = CommentText;
                 // Clearing the text runs validation, which flags the now-empty box as an error;
                 // the errors are cleared right after so no error shows once a post starts.
                 CommentText = string.Empty;
@@ -140,6 +141,7 @@ namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails
                 var newComment = new AddCommentDto { comment = comment };
                 _analytics.RaiseCommentsClickedPostComment();
                 await _bimApiService.AddComment(_appSettings.SelectedProjectId, IssueViewModel.IssueId, newComment, CancellationToken.None);
+                posted = true;
                 // The list is reloaded after posting so the new comment appears with its author
                 // and date.
                 await Refresh(CancellationToken.None);
@@ -147,6 +149,12 @@ namespace CalsaTo.Integrations.Mvvm.Issues.ViewModels.IssueDetails
             catch (Exception ex)
             {
                 Logger.LogError(ex);
+                // A comment that did not reach the server goes back into the box, so it is not
+                // lost and can be posted again.
+                if (!posted)
+                {
+                    CommentText = comment;
+                }
             }
             finally
             {
